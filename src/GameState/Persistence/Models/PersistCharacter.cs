@@ -1,0 +1,18 @@
+#region
+
+using System;
+
+#endregion
+
+namespace GameState.Persistence.Models
+{
+    [Serializable]
+    public class PersistCharacter : PersistableObjectBase
+    {
+        public bool Locked;
+        public bool IsPurchased;
+        public int BodyCount;
+        public bool ViewedUnlock;
+        public bool IsMaskless;
+    }
+}

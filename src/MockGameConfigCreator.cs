@@ -1,0 +1,255 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Config;
+using GameState.Persistence.Compressors;
+using UnityEngine;
+
+public class MockGameConfigCreator
+{
+	public GameConfig CreateGameConfig(int numSeries)
+	{
+		var gameConfig = ScriptableObject.CreateInstance<GameConfig>();
+		gameConfig.GameConfigVersion = 1;
+		// 100 Tier1, 49 Tier2 and 74 Tier3 weapons, all created locked.
+		gameConfig.WeaponList = CreateWeaponConfigs(100, 49, 74);
+		// Every generated weapon starts locked, so the first Tier1 weapon is opened here to give
+		// the player one usable weapon.
+		gameConfig.WeaponList.Tier1[0].Locked = false;
+        gameConfig.Characters = CreateCharacterConfigs(20, gameConfig.WeaponList.AllWeapons.ToList());
+		gameConfig.Series = CreateSeriesConfig(numSeries, 8, 12, 6, 14, gameConfig.Characters, gameConfig.WeaponList.AllWeapons.ToList());
+        gameConfig.Loot = CreateLootConfig();
+        gameConfig.Daily = CreateDailyConfig();
+        gameConfig.Store = CreateStoreConfig();
+		// Assumes AllWeapons begins with Tier1[0], the weapon unlocked above.
+		gameConfig.StartingWeapon = gameConfig.WeaponList.AllWeapons[0];
+		gameConfig.UnarmedWeapon = gameConfig.WeaponList.AllWeapons[0];
+		gameConfig.SaveFileCompressionType = CompressionType.PlainText;
+		gameConfig.StartingWeapon = gameConfig.WeaponList.AllWeapons[0];
+		gameConfig.UnarmedWeapon = gameConfig.WeaponList.AllWeapons[0];
+		gameConfig.FemaleDefaultFinalVictimText = "test girl text";
+		gameConfig.MaleDefaultFinalVictimText = "test boy text";
+        gameConfig.Achievements = CreateAchievementConfigs(1);
+        gameConfig.Leaderboards = CreateLeaderboardConfigs(1);
+		return gameConfig;
+	}
+
+    public LootConfig CreateLootConfig()
+    {
+        var lootConfig = ScriptableObject.CreateInstance<LootConfig>();
+        lootConfig.InternalID = "loot tunables";
+        lootConfig.StartingCurrency = 0;
+    	lootConfig.ReplayLevelModifier = 0.9f;
+    	lootConfig.TradePercentChanceOfTier3 = 3.5f;
+        lootConfig.WatchAdAmount = 20;
+        lootConfig.LootUnlockAmount = 100;
+        lootConfig.LootDropSize = 1;
+        lootConfig.WinAmount = 20;
+        lootConfig.LoseAmount = 5;
+        lootConfig.PercentChanceTier2Drop = 4.32f;
+        lootConfig.PercentChanceTier3Drop = 1.1f;
+        lootConfig.CurrencyRollsOver = false;
+        lootConfig.GrindAmountPerKill = 1;
+        lootConfig.GrindMultipleModifier = 2;
+        lootConfig.DailyLootDropSize = 5;
+        lootConfig.DailyGuaranteedGold = 1;
+        return lootConfig;
+    }
+
+    public DailyConfig CreateDailyConfig()
+    {
+        var dailyConfig = new DailyConfig
+        {
+            InternalID = "daily",
+            StreakLength = 13
+        };
+        return dailyConfig;
+    }
+
+	public Config.Store.StoreConfig CreateStoreConfig()
+	{
+		var storeConfig = ScriptableObject.CreateInstance<Config.Store.StoreConfig>();
+        storeConfig.InternalID = "test_store";
+        return storeConfig;
+	}
+
+	public List<SeriesConfig> CreateSeriesConfig(int numSeries,
+		int minEpisodesPerSeries, int maxEpisodesPerSeries, 
+		int minLevelsPerEpisode, int maxLevelsPerEpisode, 
+		List<CharacterConfig> characters, List<WeaponConfig> weapons)
+	{
+		// Captured by the episode lambda below, so the counter keeps running across series rather
+		// than restarting for each one.
+		int charIndex = 0;
+
+		System.Func<string, TextAsset> createXml = (n) => {
+			return new TextAsset(){ name = n };
+		};
+		System.Func<string, DecorationsBehaviour> createDecoPrefab = (n) => {
+			var obj = new GameObject("LevelGO_" + n);
+			return obj.AddComponent<DecorationsBehaviour>();
+		};
+
+		return Enumerable.Range(0, numSeries).Select((si) => {
+			var seriesConfig = ScriptableObject.CreateInstance<SeriesConfig>();
+			seriesConfig.InternalID = "TestSeries_" + si;
+			seriesConfig.Name_BabelID = "series_" + si;
+			// Only the first series, first episode of each series and first level of each episode
+			// start unlocked. Prices grow with the index: series 2 costs 2000, episode 3 costs
+			// 1500.
+			seriesConfig.Locked = si > 0;
+			seriesConfig.Price = si * 1000;
+
+			// UnityEngine.Random.Range with int arguments excludes the maximum, so a series gets
+			// minEpisodesPerSeries to maxEpisodesPerSeries - 1 episodes (8 to 11 from
+			// CreateGameConfig). Counts differ between runs, so tests should not assume a fixed
+			// number.
+			seriesConfig.Episodes = Enumerable.Range(0, UnityEngine.Random.Range(minEpisodesPerSeries, maxEpisodesPerSeries))
+				.Select((ei) => {
+					var episodeConfig = ScriptableObject.CreateInstance<EpisodeConfig>();
+					episodeConfig.InternalID = "TestEpisode_" + si + "_" + ei;
+					episodeConfig.Name_BabelID = "episode_" + si + "_" + ei;
+					episodeConfig.Locked = ei > 0;
+					episodeConfig.Price = ei * 500;
+					// Characters are handed out in order across all series and episodes through
+					// the shared charIndex; once every character has been used, each remaining
+					// episode falls back to characters[0]. An empty characters list throws here.
+					episodeConfig.DefaultCharacter = charIndex >= characters.Count ? characters[0] : characters[charIndex++];
+
+					// Same exclusive upper bound: 6 to 13 levels per episode from
+					// CreateGameConfig. A zero minimum could yield an episode with no levels.
+					episodeConfig.Levels = Enumerable.Range(0, UnityEngine.Random.Range(minLevelsPerEpisode, maxLevelsPerEpisode))
+						.Select((li) => {
+							var levelConfig = ScriptableObject.CreateInstance<LevelConfig>();
+							levelConfig.InternalID = "TestLevel_" + si + "_" + ei + "_" + li;
+							levelConfig.Name_BabelID = "level_" + si + "_" + ei + "_" + li;
+							levelConfig.Difficulty = LevelDifficulty.Medium;
+							levelConfig.Locked = li > 0;
+							levelConfig.Price = 0;
+							// Names come only from the level index, so levels at the same index in
+							// different episodes share XML and decoration names.
+							levelConfig.XmlFile = createXml(li.ToString());
+							levelConfig.LevelDecorationPrefab = createDecoPrefab(li.ToString());
+
+							return levelConfig;
+						}).ToList();
+
+					
+					episodeConfig.DefaultBonusKillCinematics = new List<GameObject>();
+					episodeConfig.RandomVictims = new List<VictimConfig>()
+					{
+						new VictimConfig()
+						{
+							InternalID = "FakeVictim"
+						}
+					};
+					return episodeConfig;		
+				})
+				.ToList();
+			// Indexes Count - 1, so this throws when a series has no episodes;
+			// minEpisodesPerSeries must be at least 1.
+			seriesConfig.PlayCreditsEpisode = seriesConfig.Episodes[seriesConfig.Episodes.Count - 1];
+			return seriesConfig;
+		}).ToList();
+	}
+
+	public List<CharacterConfig> CreateCharacterConfigs(int numCharacters, List<WeaponConfig> weapons)
+	{
+		int weaponIndex = 0;
+		return Enumerable.Range(0, numCharacters).Select((i) => {
+			var config = ScriptableObject.CreateInstance<CharacterConfig>();
+			config.InternalID = "character_" + i;
+			config.Price = 0;
+			config.Name_BabelID = "character_name_" + i;
+			config.Locked = i > 0;
+			// Weapons are assigned one per character in list order; with 20 characters and 223
+			// weapons only the first 20 Tier1 weapons are used. The fallback to weapons[0] only
+			// applies when characters outnumber weapons.
+			config.DefaultWeapon = weaponIndex >= weapons.Count() ? weapons[0] : weapons[weaponIndex++];
+			config.Description_BabelID = "character_description_" + 1;
+			return config;
+		}).ToList();
+	}
+
+	public WeaponListsConfig CreateWeaponConfigs(int numTier1, int numTier2, int numTier3)
+	{
+		var weaponListsConfig = ScriptableObject.CreateInstance<WeaponListsConfig>();
+		weaponListsConfig.Tier1 = CreateWeapons(GameState.Models.WeaponTier.Tier1, numTier1);
+		weaponListsConfig.Tier2 = CreateWeapons(GameState.Models.WeaponTier.Tier2, numTier2);
+		weaponListsConfig.Tier3 = CreateWeapons(GameState.Models.WeaponTier.Tier3, numTier3);
+		// Takes the last three Tier1 weapons, so numTier1 must be at least 3 or the indexing
+		// throws. With 100 Tier1 weapons these are indices 99, 98 and 97.
+		weaponListsConfig.FirstWeaponDropOptions = new List<WeaponConfig>()
+		{
+			weaponListsConfig.Tier1[numTier1 - 1],
+			weaponListsConfig.Tier1[numTier1 - 2],
+			weaponListsConfig.Tier1[numTier1 - 3]
+		};
+		return weaponListsConfig;
+	}
+
+	public List<WeaponConfig> CreateWeapons(GameState.Models.WeaponTier tier, int numWeapons)
+	{
+		return Enumerable.Range(0, numWeapons).Select((i) => {
+			var config = ScriptableObject.CreateInstance<WeaponConfig>();
+			// The tier name keeps InternalIDs distinct across tiers, while Name_BabelID repeats
+			// for the same index in every tier.
+			config.InternalID = string.Format("weapon_{0}_{1}", tier.ToString(), i);
+			// Price is index times 5 within each tier, so weapon 0 of every tier is free and Tier1
+			// weapon 99 costs 495.
+			config.Price = i * 5;
+			config.Name_BabelID = "weapon_" + i;
+			config.Locked = true;
+			config.Tier = tier;
+			config.AnimationPrefabs = new List<GameObject>() { new GameObject("WeaponAnimPrefab1"), new GameObject("WeaponAnimPrefab2")};
+			config.BonusKillAnimations = new List<BonusKillInfo>() {new BonusKillInfo(), new BonusKillInfo()};
+			return config;
+		}).ToList();
+	}
+
+    /// <summary>
+    /// numAchievements is not read; list sizes are fixed in this method.
+    /// </summary>
+    public AchievementsConfig CreateAchievementConfigs(int numAchievements)
+    {
+        var achievementsConfig = ScriptableObject.CreateInstance<AchievementsConfig>();
+        // Builds a one-element list and keeps only its single achievement.
+        achievementsConfig.AllWeapons = CreateAchievementsList(1, "allweap").First();
+        achievementsConfig.BloodLustRanks = CreateAchievementsList(5, "blranks");
+        achievementsConfig.BodyCounts = CreateAchievementsList(5, "bodycount");
+        achievementsConfig.EpisodeCompleteds = CreateAchievementsList(12, "epcomp");
+        achievementsConfig.GrindSessionScores = CreateAchievementsList(5, "grindscore");
+        achievementsConfig.GrindTotalScores = CreateAchievementsList(5, "blranks");
+        return achievementsConfig;
+    }
+
+    public List<Achievement> CreateAchievementsList(int num, string prefix)
+    {
+        return Enumerable.Range(0, num).Select((i) => {
+            var new_achievement = ScriptableObject.CreateInstance<Achievement>();
+            // IDs take the form ach_prefix_index, e.g. ach_bodycount_3. Lists built with the same
+            // prefix produce the same IDs.
+            string randId = string.Format("ach_{0}_{1}", prefix, i);
+            new_achievement.AppStoreID = randId;
+            new_achievement.GooglePlayID = randId;
+            new_achievement.Type = AchievementType.CompleteEpisode1;
+
+            return new_achievement;  
+        }).ToList();
+
+    }
+	public LeaderboardsConfig CreateLeaderboardConfigs(int numLeaderboards)
+	{
+		var lbConfigs = ScriptableObject.CreateInstance<LeaderboardsConfig>();
+		lbConfigs.List = Enumerable.Range(0, numLeaderboards).Select((i) => {
+			var new_leaderboard = new Leaderboard();
+			string randId = "ach_" + i;
+			new_leaderboard.AppStoreID = randId;
+			new_leaderboard.GooglePlayID = randId;
+			new_leaderboard.Type = LeaderboardType.BloodlustRank;
+
+			return new_leaderboard;  
+		}).ToList();
+		return lbConfigs;
+	}
+}

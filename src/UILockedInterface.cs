@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public interface UILockedInterface
+{
+    /// <summary>
+    /// Read-only here; implementers decide when it changes.
+    /// </summary>
+    bool Locked { get; }
+}
