@@ -1,0 +1,267 @@
+// Stand-in for UnityEngine.GameObject: a named object holding its components, active state, tag, layer and scene.
+using System;
+using System.Collections.Generic;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        internal bool activeSelfFlag = true;
+        internal SceneManager.SceneData sceneData;
+        string objectTag = "Untagged";
+
+        public GameObject() : this("New Game Object") { }
+
+        public GameObject(string name) : this(name, new Type[0]) { }
+
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            sceneData = SceneManager.ActiveSceneData;
+            bool rect = Array.IndexOf(components, typeof(RectTransform)) >= 0;
+            AttachComponent(rect ? new RectTransform() : new Transform());
+            Lifecycle.Register(this);
+            foreach (Type t in components)
+            {
+                if (t != typeof(Transform) && t != typeof(RectTransform))
+                    AddComponent(t);
+            }
+        }
+
+        public Transform transform { get { return components.Count > 0 ? (Transform)components[0] : null; } }
+        public GameObject gameObject { get { return this; } }
+        public int layer { get; set; }
+        public bool isStatic { get; set; }
+        public string tag { get { return objectTag; } set { objectTag = value; } }
+        public Scene scene { get { return new Scene(sceneData); } }
+        public bool activeSelf { get { return activeSelfFlag; } }
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (!activeSelfFlag) return false;
+                Transform p = transform.parentTransform;
+                return p == null || p.gameObject.activeInHierarchy;
+            }
+        }
+
+        public bool CompareTag(string tag) { return objectTag == tag; }
+
+        public void SetActive(bool value)
+        {
+            if (destroyed || activeSelfFlag == value) return;
+            activeSelfFlag = value;
+            Lifecycle.SyncTree(this);
+        }
+
+        internal void AttachComponent(Component c)
+        {
+            c.owner = this;
+            components.Add(c);
+        }
+
+        internal void SetSceneRecursively(SceneManager.SceneData data)
+        {
+            sceneData = data;
+            foreach (Transform child in transform.children)
+                child.gameObject.SetSceneRecursively(data);
+        }
+
+        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+
+        public Component AddComponent(Type componentType)
+        {
+            if (componentType == typeof(Transform)) return null;
+            if (componentType == typeof(RectTransform))
+            {
+                if (transform is RectTransform) return null;
+                var rt = new RectTransform();
+                rt.CopyPoseFrom(transform);
+                transform.ReplaceWith(rt);
+                components[0] = rt;
+                rt.owner = this;
+                return rt;
+            }
+            var c = (Component)Activator.CreateInstance(componentType, true);
+            AttachComponent(c);
+            Lifecycle.Register(c);
+            Lifecycle.SyncComponent(c);
+            return c;
+        }
+
+        public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (Component c in components)
+            {
+                if (!c.destroyed && type.IsInstanceOfType(c)) return c;
+            }
+            return null;
+        }
+
+        public bool TryGetComponent<T>(out T component)
+        {
+            component = GetComponent<T>();
+            return component != null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            var list = new List<T>();
+            CollectComponents(list);
+            return list.ToArray();
+        }
+
+        public void GetComponents<T>(List<T> results)
+        {
+            results.Clear();
+            CollectComponents(results);
+        }
+
+        public Component[] GetComponents(Type type)
+        {
+            var list = new List<Component>();
+            foreach (Component c in components)
+            {
+                if (!c.destroyed && type.IsInstanceOfType(c)) list.Add(c);
+            }
+            return list.ToArray();
+        }
+
+        void CollectComponents<T>(List<T> results)
+        {
+            foreach (Component c in components)
+            {
+                if (!c.destroyed && c is T) results.Add((T)(object)c);
+            }
+        }
+
+        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+        }
+
+        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
+
+        public Component GetComponentInChildren(Type type, bool includeInactive)
+        {
+            if (!includeInactive && !activeInHierarchy) return null;
+            Component c = GetComponent(type);
+            if (c != null) return c;
+            foreach (Transform child in transform.children.ToArray())
+            {
+                c = child.gameObject.GetComponentInChildren(type, includeInactive);
+                if (c != null) return c;
+            }
+            return null;
+        }
+
+        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            var list = new List<T>();
+            CollectInChildren(list, includeInactive);
+            return list.ToArray();
+        }
+
+        public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
+
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+        {
+            results.Clear();
+            CollectInChildren(results, includeInactive);
+        }
+
+        void CollectInChildren<T>(List<T> results, bool includeInactive)
+        {
+            if (!includeInactive && !activeInHierarchy) return;
+            CollectComponents(results);
+            foreach (Transform child in transform.children.ToArray())
+                child.gameObject.CollectInChildren(results, includeInactive);
+        }
+
+        public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
+
+        public T GetComponentInParent<T>(bool includeInactive)
+        {
+            return (T)(object)GetComponentInParent(typeof(T), includeInactive);
+        }
+
+        public Component GetComponentInParent(Type type) { return GetComponentInParent(type, false); }
+
+        public Component GetComponentInParent(Type type, bool includeInactive)
+        {
+            for (Transform t = transform; t != null; t = t.parentTransform)
+            {
+                if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
+                Component c = t.gameObject.GetComponent(type);
+                if (c != null) return c;
+            }
+            return null;
+        }
+
+        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive)
+        {
+            var list = new List<T>();
+            for (Transform t = transform; t != null; t = t.parentTransform)
+            {
+                if (includeInactive || t.gameObject.activeInHierarchy)
+                    t.gameObject.CollectComponents(list);
+            }
+            return list.ToArray();
+        }
+
+        public static GameObject Find(string name)
+        {
+            if (name.Contains("/"))
+            {
+                string path = name.TrimStart('/');
+                int slash = path.IndexOf('/');
+                string rootName = slash < 0 ? path : path.Substring(0, slash);
+                foreach (GameObject go in Lifecycle.AllGameObjects())
+                {
+                    if (go.transform.parentTransform != null || go.name != rootName || !go.activeInHierarchy) continue;
+                    if (slash < 0) return go;
+                    Transform found = go.transform.Find(path.Substring(slash + 1));
+                    if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
+                }
+                return null;
+            }
+            foreach (GameObject go in Lifecycle.AllGameObjects())
+            {
+                if (go.name == name && go.activeInHierarchy) return go;
+            }
+            return null;
+        }
+
+        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            foreach (GameObject go in Lifecycle.AllGameObjects())
+            {
+                if (go.objectTag == tag && go.activeInHierarchy) return go;
+            }
+            return null;
+        }
+
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            var list = new List<GameObject>();
+            foreach (GameObject go in Lifecycle.AllGameObjects())
+            {
+                if (go.objectTag == tag && go.activeInHierarchy) list.Add(go);
+            }
+            return list.ToArray();
+        }
+    }
+}
