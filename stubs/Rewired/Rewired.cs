@@ -1,0 +1,230 @@
+// Stand-in for Rewired (input): no controller is attached and nothing fires on its own; input event delegates are
+// stored, and the stand-in-only Simulate*/Raise* members let a test connect a joystick or press an action.
+using System;
+using System.Collections.Generic;
+
+namespace Rewired
+{
+    public enum ControllerType
+    {
+        Keyboard,
+        Joystick,
+    }
+
+    public enum UpdateLoopType
+    {
+        Update,
+    }
+
+    public enum InputActionEventType
+    {
+        ButtonJustPressed,
+    }
+
+    public struct InputActionEventData
+    {
+        public readonly string actionName;
+
+        internal InputActionEventData(string actionName)
+        {
+            this.actionName = actionName;
+        }
+    }
+
+    public class ControllerStatusChangedEventArgs : EventArgs
+    {
+        internal ControllerStatusChangedEventArgs(int controllerId, ControllerType controllerType)
+        {
+            this.controllerId = controllerId;
+            this.controllerType = controllerType;
+        }
+
+        public int controllerId { get; private set; }
+        public ControllerType controllerType { get; private set; }
+    }
+
+    public class Controller
+    {
+        internal Controller(int id, ControllerType type)
+        {
+            this.id = id;
+            this.type = type;
+        }
+
+        public int id { get; private set; }
+        public ControllerType type { get; private set; }
+
+        // No device: no button ever goes down.
+        public bool GetAnyButtonDown()
+        {
+            return false;
+        }
+    }
+
+    public class Joystick : Controller
+    {
+        internal Joystick(int id) : base(id, ControllerType.Joystick)
+        {
+        }
+    }
+
+    public static class ReInput
+    {
+        public static event Action<ControllerStatusChangedEventArgs> ControllerPreDisconnectEvent;
+
+        public static PlayerHelper players { get; } = new PlayerHelper();
+        public static ControllerHelper controllers { get; } = new ControllerHelper();
+
+        public class PlayerHelper
+        {
+            private readonly Dictionary<int, Player> _players = new Dictionary<int, Player>();
+
+            public Player GetPlayer(int playerId)
+            {
+                Player player;
+                if (!_players.TryGetValue(playerId, out player))
+                {
+                    player = new Player();
+                    _players[playerId] = player;
+                }
+                return player;
+            }
+
+            internal IEnumerable<Player> AllPlayers
+            {
+                get { return _players.Values; }
+            }
+        }
+
+        public class ControllerHelper
+        {
+            private readonly List<Controller> _controllers = new List<Controller>();
+            private int _nextJoystickId;
+
+            public IEnumerable<Controller> Controllers
+            {
+                get { return _controllers; }
+            }
+
+            // Stand-in only: a joystick is plugged in.
+            public Joystick SimulateJoystickConnected()
+            {
+                var joystick = new Joystick(_nextJoystickId++);
+                _controllers.Add(joystick);
+                return joystick;
+            }
+
+            // Stand-in only: the joystick is unplugged; ControllerPreDisconnectEvent is raised while it is still assigned,
+            // then it is removed from every player.
+            public void SimulateJoystickDisconnected(Joystick joystick)
+            {
+                if (ControllerPreDisconnectEvent != null)
+                {
+                    ControllerPreDisconnectEvent(new ControllerStatusChangedEventArgs(joystick.id, joystick.type));
+                }
+                _controllers.Remove(joystick);
+                foreach (Player player in players.AllPlayers)
+                {
+                    player.controllers.RemoveController(joystick);
+                }
+            }
+        }
+    }
+
+    public class Player
+    {
+        private class InputEventDelegate
+        {
+            public Action<InputActionEventData> callback;
+            public InputActionEventType eventType;
+            public string actionName;
+        }
+
+        private readonly List<InputEventDelegate> _delegates = new List<InputEventDelegate>();
+
+        internal Player()
+        {
+            controllers = new ControllerHelper();
+        }
+
+        public ControllerHelper controllers { get; private set; }
+
+        public class ControllerHelper
+        {
+            private readonly List<Controller> _controllers = new List<Controller>();
+
+            public int joystickCount
+            {
+                get { return _controllers.FindAll(c => c.type == ControllerType.Joystick).Count; }
+            }
+
+            public void AddController(Controller controller, bool removeFromOtherPlayers)
+            {
+                if (removeFromOtherPlayers)
+                {
+                    foreach (Player player in ReInput.players.AllPlayers)
+                    {
+                        player.controllers.RemoveController(controller);
+                    }
+                }
+                if (!_controllers.Contains(controller))
+                {
+                    _controllers.Add(controller);
+                }
+            }
+
+            internal bool RemoveController(Controller controller)
+            {
+                return _controllers.Remove(controller);
+            }
+
+            public bool ContainsController(ControllerType controllerType, int controllerId)
+            {
+                return _controllers.Exists(c => c.type == controllerType && c.id == controllerId);
+            }
+
+            // No controller is ever used, so there is none.
+            public Controller GetLastActiveController()
+            {
+                return null;
+            }
+        }
+
+        public void AddInputEventDelegate(Action<InputActionEventData> callback, UpdateLoopType updateLoop, InputActionEventType eventType, string actionName)
+        {
+            _delegates.Add(new InputEventDelegate { callback = callback, eventType = eventType, actionName = actionName });
+        }
+
+        public void RemoveInputEventDelegate(Action<InputActionEventData> callback)
+        {
+            _delegates.RemoveAll(d => d.callback == callback);
+        }
+
+        public bool GetButtonDown(string actionName)
+        {
+            return false;
+        }
+
+        public bool GetButtonRepeating(string actionName)
+        {
+            return false;
+        }
+
+        public float GetAxis(string actionName)
+        {
+            return 0f;
+        }
+
+        // Stand-in only: the action's button goes down; the delegates registered for it with ButtonJustPressed run.
+        public void RaiseButtonPressed(string actionName)
+        {
+            foreach (InputEventDelegate d in _delegates.ToArray())
+            {
+                if (d.actionName == actionName && d.eventType == InputActionEventType.ButtonJustPressed)
+                {
+                    d.callback(new InputActionEventData(actionName));
+                }
+            }
+        }
+    }
+}
