@@ -25,12 +25,15 @@ public class MockGameConfigCreator
 		gameConfig.StartingWeapon = gameConfig.WeaponList.AllWeapons[0];
 		gameConfig.UnarmedWeapon = gameConfig.WeaponList.AllWeapons[0];
 		gameConfig.SaveFileCompressionType = CompressionType.PlainText;
+		gameConfig.SaveGameFilename = "f13_save.sav";
 		gameConfig.StartingWeapon = gameConfig.WeaponList.AllWeapons[0];
 		gameConfig.UnarmedWeapon = gameConfig.WeaponList.AllWeapons[0];
 		gameConfig.FemaleDefaultFinalVictimText = "test girl text";
 		gameConfig.MaleDefaultFinalVictimText = "test boy text";
         gameConfig.Achievements = CreateAchievementConfigs(1);
         gameConfig.Leaderboards = CreateLeaderboardConfigs(1);
+        gameConfig.StandaloneDefaultSettings = ScriptableObject.CreateInstance<SettingsConfig>();
+        gameConfig.StandaloneDefaultSettings.Language = Languages.English.ToString();
 		return gameConfig;
 	}
 
@@ -61,7 +64,10 @@ public class MockGameConfigCreator
         var dailyConfig = new DailyConfig
         {
             InternalID = "daily",
-            StreakLength = 13
+            StreakLength = 13,
+            RandomVictims = new List<VictimConfig>() { new VictimConfig() { InternalID = "FakeVictim" } },
+            SpecialVictims = new List<VictimConfig>(),
+            DailyLevelXmlFiles = Enumerable.Range(0, 3).Select((i) => new TextAsset() { name = "daily_" + i }).ToList()
         };
         return dailyConfig;
     }

@@ -1,33 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Babel;
 using Config;
-using Babel.Localization;
-using Extensions.Unity.MonoHelpers;
-using Paradigm;
 using GameState;
 using GameState.UIModels;
 using UnityEngine;
-using Core;
-using Core.FSM;
 using DG.Tweening;
-using Extensions.Unity;
-using Extensions;
-using Gore;
-using Link;
-using NativeUI;
-using Story;
-using PawPrints.UI;
 using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
-using Errors;
 using UnityEngine.Playables;
 using UnityEngine.Assertions;
-using CompressionAlgorithm = Core.Files.WriterHelper.CompressionAlgorithm;
 using VacuumShaders.TextureAdjustments;
-using WeaponCategory = Config.WeaponsConfig.WeaponCategory;
 using TMPro;
 
 public class UIBonusKillScreen : UIScreen 
@@ -825,7 +809,7 @@ public class UIBonusKillScreen : UIScreen
 
 		// Only an affirmative answer leads to ShowAd; any other dismissal goes straight to
 		// Dismiss.
-		_stateAfterMotherMessageDismissed = dismissState == UIMotherMessagePopup.Message.DismissState.Affirmative ? State.ShowAd : State.Dismiss;
+		_stateAfterMotherMessageDismissed = dismissState == UIMotherMessagePopup.Message.DismissState.ConfirmClicked ? State.ShowAd : State.Dismiss;
 		_delayLeftAfterMotherMessageDismissed = _delayAfterMotherMessageDismissed;
 	}
 

@@ -260,7 +260,7 @@ public class UIEpisodeSelectScreen : UIScreen
         }
 
         // Only the first series is shown; an empty Series list throws here.
-        List<EpisodeUIModel> episodes = GameStateBehaviour.Instance.UIGameModel.Series[0].Episodes;
+        List<EpisodeUIModel> episodes = new List<EpisodeUIModel>(GameStateBehaviour.Instance.UIGameModel.Series[0].Episodes);
         for (int i = 0; i < episodes.Count; ++i)
         {
             EpisodeUIModel episode = episodes[i];

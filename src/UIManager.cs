@@ -195,6 +195,7 @@ public class UIManager : MonoBehaviour
         _cutsceneMask = 1 << LayerMask.NameToLayer("BloodTransition") | 1 << LayerMask.NameToLayer("CutsceneUI");    //Note: Cutscene UI is a separate layer so that the HUNT catches don't block it.
         _normalMask = 1 << LayerMask.NameToLayer("BloodTransition") | 1 << LayerMask.NameToLayer("CutsceneUI") | 1 << LayerMask.NameToLayer("UI") | 1 << LayerMask.NameToLayer("UICharacter") | 1 << LayerMask.NameToLayer("UIWeapon");
 
+        _camera = _canvas.worldCamera;
         _hasFocus = true;
         _pauseStatus = false;
 
@@ -888,7 +889,7 @@ public class UIManager : MonoBehaviour
 
         switch(GameStateBehaviour.Instance.UIGameModel.PlayingLevel.LevelType)
         {
-            case LevelType.Regular:
+            case LevelType.Level:
 
                 // hb If you did not port from a pack, you did this on your own. Start a new Hunt.
                 if (!GameStateBehaviour.Instance.UIGameModel.PlayingLevel.HasPreCinematic)

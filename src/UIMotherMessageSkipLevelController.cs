@@ -1,12 +1,10 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using GameState.GameStateUI;
 using Rewired;
 using GameState.UIModels;
 using GameState.Models;
 using System;
-using Stores;
 using GameState;
 using Sirenix.OdinInspector;
 
@@ -273,7 +271,7 @@ public class UIMotherMessageSkipLevelController : UIPopup
 					_weaponSelectOkLocId, _weaponSelectOkEmote, true, OnMotherMessageDismissed);
 			}
 		}
-		else if (GameStateBehaviour.Instance.LevelRunner.LevelType == LevelType.Campaign)
+		else if (GameStateBehaviour.Instance.LevelRunner.LevelType == LevelType.Level)
 		{
 			_enabled = true;
 			// Always false here, so a level with FreeHint set (or any level when ads are not
@@ -444,12 +442,12 @@ public class UIMotherMessageSkipLevelController : UIPopup
 	private void EnterState_ShowChoices()
 	{
 		UIManager._instance.FadeBlackToUI(_fadeToUITime, OnFadeBlackToUIComplete);
-		UIManager._instance._motherMessagePopup.QueueMessage(_adCompleteLocId, _adCompleteEmote);
+		UIManager._instance._motherMessagePopup.QueueMessage(_adCompleteLocId, _adCompleteEmote, true, null);
 	}
 
 	private void EnterState_ShowFreeChoices()
 	{
-		UIManager._instance._motherMessagePopup.QueueMessage(_showFreeChoicesLocId, _adCompleteEmote);
+		UIManager._instance._motherMessagePopup.QueueMessage(_showFreeChoicesLocId, _adCompleteEmote, true, null);
 	}
 
 	private void OnFadeBlackToUIComplete()
@@ -527,7 +525,7 @@ public class UIMotherMessageSkipLevelController : UIPopup
 
 		UIManager._instance._motherMessagePopup.QueueMessage(GameStateBehaviour.Instance.UIGameModel.PlayingLevel.Hint_BabelID,
 			_getHintResponseEmote,
-			_thanksMomLocId, _thanksMomEmote);
+			_thanksMomLocId, _thanksMomEmote, true, null);
 		UIManager._instance._motherMessagePopup.DismissMessage(UIMotherMessagePopup.Message.DismissState.Dismissed);
 		// Marks the hint as used even when FreeHint made it free.
 		GameStateBehaviour.Instance.LevelRunner.UsedHint = true;

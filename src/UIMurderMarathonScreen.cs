@@ -1,4 +1,4 @@
-using GameState.GameStateUI;
+using GameState;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,4 @@
-using GameState.GameStateUI;
+using GameState;
 using Rewired;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,4 @@
 using System;
-using Common;
-using Common.Legal;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;

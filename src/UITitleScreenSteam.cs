@@ -1,5 +1,4 @@
 using System;
-using Common.Legal;
 using DG.Tweening;
 using Rewired;
 using TMPro;

@@ -370,8 +370,8 @@ public class UIWeaponSelectPopup : UIPopup
 		{
 			GameStateBehaviour.Instance.UIGameModel.SetFlag(GameUIModel.SerializableFlag.HasSeen_MotherMessage_WeaponSelect_AutoTrade.ToString(), true);
 
-			UIMotherMessagePopup.Message message = UIManager._instance._motherMessagePopup.QueueMessage(	_weaponselectAutoPopupLocId, _weaponselectAutoPopupEmote, 
-																												_weaponSelectOkLocId, _weaponSelectOkEmote, delayAutoClose: true);
+			UIManager._instance._motherMessagePopup.QueueMessage(	_weaponselectAutoPopupLocId, _weaponselectAutoPopupEmote, 
+																												_weaponSelectOkLocId, _weaponSelectOkEmote, true, null);
 
 		}
 	}

@@ -14,8 +14,6 @@ using GameState.Levels;
 using GameState.Models;
 using AnalyticsClient;
 using GameState.GameSettings;
-using GameState.CloudServices;
-using Facebook.Unity;
 using Purchasing;
 using Purchasing.Steam;
 using Victims;
@@ -25,7 +23,6 @@ namespace GameState
 	using UnityEngine.Assertions;
 	using UnityEngine.SceneManagement;
 	using Connect.Achievements;
-	using Settings;
 	using Persistence.Compressors;
 	using UIModels;
 	using Models.CurrentDate;
@@ -537,6 +534,8 @@ namespace GameState
 
 					yield return null;
 				}
+				if (LoadingScreenBehaviour.Instance != null)
+					LoadingScreenBehaviour.Instance.UpdateProgressLoadingUIWorkflow(op.progress);
 			}
 
 			// finally we can unload this - the UI will transition
@@ -674,7 +673,7 @@ namespace GameState
 
 			foreach (var product in _gameModel.Store.NonConsumableProducts)
 			{
-				product.Provision(debounce: false, forceSaveState: true);
+				product.Provision(saveGame: true);
 			}
 			var unlockables = new List<IUnlockable>();
 			unlockables.AddRange(_gameModel.AllSeries);

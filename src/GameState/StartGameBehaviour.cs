@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 using UnityEngine;
 using Config;
-using GameCore;
 using GameState.Persistence;
 using GameState.Persistence.Models;
 using GameState.GameSettings;

@@ -41,7 +41,7 @@ namespace GameState.Levels
                 {
                     return LevelType.Daily;
                 }
-                return LevelType.Episodic;
+                return LevelType.Level;
             }
         }       
 
@@ -232,13 +232,13 @@ namespace GameState.Levels
                 }
             }         
 
-            _runningLevel.LevelEnded(wonLevel: true, skippedLevel: false, solveTime: LevelTime);
+            _runningLevel.LevelEnded(levelWon: true, levelSkipped: false, timePlayed: LevelTime);
             if (LevelType == LevelType.Daily)
             {
                 WinLevel();
                 LastLevelID = _runningLevel.ID;
             }
-            else if (LevelType == LevelType.Episodic)
+            else if (LevelType == LevelType.Level)
             {
                 // When PlayingLevel is null after the level ended, the episode has no next level,
                 // so the win hook is skipped and WinEpisode must be called next.
@@ -266,7 +266,7 @@ namespace GameState.Levels
             }
 
             State = LevelState.SkippedLevel;
-            _runningLevel.LevelEnded(wonLevel: false, skippedLevel: true, solveTime: LevelTime);
+            _runningLevel.LevelEnded(levelWon: false, levelSkipped: true, timePlayed: LevelTime);
             var runner = this as ILevelRunner;
             // Skipping the last level of an episode completes the episode straight away.
             if(_runningLevel.Episode.Series.Game.PlayingLevel != null)
@@ -313,7 +313,7 @@ namespace GameState.Levels
                 throw new Exception("Cannot leave after level already won");
             }
             State = LevelState.Left;
-            _runningLevel.LevelEnded(wonLevel: false, skippedLevel: false, solveTime: LevelTime);
+            _runningLevel.LevelEnded(levelWon: false, levelSkipped: false, timePlayed: LevelTime);
             Leave();
         }
 

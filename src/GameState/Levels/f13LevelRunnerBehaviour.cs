@@ -82,7 +82,7 @@ namespace GameState.Levels
         /// </summary>
         protected override void StartPlay()
         {
-            if (LevelType == LevelType.Episodic)
+            if (LevelType == LevelType.Level)
             {
                 _runningLevel.Episode.DefaultCharacter.TryGiveDefaultWeapon();
             }
@@ -228,7 +228,7 @@ namespace GameState.Levels
 
         private void ReportLevelEndAnalytics(bool levelWon, bool levelSkipped, bool levelQuit)
         {
-            if(LevelType == LevelType.Episodic)
+            if(LevelType == LevelType.Level)
             {
                 ReportEpisodicLevelEndAnalytics(levelWon, levelSkipped, levelQuit);
             }
@@ -240,7 +240,7 @@ namespace GameState.Levels
         
         private void ReportLevelStartedAnalytics()
         {
-            if(LevelType == LevelType.Episodic)
+            if(LevelType == LevelType.Level)
             {                
                 GameStateBehaviour.Instance.Analytics.LevelStarted(_runningLevel.Episode.NumberInSet, _runningLevel.NumberInSet, _runningLevel.NumTimesPlayed, _gameModel.CurrentCharacter.ID, _gameModel.CurrentWeapon.ID, _gameModel.GetCountUniqueOwnedWeapons(), _gameModel.GetTotalAllWeaponQuantities());
             }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Config;
-using Facebook.Unity;
 using GameState.Models;
 using UnityEngine;
 using UnityEngine.SceneManagement;

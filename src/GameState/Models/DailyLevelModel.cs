@@ -28,7 +28,7 @@ namespace GameState.Models
             NumTimesPlayed++;
             foreach (var model in _levelGameEventModels)
             {
-                model.Reset();
+                model.Reset(false);
             }
         }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Config;
 using Config.Store;
-using GameState.CloudServices;
 using GameState.Interfaces;
 using GameState.Persistence;
 using GameState.Persistence.Compressors;
@@ -613,7 +612,7 @@ namespace GameState.Models
 				var episode = AllEpisodes.Single(e => e.ID == episodeID);
 				if (episode.Locked)
 				{
-					episode.Purchase(restoreMode: true);
+					episode.Purchase(isRestoring: true);
 				}
 
 			}
@@ -623,7 +622,7 @@ namespace GameState.Models
 				var character = AllCharacters.Single(c => c.ID == characterID);
 				if (character.Locked)
 				{
-					character.Purchase(restoreMode: true);
+					character.Purchase(isRestoring: true);
 				}
 
 			}

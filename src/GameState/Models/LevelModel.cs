@@ -5,7 +5,6 @@ using Config;
 using GameState.Levels;
 using GameState.Models;
 using GameState.Persistence.Models;
-using GameState.Persistence.Serialization;
 using GameState.Persistence.Interfaces;
 using UnityEngine;
 

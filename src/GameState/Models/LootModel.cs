@@ -6,10 +6,8 @@ using GameState.Loot;
 using GameState.Loot.Drops;
 using GameState.Loot.Trades;
 using GameState.Models;
-using GameState.Persistence.Helpers;
 using GameState.Persistence.Models;
 using GameState.Persistence.Interfaces;
-using UnityEngine.Purchasing;
 
 namespace GameState.Models
 {

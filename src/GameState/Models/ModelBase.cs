@@ -5,7 +5,6 @@ using Config;
 using GameState.Persistence;
 using GameState.Persistence.Interfaces;
 using GameState.Persistence.Models;
-using GameState.Persistence.Serialization;
 
 namespace GameState.Models
 {

@@ -1,3 +1,4 @@
+using Config;
 using Config.Store;
 using GameState.Interfaces;
 using GameState.Models.Products;
@@ -350,7 +351,7 @@ namespace GameState.Models
 					// does not grant a second copy.
 					if (e.OwnedSKUs != null && e.OwnedSKUs.Length > 0 && e.OwnedSKUs.Contains(AllProducts[i].StoreSKU) && AllProducts[i].QuantityProvisioned == 0)
 					{
-						AllProducts[i].Provision(filePersistUrgency: false);
+						AllProducts[i].Provision(saveGame: false);
 					}
 				}
 				catch (Exception exc)
@@ -382,8 +383,8 @@ namespace GameState.Models
 			// provisioned.
 			if(_storeInitiatedPurchase != null)
 			{
-				// The callback gets Provision's boolean result, boxed as object.
-				bool hasUnlock = _storeInitiatedPurchase.Product.Provision();
+				// The callback gets what Provision returns: the product, or a weapon pack's weapons.
+				object hasUnlock = _storeInitiatedPurchase.Product.Provision();
 				_storeInitiatedPurchase.SuccessCallback(hasUnlock);
 				_storeInitiatedPurchase = null;
 			}
@@ -392,7 +393,7 @@ namespace GameState.Models
 				var nonConsumableProductModel = AllProducts.FirstOrDefault(p => p.StoreSKU == e.SKU);
 				if (nonConsumableProductModel != null && nonConsumableProductModel.QuantityProvisioned == 0)
 				{
-					nonConsumableProductModel.Provision(filePersistUrgency: true);
+					nonConsumableProductModel.Provision(saveGame: true);
 				}
 			}
 		}

@@ -7,7 +7,6 @@ using GameState.Persistence.Models;
 using GameState.Persistence.Local;
 using GameState.Persistence.Cloud;
 using GameState.Persistence.Interfaces;
-using GameState.SpecialEvents;
 using Config;
 
 namespace GameState.Persistence

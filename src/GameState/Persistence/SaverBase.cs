@@ -4,9 +4,6 @@ using UnityEngine;
 using GameState;
 using GameState.Persistence.Models;
 using GameState.Persistence.Interfaces;
-using GameState.Achievements;
-using GameState.SpecialEvents;
-using GameCore;
 
 namespace GameState.Persistence
 {

@@ -35,7 +35,7 @@ namespace GameState.UIModels
                         // The analytics call is made in the constructor, so building this model is
                         // what reports the level-up.
                         gameState.Analytics.BloodlustLevelUp(BloodlustRankAfter,
-                            gameState.UIGameModel.Weapons.Count(w => w.Tier == GameState.Models.WeaponTier.Tier0 && !w.Locked),
+                            gameState.UIGameModel.Weapons.Count(w => w.Tier == GameState.Models.WeaponTier.Tier1 && !w.Locked),
                             gameState.UIGameModel.Weapons.Count(w => w.Tier == GameState.Models.WeaponTier.Tier2 && !w.Locked),
                             gameState.UIGameModel.Weapons.Count(w => w.Tier == GameState.Models.WeaponTier.Tier3 && !w.Locked),
                             gameState.UIGameModel.Weapons.Where(w => w.Tier == GameState.Models.WeaponTier.Tier1).Sum(w => w.Quantity),

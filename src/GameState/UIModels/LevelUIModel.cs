@@ -1,5 +1,4 @@
 using GameState.GameEvents;
-using GameState.LevelEditing.Serialization;
 using GameState.Models;
 using JetBrains.Annotations;
 using System;

@@ -1,6 +1,5 @@
 using GameState.Models;
 using System.Linq;
-using TextStore;
 using UnityEngine;
 using UnityEngine.UI;
 

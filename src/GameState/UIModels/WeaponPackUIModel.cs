@@ -1,5 +1,4 @@
 using GameState.Models.Products;
-using TextStore;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,8 +2,6 @@ using System;
 using UnityEngine;
 using Config;
 using GameState.Models;
-using GameState.Persist;
-using Stores;
 using GameState.Weapons;
 
 namespace GameState.UIModels

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Config;
-using Utils;
 
 namespace GameState.Weapons
 {

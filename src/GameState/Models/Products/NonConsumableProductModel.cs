@@ -1,7 +1,6 @@
 using GameState.Interfaces;
 using GameState.Models.Products;
 using GameState.Persistence.Models;
-using UnityEngine.Purchasing;
 
 namespace GameState.Models.Products
 {

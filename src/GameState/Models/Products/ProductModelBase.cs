@@ -3,7 +3,6 @@ using GameState.Models.Products;
 using GameState.Persistence.Models;
 using System;
 using System.Linq;
-using UnityEngine.Purchasing;
 
 namespace GameState.Models.Products
 {

@@ -4,7 +4,6 @@ using GameState.Loot.Drops;
 using GameState.Persistence.Models;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.Purchasing;
 using UnityEngine;
 
 namespace GameState.Models.Products

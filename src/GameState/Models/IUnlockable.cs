@@ -1,0 +1,8 @@
+namespace GameState.Models
+{
+    public interface IUnlockable
+    {
+        bool Locked { get; }
+        void Unlock();
+    }
+}

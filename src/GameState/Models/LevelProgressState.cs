@@ -1,0 +1,10 @@
+namespace GameState.Models
+{
+    public enum LevelProgressState
+    {
+        NotPlayedYet,
+        Open,
+        Won,
+        Skipped
+    }
+}
