@@ -1,0 +1,189 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// The engine scene UIWorkflow is not written, so tests build it as the scene holds it: the event system, input, audio
+/// and camera managers, and UIManager with every screen it registers. Each game component's inspector fields are set to
+/// objects of their declared types (one object per screen or manager type, shared by every field that names it), and
+/// the prefab fields get inactive prefabs holding the component the code takes from their copies.
+/// </summary>
+public static class UIWorkflowScene
+{
+    /// <summary>Prefab field name -> the component its copies hold. Tests may add their own before Load.</summary>
+    public static readonly Dictionary<string, Type> Prefabs = new Dictionary<string, Type>
+    {
+        { "_settingsPopupSteamPrefab", typeof(UISettingsPopup) },
+        { "_settingsPopupHandHeldPrefab", typeof(UISettingsPopup) },
+        { "_titleScreenSteamPrefab", typeof(UITitleScreenSteam) },
+        { "_titleScreenHandHeldPrefab", typeof(UITitleScreen) },
+        { "_buyWeaponPackItemPrefab", typeof(UIBuyWeaponPacksItem) },
+        { "_unmaskButtonPrefab", typeof(UICharacterSelectUnmaskButton) },
+        { "_scrollViewItemPrefab", typeof(UICharacterSelectAlbumCoverItem) },
+        { "_cloudSyncCardPrefab", typeof(UICloudSyncCard) },
+        { "_countdownMarkerPrefab", typeof(RectTransform) },
+        { "_bloodLustMeterPrefab", typeof(UIBloodLustMeter) },
+        { "_lockedEpisodePrefab", typeof(UILockedEpisodePanel) },
+        { "_deathMarkerPrefab", typeof(UIDeathMarker) },
+        { "_levelSelectListItemPrefab", typeof(UILevelSelectListItem) },
+        { "_comboBoxListItemPrefab", typeof(UISettingsComboBoxListItem) },
+        { "_sliderListItemPrefab", typeof(UISettingsSliderListItem) },
+        { "_toggleListItemPrefab", typeof(UISettingsToggleListItem) },
+        { "_goreToggleListItemPrefab", typeof(UISettingsGoreToggleListItem) },
+        { "_weaponSelectTradeItemPrefab", typeof(UIWeaponSelectTradeItem) },
+        { "_weaponSelectAlbumCoverItemPrefab", typeof(UIWeaponSelectAlbumCoverItem) },
+        { "_weaponGridItemPrefab", typeof(UIWeaponSelectGridItem) },
+    };
+
+    const int MaxDepth = 4;
+    static Dictionary<Type, Component> _shared;
+    static GameObject _prefabRoot;
+
+    /// <summary>Loads the scene as the game does after its boot: every object awakes, then one frame runs Start.</summary>
+    public static UIManager Load()
+    {
+        _shared = new Dictionary<Type, Component>();
+        _prefabRoot = new GameObject("Prefabs");
+        _prefabRoot.SetActive(false);
+
+        var root = new GameObject("UIWorkflow");
+        root.SetActive(false);
+        Create(typeof(EventSystem), root.transform, "EventSystem", 0);
+        Create(typeof(InputManager), root.transform, "InputManager", 0);
+        Create(typeof(AudioManagerBehaviour), root.transform, "AudioManager", 0);
+        Create(typeof(CameraManager), root.transform, "CameraManager", 0);
+        var manager = (UIManager)Create(typeof(UIManager), root.transform, "UIManager", 0);
+        manager._canvas.worldCamera = new GameObject("UICamera").AddComponent<Camera>();
+        root.SetActive(true);
+        EngineLoop.RunFrame();
+        return manager;
+    }
+
+    /// <summary>The one object of a screen or manager type in the scene.</summary>
+    public static T Get<T>() where T : Component
+    {
+        return (T)_shared[typeof(T)];
+    }
+
+    static readonly string[] EngineNamespaces = { "UnityEngine", "TMPro", "DG", "Rewired" };
+
+    static bool IsGameType(Type type)
+    {
+        return type.Assembly == typeof(UIManager).Assembly
+            && (type.Namespace == null || !EngineNamespaces.Any(n => type.Namespace.StartsWith(n)));
+    }
+
+    static bool IsShared(Type type)
+    {
+        return typeof(UIPopup).IsAssignableFrom(type) || type == typeof(UIManager) || type == typeof(InputManager)
+            || type == typeof(AudioManagerBehaviour) || type == typeof(CameraManager) || type == typeof(EventSystem);
+    }
+
+    static Component Create(Type type, Transform parent, string name, int depth)
+    {
+        Component existing;
+        if (IsShared(type) && _shared.TryGetValue(type, out existing))
+        {
+            return existing;
+        }
+        var go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent);
+        // The screens and popups are kept inactive in the scene until UIManager shows them.
+        go.SetActive(!typeof(UIPopup).IsAssignableFrom(type));
+        var component = type == typeof(Transform) ? go.transform : go.GetComponent(type) ?? go.AddComponent(type);
+        if (IsShared(type))
+        {
+            _shared[type] = component;
+        }
+        if (IsGameType(type) && depth < MaxDepth)
+        {
+            Fill(component, depth + 1);
+        }
+        var scrollRect = component as UnityEngine.UI.ScrollRect;
+        if (scrollRect != null)
+        {
+            scrollRect.content = (RectTransform)new GameObject("Content", typeof(RectTransform)).transform;
+            scrollRect.content.SetParent(go.transform);
+        }
+        return component;
+    }
+
+    static void Fill(Component component, int depth)
+    {
+        Fill(component, component.transform, depth);
+    }
+
+    /// <summary>Sets the inspector fields of a game component, or of a serializable object it holds.</summary>
+    static void Fill(object target, Transform parent, int depth)
+    {
+        for (var type = target.GetType(); type != null && IsGameType(type); type = type.BaseType)
+        {
+            foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!field.IsPublic && !field.IsDefined(typeof(SerializeField)) || field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute)))
+                {
+                    continue;
+                }
+                var value = field.GetValue(target);
+                if (value is UnityEngine.Object && (UnityEngine.Object)value != null || value is IList)
+                {
+                    continue;
+                }
+                var made = Make(field, parent, depth);
+                if (made != null)
+                {
+                    field.SetValue(target, made);
+                }
+            }
+        }
+    }
+
+    static object Make(FieldInfo field, Transform parent, int depth)
+    {
+        var type = field.FieldType;
+        Type prefabComponent;
+        if (Prefabs.TryGetValue(field.Name, out prefabComponent))
+        {
+            var prefab = Create(prefabComponent, _prefabRoot.transform, field.Name, depth);
+            return type == typeof(GameObject) ? (object)prefab.gameObject : prefab;
+        }
+        if (type == typeof(GameObject))
+        {
+            var go = new GameObject(field.Name, typeof(RectTransform));
+            go.transform.SetParent(parent);
+            return go;
+        }
+        if (typeof(Component).IsAssignableFrom(type))
+        {
+            if (type.IsAbstract)
+            {
+                type = typeof(UIManager).Assembly.GetTypes().SingleOrDefault(t => type.IsAssignableFrom(t) && !t.IsAbstract);
+            }
+            return type == null ? null : Create(type, parent, field.Name, depth);
+        }
+        if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
+        {
+            return ScriptableObject.CreateInstance(type);
+        }
+        if (typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
+        {
+            return Activator.CreateInstance(type);
+        }
+        if (typeof(IList).IsAssignableFrom(type))
+        {
+            return type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type);
+        }
+        if (type.IsClass && IsGameType(type) && type.IsDefined(typeof(SerializableAttribute)) && depth < MaxDepth
+            && type.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(type))
+        {
+            var held = Activator.CreateInstance(type);
+            Fill(held, parent, depth + 1);
+            return held;
+        }
+        return null;
+    }
+}
