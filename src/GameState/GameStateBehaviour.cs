@@ -803,14 +803,14 @@ namespace GameState
 		private LoadGameMechanics _loadMech;
 		void IDevelopment.ReloadGameState()
 		{
-			_loadMech = new LoadGameMechanics(StartGameBehaviour.Instance.GameConfig, StartGameBehaviour.Instance.PreviousConfigVersions, false, null);
+			_loadMech = new LoadGameMechanics(StartGameBehaviour.Instance.GameConfig, StartGameBehaviour.Instance.PreviousConfigVersions, false, StartGameBehaviour.Instance.PersistenceManager.MockCloudSync);
 			_loadMech.FinishedLoading += LoadMech_GameStateLoaded;
 			_loadMech.StartLoad(false);
 		}
 
 		void IDevelopment.TryCloudLoad()
 		{
-			_loadMech = new LoadGameMechanics(StartGameBehaviour.Instance.GameConfig, StartGameBehaviour.Instance.PreviousConfigVersions, true, null);
+			_loadMech = new LoadGameMechanics(StartGameBehaviour.Instance.GameConfig, StartGameBehaviour.Instance.PreviousConfigVersions, true, StartGameBehaviour.Instance.PersistenceManager.MockCloudSync);
 			_loadMech.FinishedLoading += LoadMech_GameStateLoaded;
 			_loadMech.StartLoad(false);
 		}
