@@ -47,6 +47,8 @@ namespace GameState.Mocks
                     episode.Locked = ci > 0;
                     episode.Price = ci * 500;
                     episode.DefaultCharacter = charIndex >= characters.Count? characters[0] : characters[charIndex++];
+                    episode.RandomVictims = new List<VictimConfig> { new VictimConfig { InternalID = "FakeVictim" } };
+                    episode.DefaultBonusKillCinematics = new List<GameObject>();
                     episode.Levels = Enumerable.Range(0, numLevelsPerEpisode).Select(li =>
                     {
                         var level = ScriptableObject.CreateInstance<LevelConfig>();
@@ -63,6 +65,7 @@ namespace GameState.Mocks
                     }).ToList();
                     return episode;
                 }).ToList();
+                series.PlayCreditsEpisode = series.Episodes[series.Episodes.Count - 1];
                 return series;
             }).ToList();
         }

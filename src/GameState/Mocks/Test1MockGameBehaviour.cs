@@ -1,3 +1,4 @@
+using System.Linq;
 using Config;
 using GameState.Interfaces;
 using GameState.Models;
@@ -27,6 +28,8 @@ namespace GameState.Mocks
             var series = CreateSeriesConfig(1, 10, 10, characters);
             // Weapon 0 becomes the starting weapon; tiers split at 59 and 95.
             var weapons = CreateWeaponConfigs(108, 59, 95);
+            // Each character takes the weapon of its own index as its default.
+            characters.ForEach(c => c.DefaultWeapon = weapons[characters.IndexOf(c)]);
             
             var config = ScriptableObject.CreateInstance<GameConfig>();
             config.GameConfigVersion = 8;
@@ -34,9 +37,18 @@ namespace GameState.Mocks
             config.Series = series;
             config.Characters = characters;
             config.WeaponList = ScriptableObject.CreateInstance<WeaponListsConfig>();
+            config.WeaponList.Tier1 = weapons.Where(w => w.Tier == WeaponTier.Tier1).ToList();
+            config.WeaponList.Tier2 = weapons.Where(w => w.Tier == WeaponTier.Tier2).ToList();
+            config.WeaponList.Tier3 = weapons.Where(w => w.Tier == WeaponTier.Tier3).ToList();
             config.StartingWeapon = weapons[0];
+            config.UnarmedWeapon = weapons[0];
+            var configCreator = new MockGameConfigCreator();
+            config.Loot = configCreator.CreateLootConfig();
+            config.Daily = configCreator.CreateDailyConfig();
+            config.Store = configCreator.CreateStoreConfig();
 
             var mock = new GameModel(config, new MockPurchaser());
+            mock.NewGame();
             mock.AllCharacters[0].AddToBodyCount(41);
             foreach (var weapon in mock.AllWeapons)
             {
