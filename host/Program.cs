@@ -38,10 +38,13 @@ public static class Program
         }
     }
 
-    /// <summary>Loads LoadingScene and runs frames until the game has loaded; false when it did not in time.</summary>
-    public static bool Boot()
+    /// <summary>
+    /// Loads LoadingScene and runs frames until the game has loaded; false when it did not in time. setFields, when
+    /// given, sets more of GameStateBehaviour's inspector fields, as another build of the scene would.
+    /// </summary>
+    public static bool Boot(Action<GameStateBehaviour> setFields = null)
     {
-        LoadLoadingScene();
+        LoadLoadingScene(setFields);
         return EngineLoop.RunUntil(IsLoaded, MaxBootFrames);
     }
 
@@ -49,7 +52,7 @@ public static class Program
     /// LoadingScene's objects, inactive while their components are added and their inspector fields set, then
     /// activated in scene order so each Awake sees its fields, as in Unity.
     /// </summary>
-    public static void LoadLoadingScene()
+    public static void LoadLoadingScene(Action<GameStateBehaviour> setFields = null)
     {
         SceneManager.LoadScene("LoadingScene");
 
@@ -74,6 +77,10 @@ public static class Program
         gameStateBehaviour.SteamPurchaser = gameState.AddComponent<SteamIAPPurchaserBehaviour>();
         gameStateBehaviour.UnityCloudBuildManifest = gameState.AddComponent<UnityCloudBuildManifestBehaviour>();
         gameStateBehaviour.GameLevelRunner = gameState.AddComponent<f13LevelRunnerBehaviour>();
+        if (setFields != null)
+        {
+            setFields(gameStateBehaviour);
+        }
 
         _loadingScreen = loadingScreen.AddComponent<LoadingScreenBehaviour>();
         _loadingScreen.ProgressBar = loadingScreen.AddComponent<Image>();

@@ -24,30 +24,7 @@ public class DevelopmentTests : GameTestBase
     /// </summary>
     static void BootWith(Action<GameStateBehaviour> inspector)
     {
-        SceneManager.LoadScene("LoadingScene");
-        var startGame = new GameObject("StartGame");
-        var persistence = new GameObject("PersistenceManager");
-        var gameState = new GameObject("GameState");
-        var scene = new[] { startGame, persistence, gameState };
-        foreach (var go in scene)
-        {
-            go.SetActive(false);
-        }
-        var start = startGame.AddComponent<StartGameBehaviour>();
-        start.PersistenceManager = persistence.AddComponent<PersistenceManagerBehaviour>();
-        start.PersistenceManager.MockCloudSync = persistence.AddComponent<MockCloudSyncBehaviour>();
-        start.GameConfig = new MockGameConfigCreator().CreateGameConfig(1);
-        var game = gameState.AddComponent<GameStateBehaviour>();
-        game.SteamPurchaser = gameState.AddComponent<SteamIAPPurchaserBehaviour>();
-        game.UnityCloudBuildManifest = gameState.AddComponent<UnityCloudBuildManifestBehaviour>();
-        game.GameLevelRunner = gameState.AddComponent<f13LevelRunnerBehaviour>();
-        inspector(game);
-        foreach (var go in scene)
-        {
-            UnityEngine.Object.DontDestroyOnLoad(go);
-            go.SetActive(true);
-        }
-        Assert.That(EngineLoop.RunUntil(() => game.UIGameModel != null && !SceneManager.GetSceneByName("LoadingScene").isLoaded, 600), Is.True);
+        Assert.That(Program.Boot(inspector), Is.True, "the boot did not complete");
     }
 
     [Test]

@@ -14,8 +14,6 @@ public class SettingsTests : GameTestBase
         QualitySettings.SetQualityLevel(5);
         QualitySettings.vSyncCount = 1;
         QualitySettings.shadows = ShadowQuality.All;
-        // A new run of the program has no audio manager until UIWorkflow loads one.
-        typeof(AudioManagerBehaviour).GetProperty("Instance").SetValue(null, null);
     }
 
     [Test]

@@ -29,6 +29,7 @@ public abstract class GameTestBase
         StartGameBehaviour.Instance = null;
         LoadingScreenBehaviour.Instance = null;
         UIManager._instance = null;
+        typeof(AudioManagerBehaviour).GetProperty("Instance").SetValue(null, null);
     }
 
     /// <summary>Boots as the start does; fails the test when the boot does not complete.</summary>
