@@ -21,6 +21,40 @@ public class MockGameConfigCreator
         gameConfig.Loot = CreateLootConfig();
         gameConfig.Daily = CreateDailyConfig();
         gameConfig.Store = CreateStoreConfig();
+		// The store sells the last episode, the last character and a weapon pack; both sold items
+		// need the purchase. A recipe trades three Tier1 weapons for a Tier2 one, and the last
+		// level has one event of each schedule.
+		var episodes = gameConfig.Series[0].Episodes;
+		episodes[episodes.Count - 1].RequiresPurchase = true;
+		gameConfig.Characters[gameConfig.Characters.Count - 1].RequiresPurchase = true;
+		gameConfig.Store.EpisodesForSale = new List<Config.Store.EpisodeProductConfig>() { CreateProduct<Config.Store.EpisodeProductConfig>("episode_dlc", 1001) };
+		gameConfig.Store.EpisodesForSale[0].Episode = episodes[episodes.Count - 1];
+		gameConfig.Store.StandaloneCharactersForSale = new List<Config.Store.CharacterProductConfig>() { CreateProduct<Config.Store.CharacterProductConfig>("character_dlc", 1002) };
+		gameConfig.Store.StandaloneCharactersForSale[0].Character = gameConfig.Characters[gameConfig.Characters.Count - 1];
+		var weaponPack = CreateProduct<Config.Store.WeaponPackProductConfig>("weapon_pack", 0);
+		weaponPack.Price = 199;
+		weaponPack.PackSize = 3;
+		weaponPack.NumGuaranteedTier2 = 1;
+		weaponPack.PercentChanceTier2 = 20;
+		weaponPack.PercentChanceTier3 = 5;
+		gameConfig.Store.WeaponPacksForSale = new List<Config.Store.WeaponPackProductConfig>() { weaponPack };
+		var tier1 = gameConfig.WeaponList.Tier1;
+		gameConfig.Loot.WeaponTradeRecipes = new List<WeaponTradeRecipeConfig>()
+		{
+			new WeaponTradeRecipeConfig() { Weapon1 = tier1[20], Weapon2 = tier1[21], Weapon3 = tier1[22], Prize = gameConfig.WeaponList.Tier2[0] }
+		};
+		var lastLevels = episodes[episodes.Count - 1].Levels;
+		lastLevels[lastLevels.Count - 1].LevelEvents = new[] { GameEventSchedule.Once, GameEventSchedule.OneTimeEver }.Select((schedule) => {
+			var gameEvent = ScriptableObject.CreateInstance<GameEventConfig>();
+			gameEvent.InternalID = "event_" + schedule;
+			gameEvent.TriggerType = TriggerType.LevelStart;
+			gameEvent.Schedule = schedule;
+			var control = new GameObject("GameEvent_" + schedule);
+			// A prefab outlives the scene that is loaded when the config is made.
+			UnityEngine.Object.DontDestroyOnLoad(control);
+			gameEvent.GameEventControl = control.AddComponent<MockGameEventBehaviour>();
+			return gameEvent;
+		}).ToList();
 		// Assumes AllWeapons begins with Tier1[0], the weapon unlocked above.
 		gameConfig.StartingWeapon = gameConfig.WeaponList.AllWeapons[0];
 		gameConfig.UnarmedWeapon = gameConfig.WeaponList.AllWeapons[0];
@@ -77,6 +111,16 @@ public class MockGameConfigCreator
 		var storeConfig = ScriptableObject.CreateInstance<Config.Store.StoreConfig>();
         storeConfig.InternalID = "test_store";
         return storeConfig;
+	}
+
+	public T CreateProduct<T>(string id, int steamAppID) where T : Config.Store.ProductConfigBase
+	{
+		var product = ScriptableObject.CreateInstance<T>();
+		product.InternalID = id;
+		product.Name_BabelID = id;
+		product.StoreSKU = id;
+		product.SteamAppID = steamAppID;
+		return product;
 	}
 
 	public List<SeriesConfig> CreateSeriesConfig(int numSeries,
@@ -172,7 +216,7 @@ public class MockGameConfigCreator
 			// weapons only the first 20 Tier1 weapons are used. The fallback to weapons[0] only
 			// applies when characters outnumber weapons.
 			config.DefaultWeapon = weaponIndex >= weapons.Count() ? weapons[0] : weapons[weaponIndex++];
-			config.Description_BabelID = "character_description_" + 1;
+			config.Description_BabelID = "character_description_" + i;
 			return config;
 		}).ToList();
 	}
@@ -225,7 +269,14 @@ public class MockGameConfigCreator
         achievementsConfig.BodyCounts = CreateAchievementsList(5, "bodycount");
         achievementsConfig.EpisodeCompleteds = CreateAchievementsList(12, "epcomp");
         achievementsConfig.GrindSessionScores = CreateAchievementsList(5, "grindscore");
-        achievementsConfig.GrindTotalScores = CreateAchievementsList(5, "blranks");
+        achievementsConfig.GrindTotalScores = CreateAchievementsList(5, "grindtotal");
+        achievementsConfig.WeaponCounts = CreateAchievementsList(5, "weapcount");
+        // One unique achievement of each type, e.g. ach_FirstTrade_0.
+        achievementsConfig.Unique = Enum.GetValues(typeof(AchievementType)).Cast<AchievementType>().Select((type) => {
+            var achievement = CreateAchievementsList(1, type.ToString()).First();
+            achievement.Type = type;
+            return achievement;
+        }).ToList();
         return achievementsConfig;
     }
 
@@ -239,6 +290,8 @@ public class MockGameConfigCreator
             new_achievement.AppStoreID = randId;
             new_achievement.GooglePlayID = randId;
             new_achievement.Type = AchievementType.CompleteEpisode1;
+            // Thresholds 1, 2, 3...: ach_bodycount_3 is won at a body count of 4.
+            new_achievement.ValueInt = i + 1;
 
             return new_achievement;  
         }).ToList();
@@ -258,4 +311,11 @@ public class MockGameConfigCreator
 		}).ToList();
 		return lbConfigs;
 	}
+}
+
+/// <summary>
+/// The mock config's level event control: it only marks its event fired, as the base does.
+/// </summary>
+public class MockGameEventBehaviour : GameState.GameEvents.GameEventBehaviourBase
+{
 }

@@ -42,8 +42,7 @@ namespace GameState.Loot.Drops
             sampleWeapons.AddRange(PickRandomWeaponsFromTier(WeaponTier.Tier1, numWeaponsLeft));
 
             // Shuffled so the guaranteed gold weapons do not always come first.
-            Shuffle(sampleWeapons);
-            return sampleWeapons.ToArray();            
+            return Shuffle(sampleWeapons).ToArray();
         }
     }
 }

@@ -215,9 +215,9 @@ namespace GameState.Loot.Drops
             return excludedPrizes;
         }
 
-        protected void Shuffle(IEnumerable<WeaponModel> weapons)
+        protected IEnumerable<WeaponModel> Shuffle(IEnumerable<WeaponModel> weapons)
         {
-            weapons = weapons.OrderBy(w => UnityEngine.Random.Range(0, 10000));
+            return weapons.OrderBy(w => UnityEngine.Random.Range(0, 10000));
         }
     }
 }

@@ -10,6 +10,7 @@ namespace GameState.Models.Products
         public override void RevokePurchase()
         {
             base.RevokePurchase();
+            ((CharacterModel)Product).RevokePurchase();
         }
 
         protected override void Configure(Config.ConfigBase config, ModelBase parent, int? setIndex)
