@@ -21,7 +21,7 @@ public class DailyTests : ModelTestBase
     }
 
     [Test]
-    public void TodaysDailyLevelFollowsTheDateOrTheDateCodeEnteredInDevelopmentMode()
+    public void TodaysDailyLevelFollowsTheDateOrTheDateCodeEnteredInDevelopmentModeAndItsWinIsKept()
     {
         Boot();
         var ui = Game.UIGameModel;
@@ -30,9 +30,16 @@ public class DailyTests : ModelTestBase
         var level = ui.GetDailyDeathLevel();
         Assert.That(level.ID, Is.EqualTo(DailyID(DateTime.Now)));
         Assert.That(level.LevelType == LevelType.Daily && level.Episode == null, Is.True);
+        PlayDaily(won: true);
+        Restart();
 
+        ui = Game.UIGameModel;
+        ui.UpdateCurrentDate();
+        Assert.That(ui.CurrentStreak, Is.EqualTo(1));
+        Assert.That(ui.IsDailyDeathLevelAvailable, Is.False);
+        Assert.That(ui.FindLevel(DailyID(DateTime.Now)).Completed, Is.True);
         Assert.That(Game.EnterCode("20180320"), Is.False);
-        Assert.That(ui.GetDailyDeathLevel().ID, Is.EqualTo(DailyID(DateTime.Now)));
+        Assert.That(ui.IsDailyDeathLevelAvailable, Is.False);
         Game.DevelopmentMode = true;
         Assert.That(Game.EnterCode("2018032"), Is.False);
         Assert.That(Game.EnterCode("20180320"), Is.True);

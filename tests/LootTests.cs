@@ -7,7 +7,7 @@ using NUnit.Framework;
 public class LootTests : ModelTestBase
 {
     [Test]
-    public void BonusKillsAdsAndMarathonsFillBloodlustAndEachFullBarDropsLootFirstFromTheFirstDropOptionsThenByTheTierChances()
+    public void BonusKillsAdsAndMarathonsFillBloodlustAndEachFullBarDropsLootFirstFromTheFirstDropOptionsThenByTheTierChancesAndAllIsKept()
     {
         Boot();
         var ui = Game.UIGameModel;
@@ -48,6 +48,12 @@ public class LootTests : ModelTestBase
         drop = ui.GetWeaponLootDrop();
         Assert.That(drop.Single().Tier, Is.EqualTo(WeaponTier.Tier3));
         Assert.That(drop.Single().Quantity, Is.EqualTo(1));
+
+        ui.WatchedAd();
+        Restart();
+        ui = Game.UIGameModel;
+        Assert.That(ui.NormalizedBloodlustFillAmount, Is.EqualTo(0.2f).Within(1e-5));
+        Assert.That(new[] { ui.CurrentBloodlustLevel, ui.MurderMarathonTimesPlayed, ui.MurderMarathonTotalKills }, Is.EqualTo(new[] { 3, 1, 3 }));
     }
 
     [Test]
