@@ -110,12 +110,6 @@ public class MockGameConfigCreator
 	{
 		var storeConfig = ScriptableObject.CreateInstance<Config.Store.StoreConfig>();
         storeConfig.InternalID = "test_store";
-        var weaponPack = ScriptableObject.CreateInstance<Config.Store.WeaponPackProductConfig>();
-        weaponPack.InternalID = "weapon_pack_0";
-        weaponPack.StoreSKU = "weapon_pack_0";
-        weaponPack.PackSize = 3;
-        weaponPack.NumGuaranteedTier2 = 1;
-        storeConfig.WeaponPacksForSale = new List<Config.Store.WeaponPackProductConfig>() { weaponPack };
         return storeConfig;
 	}
 

@@ -66,6 +66,9 @@ public class PersistenceTests : GameTestBase
         var ui = Game.UIGameModel;
         Dev.UnlockEverything();
         Dev.CompleteEpisodeToLvl12(1);
+        // The development unlock provisions the DLC without a purchase: the next start's billing check revokes it.
+        Restart();
+        ui = Game.UIGameModel;
         var unarmed = ui.UnarmedWeapon.ID;
         var owned = ui.Weapons.Where(w => w.ID != unarmed).ToDictionary(w => w.ID, w => w.Quantity);
 

@@ -44,10 +44,9 @@ public class StoreTests : ModelTestBase
     [Test]
     public void APaidPurchaseProvisionsTheProductAndADlcTheStoreDoesNotOwnIsRevokedOnTheNextBoot()
     {
-        Boot();
-        var mock = Game.gameObject.AddComponent<MockPurchaserBehaviour>();
-        Game.NewGame(true);
-        var ui = new GameUIModel(Model);
+        MockPurchaserBehaviour mock = null;
+        Assert.That(Program.Boot(g => { g.UseMockPurchaser = true; mock = g.gameObject.AddComponent<MockPurchaserBehaviour>(); }), Is.True);
+        var ui = Game.UIGameModel;
         var episode = ui.DefaultSeries.Episodes.Single(e => e.RequiresPurchase);
         var character = ui.Characters.Single(c => c.RequiresPurchase);
         bool refused = false;
