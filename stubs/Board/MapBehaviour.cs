@@ -146,12 +146,29 @@ public class MapBehaviour : MonoBehaviour, IMapBehaviour
     {
     }
 
+    private readonly List<Action> _whenDoneMoving = new List<Action>();
+
     /// <summary>
-    /// Nothing animates here, so everyone is always done moving and the action runs at once.
+    /// Runs the action at once when no actor is in motion, else in the first frame after they all stop.
     /// </summary>
     public void ExecuteWhenEveryoneDoneMoving(Action action)
     {
+        if (Utils.IsStuffMoving())
+        {
+            _whenDoneMoving.Add(action);
+            return;
+        }
         action();
+    }
+
+    private void Update()
+    {
+        while (_whenDoneMoving.Count > 0 && !Utils.IsStuffMoving())
+        {
+            var action = _whenDoneMoving[0];
+            _whenDoneMoving.RemoveAt(0);
+            action();
+        }
     }
 
     /// <summary>
