@@ -37,12 +37,8 @@ static class Stage
         hidden.SetActive(false);
         var ui = hidden.AddComponent<UIManager>();
         Fill(ui, hidden.transform, 2);
-        var live = new GameObject("Transitions").transform;
-        foreach (UIBloodTransition t in new UIBloodTransition[] { ui._bloodTransitionCharacterSelectToLevelIntroNoText, ui._levelIntroScreen })
-        {
-            t.gameObject.SetActive(false);
-            t.transform.SetParent(live);
-        }
+        Wake(ui._bloodTransitionCharacterSelectToLevelIntroNoText);
+        Wake(ui._levelIntroScreen);
         UIManager._instance = ui;
         // The config asset holds the final-kill settings; the mock config has none (reported to its owner).
         if (StartGameBehaviour.Instance.GameConfig.FinalKillConfig == null)
@@ -50,6 +46,19 @@ static class Stage
             StartGameBehaviour.Instance.GameConfig.FinalKillConfig = ScriptableObject.CreateInstance<Config.FinalKillConfig>();
         }
         return ui;
+    }
+
+    /// <summary>Moves a hidden part of the UI where it runs once shown.</summary>
+    public static void Wake(Component part)
+    {
+        part.gameObject.SetActive(false);
+        part.transform.SetParent(null);
+    }
+
+    /// <summary>Gives a part of a hidden screen its own parts, as the scene does.</summary>
+    public static void Fill(Component part)
+    {
+        Fill(part, part.transform, 1);
     }
 
     static void Fill(object owner, Transform parent, int depth)
@@ -112,16 +121,19 @@ static class Stage
         return map;
     }
 
-    /// <summary>A character model as the character prefab holds it.</summary>
+    /// <summary>A character model as the character prefab holds it, its weapon anchor tagged for the cinematics.</summary>
     public static CharacterBehaviour Character()
     {
         return Live<CharacterBehaviour>(c =>
         {
             c.CharacterAnimator = c.gameObject.AddComponent<Animator>();
             c.WeaponParent = new GameObject("WeaponParent").transform;
+            c.WeaponParent.tag = "weapon";
             c.WeaponParent.SetParent(c.transform);
             c.MaskedMeshList.Add(new GameObject("Mask"));
             c.UnmaskedMeshList.Add(new GameObject("Face"));
+            c.MaskedMeshList[0].transform.SetParent(c.transform);
+            c.UnmaskedMeshList[0].transform.SetParent(c.transform);
         });
     }
 
