@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Config;
 using NUnit.Framework;
-using Stores;
 using UnityEngine;
 using Victims;
 using Object = UnityEngine.Object;
@@ -14,9 +13,9 @@ using Object = UnityEngine.Object;
 public class CheckGameConfigTests
 {
   /// <summary>
-  /// Nothing in these tests assigns allSeries, yet every series, episode and level check
-  /// dereferences it.
+  /// Game_HasSeriesTest fills allSeries for every series, episode and level check.
   /// </summary>
+  GameConfig gameConfig;
   SeriesConfig[] allSeries;
   EpisodeConfig[] allEpisodes;
   LevelConfig[] allLevels;
@@ -24,16 +23,37 @@ public class CheckGameConfigTests
   [Test, Order(1)]
   public void Game_ConfigExistTest()
   {
+    // The config the program runs with, made as the start makes it.
+    gameConfig = new MockGameConfigCreator().CreateGameConfig(1);
+    Assert.That(gameConfig != null);
   }
 
   [Test, Order(10)]
   public void Game_ConfigTest()
   {
+    Assert.That(!string.IsNullOrEmpty(gameConfig.SaveGameFilename));
+    Assert.That(gameConfig.StandaloneDefaultSettings != null);
+    Assert.That(gameConfig.Loot != null);
+    Assert.That(gameConfig.Daily != null);
+    Assert.That(gameConfig.Store != null);
+    Assert.That(gameConfig.Achievements != null);
+    Assert.That(gameConfig.Leaderboards != null);
+    Assert.That(gameConfig.FinalKillConfig != null);
+    Assert.That(gameConfig.WeaponList != null);
+    Assert.That(gameConfig.Characters != null);
+    Assert.That(gameConfig.StartingWeapon != null);
+    Assert.That(gameConfig.UnarmedWeapon != null);
+    Assert.That(!string.IsNullOrEmpty(gameConfig.FemaleDefaultFinalVictimText));
+    Assert.That(!string.IsNullOrEmpty(gameConfig.MaleDefaultFinalVictimText));
   }
 
   [Test, Order(20)]
   public void Game_HasSeriesTest()
   {
+    Assert.That(gameConfig.Series != null);
+    Assert.That(gameConfig.Series.Count > 0);
+    Assert.That(gameConfig.Series.All(s => s != null));
+    allSeries = gameConfig.Series.ToArray();
   }
 
   [Test, Order(100)]
@@ -123,6 +143,7 @@ public class CheckGameConfigTests
   [Test, Order(1010)]
   public void SpecialVictims_ConfigTest()
   {
+    AllSpecialVictims().ForEach(TestSpecialVictimConfig);
   }
 
   /// <summary>
@@ -131,6 +152,22 @@ public class CheckGameConfigTests
   [Test, Order(1010)]
   public void GenericVictims_ConfigTest()
   {
+    var generic = allEpisodes.SelectMany(e => e.RandomVictims).Concat(gameConfig.Daily.RandomVictims).ToList();
+    Assert.That(generic.All(v => v != null));
+    generic.Distinct().ToList().ForEach(TestGenericVictimConfig);
+  }
+
+  /// <summary>
+  /// Special victims of the episodes and the daily levels; an episode may have none.
+  /// </summary>
+  System.Collections.Generic.List<VictimConfig> AllSpecialVictims()
+  {
+    var special = allEpisodes.Where(e => e.SpecialVictims != null).SelectMany(e => e.SpecialVictims);
+    if (gameConfig.Daily.SpecialVictims != null)
+      special = special.Concat(gameConfig.Daily.SpecialVictims);
+    var list = special.ToList();
+    Assert.That(list.All(v => v != null));
+    return list.Distinct().ToList();
   }
 
   void TestSpecialVictimConfig(VictimConfig vc)
@@ -253,31 +290,57 @@ public class CheckGameConfigTests
   [Test, Order(1020)]
   public void SpecialVictims_IdsAreUniqueTest()
   {
+    Assert.That(AllSpecialVictims().GroupBy(v => v.InternalID).All(g => g.Count() == 1));
   }
 
   [Test, Order(2000)]
   public void Characters_ConfigTest()
   {
+    Assert.That(gameConfig.Characters.Count > 0);
+    Assert.That(gameConfig.Characters.All(c => c != null));
+    Assert.That(gameConfig.Characters.All(c => !string.IsNullOrEmpty(c.InternalID)));
+    Assert.That(gameConfig.Characters.All(c => !string.IsNullOrEmpty(c.Name_BabelID)));
+    Assert.That(gameConfig.Characters.All(c => c.DefaultWeapon != null));
+    Assert.That(gameConfig.Characters.All(c => c.Prefab != null));
   }
 
   [Test, Order(2010)]
   public void Characters_IdsAreUniqueTest()
   {
+    Assert.That(gameConfig.Characters.GroupBy(c => c.InternalID).All(g => g.Count() == 1));
   }
 
   [Test, Order(2020)]
   public void Weapons_ConfigTest()
   {
+    var allWeapons = gameConfig.WeaponList.AllWeapons;
+    Assert.That(allWeapons.Length > 0);
+    Assert.That(allWeapons.All(w => w != null));
+    Assert.That(allWeapons.All(w => !string.IsNullOrEmpty(w.InternalID)));
+    Assert.That(allWeapons.All(w => !string.IsNullOrEmpty(w.Name_BabelID)));
+    Assert.That(allWeapons.Contains(gameConfig.StartingWeapon));
+    Assert.That(allWeapons.Contains(gameConfig.UnarmedWeapon));
+    // Every weapon but the bare hands has a model, and each has its kill scenes.
+    Assert.That(allWeapons.Where(w => w != gameConfig.UnarmedWeapon).All(w => w.WeaponPrefab != null));
+    Assert.That(allWeapons.All(w => w.AnimationPrefabs != null && w.AnimationPrefabs.Count > 0 && w.AnimationPrefabs.All(a => a != null)));
   }
 
   [Test, Order(2030)]
   public void Weapons_IdsAreUniqueTest()
   {
+    Assert.That(gameConfig.WeaponList.AllWeapons.GroupBy(w => w.InternalID).All(g => g.Count() == 1));
   }
 
   [Test, Order(2040)]
   public void Loot_ConfigTest()
   {
+    var loot = gameConfig.Loot;
+    Assert.That(loot.LootUnlockAmount > 0);
+    Assert.That(loot.LootDropSize > 0);
+    Assert.That(loot.DailyLootDropSize > 0);
+    Assert.That(loot.PercentChanceTier2Drop >= 0 && loot.PercentChanceTier2Drop <= 100);
+    Assert.That(loot.PercentChanceTier3Drop >= 0 && loot.PercentChanceTier3Drop <= 100);
+    Assert.That(loot.TradePercentChanceOfTier3 >= 0 && loot.TradePercentChanceOfTier3 <= 100);
   }
 
   /// <summary>
@@ -286,5 +349,14 @@ public class CheckGameConfigTests
   [Test, Order(2040)]
   public void DailyDeath_ConfigTest()
   {
+    var daily = gameConfig.Daily;
+    Assert.That(daily.StreakLength > 0);
+    Assert.That(daily.LevelDecorationPrefab != null);
+    Assert.That(daily.Floor != null);
+    Assert.That(daily.RandomVictims != null);
+    Assert.That(daily.RandomVictims.Count > 0);
+    Assert.That(daily.DailyLevelXmlFiles != null);
+    Assert.That(daily.DailyLevelXmlFiles.Count > 0);
+    Assert.That(daily.DailyLevelXmlFiles.All(x => x != null));
   }
 }

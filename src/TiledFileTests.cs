@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
+using Config;
 using NUnit.Framework;
 using UnityEngine;
 using Xml2CSharpMap;
@@ -14,6 +15,21 @@ public class TiledFileTests
     [Order(12000)]
     public void Tiled_VictimIDsExistInGame()
     {
+        // The config the program runs with names each level's map without its text; the map shipped as test data
+        // stands for a level's map.
+        GameConfig gameConfig = new MockGameConfigCreator().CreateGameConfig(1);
+        var map = new TextAsset(File.ReadAllText(Path.Combine(TestContext.CurrentContext.TestDirectory, "data", "level.tmx")));
+        var specialVictimIds = gameConfig.Series.SelectMany(s => s.Episodes)
+            .Where(e => e.SpecialVictims != null)
+            .SelectMany(e => e.SpecialVictims)
+            .Select(v => v.InternalID)
+            .ToList();
+        var victimIds = GetVictimIdsFromXmlFile(map).ToList();
+        Assert.That(victimIds, Is.Not.Empty);
+        foreach (var id in victimIds)
+        {
+            Assert.That(specialVictimIds.Contains(id), "victim ID in the map is not a special victim in the game: " + id);
+        }
     }
 
     /// <summary>

@@ -16,9 +16,9 @@ public class VictimConfigTests
     [Order(13001)]
     public void VictimConfigSetupTest()
     {
-        GameConfig gameConfig = null;
+        // The config the program runs with, made as the start makes it.
+        GameConfig gameConfig = new MockGameConfigCreator().CreateGameConfig(1);
         List<VictimConfig> allVictimConfigs = new List<VictimConfig>();
-        // With gameConfig still null this assert always fails, so nothing below it runs.
         Assert.That(gameConfig != null);
         var allEpisodes = gameConfig.Series.SelectMany(s => s.Episodes);
         foreach (var e in allEpisodes)
