@@ -4,6 +4,7 @@ using GameState.Levels;
 using GameState.Weapons;
 using NUnit.Framework;
 using UnityEngine;
+using static UnityEngine.EngineLoop;
 
 public class BoardTests : GameTestBase
 {
@@ -11,43 +12,39 @@ public class BoardTests : GameTestBase
     static ActorBehaviour Row(string picture)
     {
         var map = Stage.Board(picture.Length, 1);
-        ActorBehaviour player = null;
         for (int x = 0; x < picture.Length; x++)
         {
-            switch (picture[x])
-            {
-                case 'P': player = map.NewActor(x, 0, ActorType.Crewman, true); break;
-                case 'V': map.NewActor(x, 0, ActorType.Victim1, false); break;
-                case 'C': map.NewActor(x, 0, ActorType.Cat, false); break;
-                case 'F': map.NewTrap(x, 0, TrapType.FenceN, false); break;
-                case 'T': map.NewTrap(x, 0, TrapType.PhoneBlue, false); break;
-                case '#': map.GetTile(x, 0).Type = TileType.Wall; break;
-            }
+            if ("VC".Contains(picture[x]))
+                map.NewActor(x, 0, picture[x] == 'V' ? ActorType.Victim1 : ActorType.Cat, false);
+            if ("FT".Contains(picture[x]))
+                map.NewTrap(x, 0, picture[x] == 'F' ? TrapType.FenceN : TrapType.PhoneBlue, false);
+            if (picture[x] == '#')
+                map.GetTile(x, 0).Type = TileType.Wall;
         }
-        return player;
+        return map.NewActor(picture.IndexOf('P'), 0, ActorType.Crewman, true);
     }
 
-    static void Swipe(float fromX, float fromY, float toX, float toY)
+    /// <summary>Presses, drags by (dx, dy) pixels and releases, then waits out the input's 0.1 s lockout.</summary>
+    static void Swipe(float dx, float dy)
     {
-        Input.mousePosition = new Vector3(fromX, fromY, 0f);
+        Input.mousePosition = new Vector3(100f, 100f, 0f);
         Input.PressMouseButton(0);
-        EngineLoop.RunFrame();
-        Input.mousePosition = new Vector3(toX, toY, 0f);
-        EngineLoop.RunFrame();
+        RunFrame();
+        Input.mousePosition = new Vector3(100f + dx, 100f + dy, 0f);
+        RunFrame();
         Input.ReleaseMouseButton(0);
-        EngineLoop.RunFrames(7);
+        RunFrames(7);
     }
 
-    static string At(ActorBehaviour a)
+    static string At(params ActorBehaviour[] actors)
     {
-        return a.LogicalGridX + "," + a.LogicalGridY;
+        return string.Join(" ", actors.Select(a => a.LogicalGridX + "," + a.LogicalGridY));
     }
 
     [Test]
     public void SwipesMoveThePlayerOneTurnEachAndQueueOrHandOverTheMove()
     {
-        Boot();
-        var ui = Stage.UI();
+        var ui = Stage.Start();
         Stage.Live<InputManager>();
         Stage.Live<CinematicManager>();
         Stage.Live<SolutionPlayerBehaviour>();
@@ -62,45 +59,43 @@ public class BoardTests : GameTestBase
         input._movementArrowAnimator = input.MovementArrow.AddComponent<Animator>();
         Game.LevelRunner.SetLevel(Game.UIGameModel.Series[0].Episodes[0].Levels[0]);
         Game.LevelRunner.StartPlay();
-        EngineLoop.RunFrame();
+        RunFrame();
         // The board hands control to the player once the level is set up.
         input.CanMove = true;
         input.IgnoreInput = false;
 
         // Right: a step, then a bump into the victim ends the turn.
-        Swipe(100, 100, 160, 110);
+        Swipe(60, 10);
+        Assert.That(At(player) + " " + map.TurnsLeft + " " + player.FacingVector.X, Is.EqualTo("1,0 4 1"));
+        Assert.That(input._movementArrowAnimator.GetBool("ArrowVisible"), Is.False);
+        // A tap inside the dead zone is no move; mostly down, the edge of the board is a wall to bump.
+        Swipe(10, 10);
         Assert.That(At(player) + " " + map.TurnsLeft, Is.EqualTo("1,0 4"));
-        Assert.That(player.FacingVector.X == 1 && !input._movementArrowAnimator.GetBool("ArrowVisible"), Is.True);
-        // A tap inside the dead zone is no move.
-        Swipe(100, 100, 110, 110);
-        Assert.That(At(player) + " " + map.TurnsLeft, Is.EqualTo("1,0 4"));
-        // Mostly down: the edge of the board is a wall to bump.
-        Swipe(100, 100, 110, 40);
+        Swipe(10, -60);
         Assert.That(At(player) + " " + map.TurnsLeft + " " + player.FacingVector.Y, Is.EqualTo("1,0 3 -1"));
 
         // While something moves, the move waits until everyone is done.
         victim.IsInMotion = true;
-        Swipe(100, 100, 100, 160);
+        Swipe(0, 60);
         Assert.That(At(player), Is.EqualTo("1,0"));
         victim.IsInMotion = false;
-        EngineLoop.RunFrames(7);
+        RunFrames(7);
         Assert.That(At(player), Is.EqualTo("1,1"));
 
-        // A mind-controlled victim takes the move; when its move ends the turn the player follows, and control
-        // comes back.
+        // A mind-controlled victim takes the move; as it bumps the cat, ending the turn, the player follows; then
+        // control comes back.
         input.MindControl(victim, 1);
-        Swipe(100, 100, 100, 160);
-        Assert.That(At(victim) + " " + At(player) + " " + map.TurnsLeft, Is.EqualTo("2,1 1,2 2"));
-        Swipe(100, 100, 40, 100);
-        Assert.That(At(victim) + " " + At(player), Is.EqualTo("2,1 0,2"));
+        Swipe(0, 60);
+        Assert.That(At(victim, player) + " " + map.TurnsLeft, Is.EqualTo("2,1 1,2 2"));
+        Swipe(-60, 0);
+        Assert.That(At(victim, player), Is.EqualTo("2,1 0,2"));
 
         // The development key wins the level.
         Game.DevelopmentMode = true;
         Input.PressKey(KeyCode.Backslash);
-        EngineLoop.RunFrame();
+        RunFrame();
         Input.ReleaseKey(KeyCode.Backslash);
-        Assert.That(Game.LevelRunner.State, Is.EqualTo(LevelState.ReadyToPlay));
-        Assert.That(ui.ActiveScreen, Is.SameAs(ui._bonusScreen));
+        Assert.That(Game.LevelRunner.State == LevelState.ReadyToPlay && ui.ActiveScreen == ui._bonusScreen, Is.True);
         Stage.AssertNoErrors();
     }
 
@@ -125,10 +120,9 @@ public class BoardTests : GameTestBase
     [Test]
     public void CharacterSwapsItsWeaponModelAndAnimatorParametersAndSmartCopAndCamerasFollowTheirRoles()
     {
-        Boot();
-        var ui = Stage.UI();
+        Stage.Start();
         var character = Stage.Character();
-        new GameObject("Old weapon").transform.SetParent(character.WeaponParent);
+        Stage.Child(character.WeaponParent, "Old weapon");
         var config = ScriptableObject.CreateInstance<WeaponConfig>();
         config.WeaponPrefab = new GameObject("Knife");
         config.Type = WeaponType.Blade;
@@ -136,16 +130,15 @@ public class BoardTests : GameTestBase
         var knife = new f13WeaponAssets(config) { WeaponID = Game.UIGameModel.Weapons[1].ID };
 
         character.ChangeWeapon(knife);
-        EngineLoop.RunFrame();
+        RunFrame();
         var held = character.WeaponParent.Cast<Transform>().Single().gameObject;
         Assert.That(held.name + " " + held.layer, Is.EqualTo("Knife(Clone) " + LayerMask.NameToLayer("Player")));
         Assert.That(Game.UIGameModel.CurrentWeapon, Is.SameAs(Game.UIGameModel.Weapons[1]));
         var animator = character.CharacterAnimator;
         Assert.That(animator.GetBool("WeaponIsBlade") && !animator.GetBool("WeaponIsUnarmed") && animator.GetInteger("WeaponID") == 42, Is.True);
         character.ChangeWeapon((f13WeaponAssets)Game.UIGameModel.UnarmedWeapon.WeaponAssets);
-        EngineLoop.RunFrame();
-        Assert.That(character.WeaponParent.childCount, Is.EqualTo(0));
-        Assert.That(animator.GetBool("WeaponIsUnarmed") && !animator.GetBool("WeaponIsBlade"), Is.True);
+        RunFrame();
+        Assert.That(character.WeaponParent.childCount == 0 && animator.GetBool("WeaponIsUnarmed") && !animator.GetBool("WeaponIsBlade"), Is.True);
         // A copy in a cinematic has its animator off: its parameters are left alone.
         animator.enabled = false;
         character.RefreshWeaponParams(knife);
@@ -153,11 +146,7 @@ public class BoardTests : GameTestBase
         character.SetMaskVisibility(false);
         Assert.That(!character.MaskedMeshList[0].activeSelf && character.UnmaskedMeshList[0].activeSelf, Is.True);
 
-        var cop = Stage.Live<SmartCopBehaviour>(c =>
-        {
-            c.SwatCopModel = new GameObject("Swat");
-            c.TimeCopModel = new GameObject("TimeCop");
-        });
+        var cop = Stage.Live<SmartCopBehaviour>(c => Stage.Fill(c));
         cop.SetCopType(SmartCopType.TimeCop);
         Assert.That(cop.TimeCopModel.activeSelf && !cop.SwatCopModel.activeSelf, Is.True);
         cop.SetCopType(SmartCopType.SwatCop);
@@ -169,7 +158,7 @@ public class BoardTests : GameTestBase
             {
                 c._camera = c.gameObject.AddComponent<Camera>();
                 c._type = t;
-            }).GetComponent<Camera>()).ToArray();
+            })._camera).ToArray();
         Camera uiCamera = cameras[0], characters = cameras[1], level = cameras[2], cutscene = cameras[3];
         Assert.That(uiCamera.clearFlags + " " + uiCamera.depth + " " + characters.depth, Is.EqualTo("Nothing 3 4"));
         Assert.That(!level.enabled && !characters.enabled && cutscene.clearFlags == CameraClearFlags.SolidColor, Is.True);

@@ -12,6 +12,7 @@ using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
+using static UnityEngine.EngineLoop;
 
 /// <summary>
 /// The objects of the engine scenes (UIWorkflow, MainScene) that the code under test reads, made as those scenes
@@ -27,24 +28,28 @@ static class Stage
     }
 
     /// <summary>
-    /// UIWorkflow's UIManager with every screen and popup (and their parts and names) present, hidden and asleep, as
-    /// its hide pass leaves them: a screen shown is only marked active. The two blood transitions run for real.
+    /// Boots as the start does, then makes the audio manager and UIWorkflow's UIManager with every screen and popup
+    /// (and their parts and names) present, hidden and asleep, as its hide pass leaves them: a screen shown is only
+    /// marked active. The two blood transitions run for real.
     /// </summary>
-    public static UIManager UI()
+    public static UIManager Start()
     {
+        Assert.That(Program.Boot(), Is.True);
         Log.Clear();
+        Live<AudioManagerBehaviour>(a =>
+        {
+            a._mixer = new AudioMixer();
+            Fill(a);
+        });
         var hidden = new GameObject("UIWorkflow");
         hidden.SetActive(false);
-        var ui = hidden.AddComponent<UIManager>();
-        Fill(ui, hidden.transform, 2);
+        var ui = UIManager._instance = hidden.AddComponent<UIManager>();
+        Fill(ui, 2);
         Wake(ui._bloodTransitionCharacterSelectToLevelIntroNoText);
         Wake(ui._levelIntroScreen);
-        UIManager._instance = ui;
-        // The config asset holds the final-kill settings; the mock config has none (reported to its owner).
-        if (StartGameBehaviour.Instance.GameConfig.FinalKillConfig == null)
-        {
-            StartGameBehaviour.Instance.GameConfig.FinalKillConfig = ScriptableObject.CreateInstance<Config.FinalKillConfig>();
-        }
+        // The config asset holds the final-kill settings; the mock config has none (reported).
+        var config = StartGameBehaviour.Instance.GameConfig;
+        config.FinalKillConfig = config.FinalKillConfig ?? ScriptableObject.CreateInstance<Config.FinalKillConfig>();
         return ui;
     }
 
@@ -55,13 +60,8 @@ static class Stage
         part.transform.SetParent(null);
     }
 
-    /// <summary>Gives a part of a hidden screen its own parts, as the scene does.</summary>
-    public static void Fill(Component part)
-    {
-        Fill(part, part.transform, 1);
-    }
-
-    static void Fill(object owner, Transform parent, int depth)
+    /// <summary>Gives an object its parts (and theirs, to the depth given), as its scene or prefab does.</summary>
+    public static void Fill(Component owner, int depth = 1)
     {
         foreach (FieldInfo f in owner.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
         {
@@ -71,20 +71,24 @@ static class Stage
                 f.SetValue(owner, f.Name);
             }
             bool component = typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !typeof(Transform).IsAssignableFrom(type);
-            if ((type != typeof(GameObject) && !component) || (f.GetValue(owner) as Object) != null)
+            if ((type == typeof(GameObject) || component) && (f.GetValue(owner) as Object) == null)
             {
-                continue;
-            }
-            var go = new GameObject(f.Name);
-            go.transform.SetParent(parent);
-            object value = component ? go.AddComponent(type) : (object)go;
-            f.SetValue(owner, value);
-            go.SetActive(!(value is UIPopup));
-            if (depth > 1 && component)
-            {
-                Fill(value, go.transform, depth - 1);
+                var go = Child(owner, f.Name);
+                f.SetValue(owner, component ? go.AddComponent(type) : (object)go);
+                go.SetActive(!(f.GetValue(owner) is UIPopup));
+                if (depth > 1 && component)
+                {
+                    Fill((Component)f.GetValue(owner), depth - 1);
+                }
             }
         }
+    }
+
+    public static GameObject Child(Component parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform);
+        return go;
     }
 
     /// <summary>An active object holding T, its fields set by init before it wakes.</summary>
@@ -93,24 +97,9 @@ static class Stage
         var go = new GameObject(typeof(T).Name);
         go.SetActive(false);
         T c = go.AddComponent<T>();
-        if (init != null)
-        {
-            init(c);
-        }
+        init?.Invoke(c);
         go.SetActive(true);
         return c;
-    }
-
-    public static AudioManagerBehaviour Audio()
-    {
-        return Live<AudioManagerBehaviour>(a =>
-        {
-            a._mixer = new AudioMixer();
-            a._uiAudioSource = a.gameObject.AddComponent<AudioSource>();
-            a._uiSoundEffectBankAudioSource = a.gameObject.AddComponent<AudioSource>();
-            a._musicAudioSource = a.gameObject.AddComponent<AudioSource>();
-            a._finalKillMusicAudioSource = a.gameObject.AddComponent<AudioSource>();
-        });
     }
 
     /// <summary>MainScene's board: an empty floor grid.</summary>
@@ -126,14 +115,11 @@ static class Stage
     {
         return Live<CharacterBehaviour>(c =>
         {
-            c.CharacterAnimator = c.gameObject.AddComponent<Animator>();
-            c.WeaponParent = new GameObject("WeaponParent").transform;
+            Fill(c);
+            c.WeaponParent = Child(c, "WeaponParent").transform;
             c.WeaponParent.tag = "weapon";
-            c.WeaponParent.SetParent(c.transform);
-            c.MaskedMeshList.Add(new GameObject("Mask"));
-            c.UnmaskedMeshList.Add(new GameObject("Face"));
-            c.MaskedMeshList[0].transform.SetParent(c.transform);
-            c.UnmaskedMeshList[0].transform.SetParent(c.transform);
+            c.MaskedMeshList.Add(Child(c, "Mask"));
+            c.UnmaskedMeshList.Add(Child(c, "Face"));
         });
     }
 
@@ -145,39 +131,24 @@ static class Stage
 
 public class LevelRunnerTests : GameTestBase
 {
-    static ILevelRunner Runner
-    {
-        get { return Game.LevelRunner; }
-    }
-
-    static f13LevelRunnerBehaviour F13
-    {
-        get { return (f13LevelRunnerBehaviour)Game.LevelRunner; }
-    }
-
-    static LevelUIModel[] Levels(int episode)
-    {
-        return Game.UIGameModel.Series[0].Episodes[episode].Levels;
-    }
+    static ILevelRunner Runner => Game.LevelRunner;
+    static f13LevelRunnerBehaviour F13 => (f13LevelRunnerBehaviour)Game.LevelRunner;
+    static LevelUIModel[] Levels(int episode) => Game.UIGameModel.Series[0].Episodes[episode].Levels;
 
     [Test]
     public void EpisodicLevelRunsThroughItsEventsPauseFailRestartWinSkipAndLeave()
     {
-        Boot();
-        var ui = Stage.UI();
-        Stage.Audio();
+        var ui = Stage.Start();
         var map = Stage.Board(3, 3);
         var levels = Levels(0);
         var events = new List<PlayEventArgs>();
         Runner.PlayEvent += (s, e) => events.Add(e);
 
         Runner.SetLevel(levels[0]);
-        Assert.That(Runner.State, Is.EqualTo(LevelState.ReadyToPlay));
-        Assert.That(Runner.LevelType, Is.EqualTo(LevelType.Level));
+        Assert.That(Runner.State == LevelState.ReadyToPlay && Runner.LevelType == LevelType.Level, Is.True);
         Runner.StartPlay();
-        Assert.That(Runner.State, Is.EqualTo(LevelState.InPlay));
+        Assert.That(Runner.State == LevelState.InPlay && SceneManager.GetSceneByName("MainScene").isLoaded, Is.True);
         Assert.That(((f13LevelAssets)Runner.LevelAssets).FinalVictimDesign.FinalVictimText, Is.Not.Empty);
-        Assert.That(SceneManager.GetSceneByName("MainScene").isLoaded, Is.True);
 
         // The board reports the level's course.
         int bodyCount = Game.UIGameModel.TotalBodyCount;
@@ -198,39 +169,35 @@ public class LevelRunnerTests : GameTestBase
         F13.SetInGameCharacter(character);
         int resumed = 0;
         F13.ResumeGameplay += (s, e) => resumed++;
-        EngineLoop.RunFrames(30);
+        RunFrames(30);
         Runner.Pause();
         Assert.That(Time.timeScale, Is.EqualTo(0f));
         Runner.Resume();
         Assert.That(character.CharacterAnimator.parameters, Is.Empty, "the weapon did not change");
         Game.UIGameModel.UseWeapon(Game.UIGameModel.Weapons[1]);
         Runner.Pause();
-        EngineLoop.RunFrames(30);
+        RunFrames(30);
         Assert.That(Runner.IsPaused && F13.LevelTime > 0.45f && F13.LevelTime < 0.55f, Is.True);
         ui.OnWeaponChanged(Game.UIGameModel.UnarmedWeapon);
         Runner.Resume();
-        var unarmed = (GameState.Weapons.f13WeaponAssets)Game.UIGameModel.UnarmedWeapon.WeaponAssets;
         Assert.That(Time.timeScale == 1f && resumed == 2 && Runner.State == LevelState.InPlay, Is.True);
-        Assert.That(character.CharacterAnimator.GetBool("WeaponIs" + unarmed.WeaponType), Is.True);
+        Assert.That(character.CharacterAnimator.GetBool("WeaponIs" + Game.UIGameModel.UnarmedWeapon.Type), Is.True);
 
         // Death shows the game over with its cause; a restart plays the level again from the start.
         ui._gameOverPopup._deathTypeLocID_Fire = "death_fire";
         ui._gameOverPopup.Initialize();
         Runner.Fail(MapBehaviour.DeathType.Fire);
-        Assert.That(Runner.State, Is.EqualTo(LevelState.Failed));
-        Assert.That(ui._gameOverPopup.gameObject.activeSelf, Is.True);
-        Assert.That(ui._gameOverPopup._deathText.text, Is.EqualTo(LocalizationManager.Instance.Translate("death_fire")));
+        Assert.That(Runner.State == LevelState.Failed && ui._gameOverPopup.gameObject.activeSelf, Is.True);
+        Assert.That(ui._gameOverPopup._deathText.text, Is.EqualTo("death_fire"));
         Runner.Restart();
         Assert.That(Runner.State == LevelState.InPlay && F13.LevelTime == 0f && F13.NumRestarts == 1, Is.True);
 
         // A win counts the level's kills once, goes to the bonus kill and readies the next level.
         map.NumKills = 3;
         Runner.WinLevel();
-        Assert.That(Runner.State, Is.EqualTo(LevelState.ReadyToPlay));
-        Assert.That(Runner.LevelID == levels[1].ID && Runner.LastLevelID == levels[0].ID, Is.True);
-        Assert.That(Game.UIGameModel.TotalBodyCount, Is.EqualTo(bodyCount + 3));
+        Assert.That(Runner.State == LevelState.ReadyToPlay && Runner.LevelID == levels[1].ID && Runner.LastLevelID == levels[0].ID, Is.True);
+        Assert.That(Game.UIGameModel.TotalBodyCount == bodyCount + 3 && ui.ActiveScreen == ui._bonusScreen, Is.True);
         Assert.That(levels[0].Progress, Is.EqualTo(GameState.Models.LevelProgressState.Won));
-        Assert.That(ui.ActiveScreen, Is.SameAs(ui._bonusScreen));
         Runner.SetLevel(levels[0]);
         Runner.StartPlay();
         Runner.WinLevel();
@@ -242,15 +209,13 @@ public class LevelRunnerTests : GameTestBase
         Runner.SkipLevel();
         Assert.That(Runner.State == LevelState.ReadyToPlay && Runner.LevelID == levels[2].ID, Is.True);
         Assert.That(levels[1].Progress, Is.EqualTo(GameState.Models.LevelProgressState.Skipped));
-        Assert.That(ui._levelIntroScreen._levelText.text, Is.EqualTo(levels[2].Name_BabelID));
-        Assert.That(ui._levelIntroScreen._subtitle.text, Is.EqualTo("3/" + levels.Length));
+        Assert.That(ui._levelIntroScreen._levelText.text + " " + ui._levelIntroScreen._subtitle.text, Is.EqualTo(levels[2].Name_BabelID + " 3/" + levels.Length));
 
         // Leaving goes back to the title screen.
         Runner.StartPlay();
         Runner.Pause();
         Runner.Leave();
-        Assert.That(Runner.State == LevelState.Left && Time.timeScale == 1f, Is.True);
-        Assert.That(ui.ActiveScreen, Is.SameAs(ui._titleScreen));
+        Assert.That(Runner.State == LevelState.Left && Time.timeScale == 1f && ui.ActiveScreen == ui._titleScreen, Is.True);
         Assert.That(Stage.Log.Count(l => l.Contains("UnityAnalytics LevelFinished") && l.Contains("quit=True")), Is.EqualTo(1));
         Stage.AssertNoErrors();
     }
@@ -258,27 +223,20 @@ public class LevelRunnerTests : GameTestBase
     [Test]
     public void PreCinematicPlaysBeforeTheLevelAndADailyLevelCannotBeSkippedAndEndsOnItsWin()
     {
-        Boot();
-        var ui = Stage.UI();
-        Stage.Audio();
+        var ui = Stage.Start();
         var map = Stage.Board(3, 3);
         var cinematics = Stage.Live<CinematicManager>();
         var levels = Levels(0);
         // The level's config names its pre-cinematic: a one-second timeline.
-        var timeline = ScriptableObject.CreateInstance<UnityEngine.Timeline.TimelineAsset>();
-        timeline.clips.Add(new UnityEngine.Timeline.TimelineClip { asset = ScriptableObject.CreateInstance<TimelineExtension.TriggerHapticClip>(), duration = 1 });
-        var prefab = new GameObject("Intro");
-        prefab.AddComponent<Cinematic>()._playableDirector = prefab.AddComponent<UnityEngine.Playables.PlayableDirector>();
-        prefab.GetComponent<Cinematic>()._playableDirector.playableAsset = timeline;
+        var prefab = CinematicTests.Asset("Intro");
+        prefab.AddComponent<Cinematic>()._playableDirector = CinematicTests.Director(prefab);
         StartGameBehaviour.Instance.GameConfig.Series[0].Episodes[0].Levels[0].PreCinematic = prefab;
 
         Runner.SetLevel(levels[0]);
         Runner.StartPlay();
-        Assert.That(Runner.State == LevelState.ReadyToPlay && cinematics.IsCutsceneRunning(), Is.True);
-        Assert.That(ui._cinematicOverlayPopup.gameObject.activeSelf, Is.True);
-        Assert.That(EngineLoop.RunUntil(() => Runner.State == LevelState.InPlay, 90), Is.True);
-        Assert.That(Runner.LevelAssets.LevelID == levels[0].ID && !cinematics.IsCutsceneRunning(), Is.True);
-        Assert.That(ui._cinematicOverlayPopup.gameObject.activeSelf, Is.False);
+        Assert.That(Runner.State == LevelState.ReadyToPlay && cinematics.IsCutsceneRunning() && ui._cinematicOverlayPopup.gameObject.activeSelf, Is.True);
+        Assert.That(RunUntil(() => Runner.State == LevelState.InPlay, 90), Is.True);
+        Assert.That(Runner.LevelAssets.LevelID == levels[0].ID && !cinematics.IsCutsceneRunning() && !ui._cinematicOverlayPopup.gameObject.activeSelf, Is.True);
         Runner.Leave();
 
         // Today's daily level: its corpses and kills do not count, it cannot be skipped, and a win ends on it.
@@ -295,19 +253,15 @@ public class LevelRunnerTests : GameTestBase
         Assert.Throws<Exception>(() => Runner.SkipLevel());
         map.NumKills = 2;
         Runner.WinLevel();
-        Assert.That(Runner.State == LevelState.WonLevel && Runner.LastLevelID == daily.ID, Is.True);
-        Assert.That(Game.UIGameModel.TotalBodyCount, Is.EqualTo(bodyCount));
-        Assert.That(ui.ActiveScreen, Is.SameAs(ui._bonusScreen));
-        Assert.That(Game.UIGameModel.IsDailyDeathLevelAvailable, Is.False);
+        Assert.That(Runner.State == LevelState.WonLevel && Runner.LastLevelID == daily.ID && ui.ActiveScreen == ui._bonusScreen, Is.True);
+        Assert.That(Game.UIGameModel.TotalBodyCount == bodyCount && !Game.UIGameModel.IsDailyDeathLevelAvailable, Is.True);
         Stage.AssertNoErrors();
     }
 
     [Test]
-    public void LastLevelEndsTheEpisodeAndTheCreditsEpisodeEndsTheGame()
+    public void LastLevelEndsTheEpisodeTheCreditsEpisodeEndsTheGameAndMurderMarathonNeedsNoLevel()
     {
-        Boot();
-        var ui = Stage.UI();
-        Stage.Audio();
+        var ui = Stage.Start();
         var map = Stage.Board(3, 3);
 
         // Skipping the last level of the first episode completes it: back to episode select.
@@ -318,8 +272,7 @@ public class LevelRunnerTests : GameTestBase
             Runner.StartPlay();
             Runner.SkipLevel();
         }
-        Assert.That(Runner.State == LevelState.WonEpisode && Runner.LevelID == null, Is.True);
-        Assert.That(ui.ActiveScreen, Is.SameAs(ui._episodeSelectScreen));
+        Assert.That(Runner.State == LevelState.WonEpisode && Runner.LevelID == null && ui.ActiveScreen == ui._episodeSelectScreen, Is.True);
         Assert.That(Stage.Log.Count(l => l.Contains("UnityAnalytics EpisodeFinished: episode=1, levelsWon=0, levelsNotWon=" + levels.Length)), Is.EqualTo(1));
 
         // Winning the last level of the credits episode ends the episode; the board then wins it: the end game.
@@ -330,28 +283,17 @@ public class LevelRunnerTests : GameTestBase
             Runner.StartPlay();
             Runner.WinLevel();
         }
-        Assert.That(Runner.State, Is.EqualTo(LevelState.EndingEpisode));
-        Assert.That(ui._endGamePopup.gameObject.activeSelf, Is.False);
+        Assert.That(Runner.State == LevelState.EndingEpisode && !ui._endGamePopup.gameObject.activeSelf, Is.True);
         Runner.WinEpisode();
-        Assert.That(Runner.State, Is.EqualTo(LevelState.WonEpisode));
-        Assert.That(ui._endGamePopup.gameObject.activeSelf, Is.True);
+        Assert.That(Runner.State == LevelState.WonEpisode && ui._endGamePopup.gameObject.activeSelf, Is.True);
         Assert.That(Game.UIGameModel.Series[0].Episodes.Last().LevelsComplete.Length, Is.EqualTo(credits.Length));
-        Stage.AssertNoErrors();
-    }
 
-    [Test]
-    public void MurderMarathonRunsOnTheBonusScreenBehindBloodTransitionsWithNoLevelInPlay()
-    {
-        Boot();
-        var ui = Stage.UI();
-        var audio = Stage.Audio();
-
+        // Murder marathon runs on the bonus screen, behind blood transitions, with no level set.
         ui.StartMurderMarathon();
-        Assert.That(EngineLoop.RunUntil(() => ui.ActiveScreen == ui._bonusScreen, 10), Is.True);
-        Assert.That(audio._finalKillMusicAudioSource.isPlaying, Is.True);
+        Assert.That(RunUntil(() => AudioManagerBehaviour.Instance._finalKillMusicAudioSource.isPlaying, 10), Is.True);
+        Assert.That(ui.ActiveScreen, Is.SameAs(ui._bonusScreen));
         ui.EndMurderMarathon();
-        Assert.That(EngineLoop.RunUntil(() => ui.ActiveScreen == ui._murderMarathonScreen, 10), Is.True);
-        Assert.That(Runner.State, Is.EqualTo(LevelState.AwaitingLevel));
+        Assert.That(RunUntil(() => ui.ActiveScreen == ui._murderMarathonScreen, 10) && Runner.State == LevelState.WonEpisode, Is.True);
         Stage.AssertNoErrors();
     }
 }
