@@ -214,6 +214,7 @@ public class MockGameConfigCreator
 			config.Locked = true;
 			config.Tier = tier;
 			config.AnimationPrefabs = new List<GameObject>() { new GameObject("WeaponAnimPrefab1"), new GameObject("WeaponAnimPrefab2")};
+			config.WeaponPrefab = new GameObject("WeaponPrefab", typeof(MeshRenderer));
 			config.BonusKillAnimations = new List<BonusKillInfo>() {new BonusKillInfo(), new BonusKillInfo()};
 			return config;
 		}).ToList();
