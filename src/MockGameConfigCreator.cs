@@ -214,7 +214,9 @@ public class MockGameConfigCreator
 			config.Locked = true;
 			config.Tier = tier;
 			config.AnimationPrefabs = new List<GameObject>() { new GameObject("WeaponAnimPrefab1"), new GameObject("WeaponAnimPrefab2")};
+			// The model prefab is an asset: it outlives LoadingScene, where this config is made.
 			config.WeaponPrefab = new GameObject("WeaponPrefab", typeof(MeshRenderer));
+			UnityEngine.Object.DontDestroyOnLoad(config.WeaponPrefab);
 			config.BonusKillAnimations = new List<BonusKillInfo>() {new BonusKillInfo(), new BonusKillInfo()};
 			return config;
 		}).ToList();

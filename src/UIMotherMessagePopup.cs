@@ -246,7 +246,7 @@ public class UIMotherMessagePopup : UIPopup, ILocalizable
 		{
 			OnCancelButtonClick();
 		}
-		if( _currentMessage._dismissOption == MessageDismissOptions.Ok )
+		else if( _currentMessage._dismissOption == MessageDismissOptions.Ok )
 		{
 			OnConfirmButtonClick();
 		}

@@ -37,6 +37,29 @@ public static class UIWorkflowScene
         { "_weaponSelectTradeItemPrefab", typeof(UIWeaponSelectTradeItem) },
         { "_weaponSelectAlbumCoverItemPrefab", typeof(UIWeaponSelectAlbumCoverItem) },
         { "_weaponGridItemPrefab", typeof(UIWeaponSelectGridItem) },
+        { "UIScrollRectSnap._gridDotPrefab", typeof(UIWeaponSelectAlbumCoverGridDot) },
+        { "StreakRoot._prefab", typeof(UIDailyDeathScreen_StreakMark) },
+    };
+
+    /// <summary>Prefabs saved inactive: the code activates their copies after setting them up.</summary>
+    public static readonly HashSet<string> InactivePrefabs = new HashSet<string> { "_buyWeaponPackItemPrefab" };
+
+    /// <summary>Field name -> the value the scene gives it, where the declared default would not do.</summary>
+    public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
+    {
+        { "_itemCountPerPage", 8 },
+    };
+
+    /// <summary>List field name -> the number of entries the scene gives it, each made as a single field would be.</summary>
+    public static readonly Dictionary<string, int> ListSizes = new Dictionary<string, int>
+    {
+        { "_streakMarkRoots", 13 }, { "_killEmotes", 3 }, { "_audioSources", 1 },
+    };
+
+    /// <summary>Screen type -> the screen whose object also holds it (shown and hidden with it).</summary>
+    public static readonly Dictionary<Type, Type> SameObject = new Dictionary<Type, Type>
+    {
+        { typeof(UIMotherMessageSkipLevelController), typeof(UIMotherMessagePopup) },
     };
 
     const int MaxDepth = 4;
@@ -90,6 +113,14 @@ public static class UIWorkflowScene
         {
             return existing;
         }
+        Type host;
+        if (SameObject.TryGetValue(type, out host))
+        {
+            var added = Create(host, parent, name, depth).gameObject.AddComponent(type);
+            _shared[type] = added;
+            Fill(added, depth + 1);
+            return added;
+        }
         var go = new GameObject(name, typeof(RectTransform));
         go.transform.SetParent(parent);
         // The screens and popups are kept inactive in the scene until UIManager shows them.
@@ -108,14 +139,24 @@ public static class UIWorkflowScene
         {
             scrollRect.content = (RectTransform)new GameObject("Content", typeof(RectTransform)).transform;
             scrollRect.content.SetParent(go.transform);
+            scrollRect.viewport = (RectTransform)new GameObject("Viewport", typeof(RectTransform)).transform;
+            scrollRect.viewport.SetParent(go.transform);
         }
         return component;
     }
 
     static void Fill(Component component, int depth)
     {
+        _owners.Push(component);
         Fill(component, component.transform, depth);
+        _owners.Pop();
     }
+
+    /// <summary>The components being filled: a part's field of its owner's type refers to that owner.</summary>
+    static readonly Stack<Component> _owners = new Stack<Component>();
+
+    /// <summary>Fields the scene leaves empty, for the code to set.</summary>
+    public static readonly HashSet<string> Unset = new HashSet<string> { "_draggedItem", "_itemToDrag" };
 
     /// <summary>Sets the inspector fields of a game component, or of a serializable object it holds.</summary>
     static void Fill(object target, Transform parent, int depth)
@@ -129,11 +170,22 @@ public static class UIWorkflowScene
                     continue;
                 }
                 var value = field.GetValue(target);
-                if (value is UnityEngine.Object && (UnityEngine.Object)value != null || value is IList)
+                object set;
+                if (Values.TryGetValue(field.Name, out set))
+                {
+                    field.SetValue(target, set);
+                    continue;
+                }
+                if (value is IList)
+                {
+                    FillList(field, (IList)value, parent, depth);
+                    continue;
+                }
+                if (value is UnityEngine.Object && (UnityEngine.Object)value != null || value is string || Unset.Contains(field.Name))
                 {
                     continue;
                 }
-                var made = Make(field, parent, depth);
+                var made = Make(field, field.FieldType, parent, depth);
                 if (made != null)
                 {
                     field.SetValue(target, made);
@@ -142,13 +194,37 @@ public static class UIWorkflowScene
         }
     }
 
-    static object Make(FieldInfo field, Transform parent, int depth)
+    /// <summary>Fills the empty slots of a sized array, and gives a listed list field its entries.</summary>
+    static void FillList(FieldInfo field, IList list, Transform parent, int depth)
     {
-        var type = field.FieldType;
+        var elementType = list.GetType().IsArray ? list.GetType().GetElementType() : list.GetType().GetGenericArguments().FirstOrDefault();
+        int size;
+        if (elementType == null || !ListSizes.TryGetValue(field.Name, out size) && !list.GetType().IsArray)
+        {
+            return;
+        }
+        for (var i = 0; i < (list.IsFixedSize ? list.Count : size); i++)
+        {
+            if (list.IsFixedSize && list[i] != null && !list[i].Equals(null))
+            {
+                continue;
+            }
+            var made = elementType.IsEnum ? Enum.GetValues(elementType).GetValue(i) : Make(field, elementType, parent, depth);
+            if (list.IsFixedSize) list[i] = made; else list.Add(made);
+        }
+    }
+
+    static object Make(FieldInfo field, Type type, Transform parent, int depth)
+    {
         Type prefabComponent;
-        if (Prefabs.TryGetValue(field.Name, out prefabComponent))
+        if (Prefabs.TryGetValue(_owners.Peek().GetType().Name + "." + field.Name, out prefabComponent)
+            || Prefabs.TryGetValue(field.DeclaringType.Name + "." + field.Name, out prefabComponent) || Prefabs.TryGetValue(field.Name, out prefabComponent))
         {
             var prefab = Create(prefabComponent, _prefabRoot.transform, field.Name, depth);
+            if (InactivePrefabs.Contains(field.Name))
+            {
+                prefab.gameObject.SetActive(false);
+            }
             return type == typeof(GameObject) ? (object)prefab.gameObject : prefab;
         }
         if (type == typeof(GameObject))
@@ -156,6 +232,15 @@ public static class UIWorkflowScene
             var go = new GameObject(field.Name, typeof(RectTransform));
             go.transform.SetParent(parent);
             return go;
+        }
+        if (type == typeof(string))
+        {
+            return field.Name;
+        }
+        var owner = _owners.Skip(1).FirstOrDefault(o => type.IsInstanceOfType(o));
+        if (owner != null && !IsShared(type))
+        {
+            return owner;
         }
         if (typeof(Component).IsAssignableFrom(type))
         {
