@@ -907,10 +907,12 @@ public class UIWeaponSelectPopup : UIPopup
 		if (_selectedItem != null)
 		{
 			// The sibling index of the selected grid item is reused on the new page, so the
-			// highlight stays on the same grid position when paging with a gamepad.
+			// highlight stays on the same grid position when paging with a gamepad; on a partly
+			// filled page it goes to the last item.
 			int itemSelectedIndex = _selectedItem.gameObject.transform.GetSiblingIndex();
 			
 			UIWeaponSelectAlbumCoverItem newCover = _weaponSelectScrollViewScrollRectSnap.Items[index]	as UIWeaponSelectAlbumCoverItem;
+			itemSelectedIndex = Mathf.Min(itemSelectedIndex, newCover._gridItems.Count - 1);
 
 			// Clearing the selection first makes the EventSystem treat the next call as a real
 			// selection change.

@@ -156,7 +156,7 @@ public static class UIWorkflowScene
     static readonly Stack<Component> _owners = new Stack<Component>();
 
     /// <summary>Fields the scene leaves empty, for the code to set.</summary>
-    public static readonly HashSet<string> Unset = new HashSet<string> { "_draggedItem", "_itemToDrag" };
+    public static readonly HashSet<string> Unset = new HashSet<string> { "_draggedItem", "_itemToDrag", "UIWeaponSelectDragHandler._dropHandler" };
 
     /// <summary>Sets the inspector fields of a game component, or of a serializable object it holds.</summary>
     static void Fill(object target, Transform parent, int depth)
@@ -181,7 +181,7 @@ public static class UIWorkflowScene
                     FillList(field, (IList)value, parent, depth);
                     continue;
                 }
-                if (value is UnityEngine.Object && (UnityEngine.Object)value != null || value is string || Unset.Contains(field.Name))
+                if (value is UnityEngine.Object && (UnityEngine.Object)value != null || value is string || Unset.Contains(field.Name) || Unset.Contains(type.Name + "." + field.Name))
                 {
                     continue;
                 }
