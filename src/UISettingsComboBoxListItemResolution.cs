@@ -32,6 +32,8 @@ public class UISettingsComboBoxListItemResolution : UISettingsComboBoxListItemBa
 		{
 			base.SetInitialValue(GetWindowedResolution());
 		}
+		// The size shown now is no change to refresh for.
+		_previousResolution = GetWindowedResolution();
 	}
 
 	public override string GetSelectedValueAsString(Resolution value)
