@@ -134,6 +134,12 @@ public static class UIWorkflowScene
         {
             Fill(component, depth + 1);
         }
+        // The pager's pages are the contents of its scroll view.
+        var snap = component as UIScrollRectSnap;
+        if (snap != null && depth < MaxDepth)
+        {
+            snap._contentsRoot = snap._scrollRect.content;
+        }
         var scrollRect = component as UnityEngine.UI.ScrollRect;
         if (scrollRect != null)
         {
