@@ -329,5 +329,14 @@ public class UIPopupTests : UIWorkflowTestBase
         screen.ShowFromTitleScreen();
         Press(InputManager.Action.Cancel);
         Assert.That(UI.ActiveScreen, Is.SameAs(UI._titleScreen));
+
+        // Today's level won: back on the screen, the first mark plays its completion.
+        screen.ShowFromTitleScreen();
+        Game.LevelRunner.SetLevel(Game.UIGameModel.GetDailyDeathLevel());
+        Game.LevelRunner.StartPlay();
+        Game.LevelRunner.WinLevel();
+        screen.ShowFromEndOFDailyDeathLevel();
+        Assert.That(marks[0].GetBool("ToComplete") && !marks[1].GetBool("ToComplete"), Is.True);
+        Assert.That(Game.UIGameModel.CurrentStreak, Is.EqualTo(1));
     }
 }
