@@ -122,6 +122,7 @@ public class MockGameConfigCreator
 					episodeConfig.InternalID = "TestEpisode_" + si + "_" + ei;
 					episodeConfig.Name_BabelID = "episode_" + si + "_" + ei;
 					episodeConfig.Locked = ei > 0;
+					episodeConfig._EpisodeSelectScreenPrefab = CreateEpisodeCoverPrefab("EpisodeCover_" + si + "_" + ei);
 					episodeConfig.Price = ei * 500;
 					// Characters are handed out in order across all series and episodes through
 					// the shared charIndex; once every character has been used, each remaining
@@ -165,11 +166,50 @@ public class MockGameConfigCreator
 		}).ToList();
 	}
 
+	// Placeholder art: each prefab is a blank object under one inactive root held out of every scene.
+	private GameObject _prefabRoot;
+
+	private GameObject CreatePlaceholderPrefab(string name)
+	{
+		if (_prefabRoot == null)
+		{
+			_prefabRoot = new GameObject("MockPrefabs");
+			_prefabRoot.SetActive(false);
+			UnityEngine.Object.DontDestroyOnLoad(_prefabRoot);
+		}
+		return CreateChild(_prefabRoot.transform, name);
+	}
+
+	private static GameObject CreateChild(Transform parent, string name)
+	{
+		var child = new GameObject(name, typeof(RectTransform));
+		child.transform.SetParent(parent, false);
+		return child;
+	}
+
+	private GameObject CreateEpisodeCoverPrefab(string name)
+	{
+		var cover = CreatePlaceholderPrefab(name).AddComponent<UIEpisodeAlbumCoverItem>();
+		cover._animator = cover.gameObject.AddComponent<Animator>();
+		cover._text = CreateChild(cover.transform, "Text");
+		cover._title = CreateChild(cover._text.transform, "Title").AddComponent<TMPro.TextMeshProUGUI>();
+		cover._subtitle = CreateChild(cover._text.transform, "Subtitle").AddComponent<TMPro.TextMeshProUGUI>();
+		cover._forground = CreateChild(cover.transform, "Foreground").AddComponent<UnityEngine.UI.Image>();
+		// The level select button's grandparent is the part shown or hidden with level select.
+		var levelSelect = CreateChild(CreateChild(cover.transform, "LevelSelect").transform, "Frame");
+		cover._levelSelectButton = CreateChild(levelSelect.transform, "Button").AddComponent<UnityEngine.UI.Button>();
+		return cover.gameObject;
+	}
+
 	public List<CharacterConfig> CreateCharacterConfigs(int numCharacters, List<WeaponConfig> weapons)
 	{
 		int weaponIndex = 0;
 		return Enumerable.Range(0, numCharacters).Select((i) => {
 			var config = ScriptableObject.CreateInstance<CharacterConfig>();
+			config.Prefab = CreatePlaceholderPrefab("Character_" + i).AddComponent<CharacterBehaviour>();
+			config.Prefab.CharacterAnimator = config.Prefab.gameObject.AddComponent<Animator>();
+			config.Prefab.Scale = config.Prefab.WeaponParent = config.Prefab.transform;
+			config.AnimatorOverrideController = new AnimatorOverrideController();
 			config.InternalID = "character_" + i;
 			config.Price = 0;
 			config.Name_BabelID = "character_name_" + i;
@@ -202,6 +242,8 @@ public class MockGameConfigCreator
 
 	public List<WeaponConfig> CreateWeapons(GameState.Models.WeaponTier tier, int numWeapons)
 	{
+		var weaponPrefab = CreatePlaceholderPrefab("Weapon_" + tier);
+		weaponPrefab.AddComponent<MeshRenderer>();
 		return Enumerable.Range(0, numWeapons).Select((i) => {
 			var config = ScriptableObject.CreateInstance<WeaponConfig>();
 			// The tier name keeps InternalIDs distinct across tiers, while Name_BabelID repeats
@@ -213,6 +255,7 @@ public class MockGameConfigCreator
 			config.Name_BabelID = "weapon_" + i;
 			config.Locked = true;
 			config.Tier = tier;
+			config.WeaponPrefab = weaponPrefab;
 			config.AnimationPrefabs = new List<GameObject>() { new GameObject("WeaponAnimPrefab1"), new GameObject("WeaponAnimPrefab2")};
 			config.BonusKillAnimations = new List<BonusKillInfo>() {new BonusKillInfo(), new BonusKillInfo()};
 			return config;

@@ -14,7 +14,10 @@ using UnityEngine.EventSystems;
 /// </summary>
 public static class UIWorkflowScene
 {
-    /// <summary>Prefab field name -> the component its copies hold. Tests may add their own before Load.</summary>
+    /// <summary>
+    /// Prefab field name (or "owner field name.prefab field name") -> the component its copies hold. Tests may add
+    /// their own before Load.
+    /// </summary>
     public static readonly Dictionary<string, Type> Prefabs = new Dictionary<string, Type>
     {
         { "_settingsPopupSteamPrefab", typeof(UISettingsPopup) },
@@ -37,7 +40,19 @@ public static class UIWorkflowScene
         { "_weaponSelectTradeItemPrefab", typeof(UIWeaponSelectTradeItem) },
         { "_weaponSelectAlbumCoverItemPrefab", typeof(UIWeaponSelectAlbumCoverItem) },
         { "_weaponGridItemPrefab", typeof(UIWeaponSelectGridItem) },
+        { "_scrollRectSnap._gridDotPrefab", typeof(UILockedAlbumCoverGridDot) },
+        { "_episodeSelectScrollViewScrollRectSnap._gridDotPrefab", typeof(UILockedAlbumCoverGridDot) },
+        { "_weaponSelectScrollViewScrollRectSnap._gridDotPrefab", typeof(UIWeaponSelectAlbumCoverGridDot) },
     };
+
+    /// <summary>Inspector values the scene sets that the code cannot do without (field name -> value).</summary>
+    public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
+    {
+        { "_itemCountPerPage", 8 },
+    };
+
+    /// <summary>Prefabs stored inactive: their spawner initializes a copy, then activates it.</summary>
+    public static readonly HashSet<string> InactivePrefabs = new HashSet<string> { "_buyWeaponPackItemPrefab" };
 
     const int MaxDepth = 4;
     static Dictionary<Type, Component> _shared;
@@ -56,6 +71,7 @@ public static class UIWorkflowScene
         Create(typeof(InputManager), root.transform, "InputManager", 0);
         Create(typeof(AudioManagerBehaviour), root.transform, "AudioManager", 0);
         Create(typeof(CameraManager), root.transform, "CameraManager", 0);
+        Create(typeof(CinematicManager), root.transform, "CinematicManager", 0);
         var manager = (UIManager)Create(typeof(UIManager), root.transform, "UIManager", 0);
         manager._canvas.worldCamera = new GameObject("UICamera").AddComponent<Camera>();
         root.SetActive(true);
@@ -80,7 +96,8 @@ public static class UIWorkflowScene
     static bool IsShared(Type type)
     {
         return typeof(UIPopup).IsAssignableFrom(type) || type == typeof(UIManager) || type == typeof(InputManager)
-            || type == typeof(AudioManagerBehaviour) || type == typeof(CameraManager) || type == typeof(EventSystem);
+            || type == typeof(AudioManagerBehaviour) || type == typeof(CameraManager) || type == typeof(EventSystem)
+            || type == typeof(CinematicManager);
     }
 
     static Component Create(Type type, Transform parent, string name, int depth)
@@ -99,15 +116,24 @@ public static class UIWorkflowScene
         {
             _shared[type] = component;
         }
-        if (IsGameType(type) && depth < MaxDepth)
+        // A screen or manager is filled in full wherever the fields first reach it.
+        if (IsGameType(type) && (depth < MaxDepth || IsShared(type)))
         {
-            Fill(component, depth + 1);
+            Fill(component, IsShared(type) ? 1 : depth + 1);
         }
         var scrollRect = component as UnityEngine.UI.ScrollRect;
         if (scrollRect != null)
         {
+            scrollRect.viewport = (RectTransform)new GameObject("Viewport", typeof(RectTransform)).transform;
+            scrollRect.viewport.SetParent(go.transform);
             scrollRect.content = (RectTransform)new GameObject("Content", typeof(RectTransform)).transform;
-            scrollRect.content.SetParent(go.transform);
+            scrollRect.content.SetParent(scrollRect.viewport);
+        }
+        // A snapping carousel lays its items out in its scroll view's content.
+        var snap = component as UIScrollRectSnap;
+        if (snap != null && snap._scrollRect != null)
+        {
+            snap._contentsRoot = snap._scrollRect.content;
         }
         return component;
     }
@@ -129,6 +155,31 @@ public static class UIWorkflowScene
                     continue;
                 }
                 var value = field.GetValue(target);
+                object preset;
+                if (Values.TryGetValue(field.Name, out preset))
+                {
+                    field.SetValue(target, preset);
+                    continue;
+                }
+                if (field.FieldType == typeof(string))
+                {
+                    // Unity loads an unset serialized string as an empty one.
+                    field.SetValue(target, value ?? "");
+                    continue;
+                }
+                var array = value as Array;
+                if (array != null && typeof(UnityEngine.Object).IsAssignableFrom(array.GetType().GetElementType()))
+                {
+                    // The scene fills each slot of a sized array.
+                    for (var i = 0; i < array.Length; i++)
+                    {
+                        if ((UnityEngine.Object)array.GetValue(i) == null)
+                        {
+                            array.SetValue(MakeObject(array.GetType().GetElementType(), field.Name + i, parent, depth), i);
+                        }
+                    }
+                    continue;
+                }
                 if (value is UnityEngine.Object && (UnityEngine.Object)value != null || value is IList)
                 {
                     continue;
@@ -146,14 +197,23 @@ public static class UIWorkflowScene
     {
         var type = field.FieldType;
         Type prefabComponent;
-        if (Prefabs.TryGetValue(field.Name, out prefabComponent))
+        if (Prefabs.TryGetValue(parent.name + "." + field.Name, out prefabComponent) || Prefabs.TryGetValue(field.Name, out prefabComponent))
         {
             var prefab = Create(prefabComponent, _prefabRoot.transform, field.Name, depth);
+            if (InactivePrefabs.Contains(field.Name))
+            {
+                prefab.gameObject.SetActive(false);
+            }
             return type == typeof(GameObject) ? (object)prefab.gameObject : prefab;
         }
+        return MakeObject(type, field.Name, parent, depth);
+    }
+
+    static object MakeObject(Type type, string name, Transform parent, int depth)
+    {
         if (type == typeof(GameObject))
         {
-            var go = new GameObject(field.Name, typeof(RectTransform));
+            var go = new GameObject(name, typeof(RectTransform));
             go.transform.SetParent(parent);
             return go;
         }
@@ -163,7 +223,10 @@ public static class UIWorkflowScene
             {
                 type = typeof(UIManager).Assembly.GetTypes().SingleOrDefault(t => type.IsAssignableFrom(t) && !t.IsAbstract);
             }
-            return type == null ? null : Create(type, parent, field.Name, depth);
+            // A game component naming the type of the object that holds it refers back to that object.
+            var owner = type != null && IsGameType(type) && !IsShared(type) ? parent.gameObject.GetComponentInParent(type, true) : null;
+            // Past the depth limit a game component would be left unfilled: the field stays empty instead.
+            return owner ?? (type == null || IsGameType(type) && !IsShared(type) && depth >= MaxDepth ? null : Create(type, parent, name, depth));
         }
         if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
         {
