@@ -21,6 +21,12 @@ public class MockGameConfigCreator
         gameConfig.Loot = CreateLootConfig();
         gameConfig.Daily = CreateDailyConfig();
         gameConfig.Store = CreateStoreConfig();
+        gameConfig.FinalKillConfig = ScriptableObject.CreateInstance<FinalKillConfig>();
+        // Every episode is for sale, and so is every character that is no episode's default (those come with it).
+        var episodes = gameConfig.Series.SelectMany(s => s.Episodes).ToList();
+        gameConfig.Store.EpisodesForSale = episodes.Select((e, i) => CreateProduct<Config.Store.EpisodeProductConfig>(e.InternalID, 1000 + i, p => p.Episode = e)).ToList();
+        gameConfig.Store.StandaloneCharactersForSale = gameConfig.Characters.Where(c => episodes.All(e => e.DefaultCharacter != c))
+            .Select((c, i) => CreateProduct<Config.Store.CharacterProductConfig>(c.InternalID, 2000 + i, p => p.Character = c)).ToList();
 		// Assumes AllWeapons begins with Tier1[0], the weapon unlocked above.
 		gameConfig.StartingWeapon = gameConfig.WeaponList.AllWeapons[0];
 		gameConfig.UnarmedWeapon = gameConfig.WeaponList.AllWeapons[0];
@@ -71,6 +77,15 @@ public class MockGameConfigCreator
         };
         return dailyConfig;
     }
+
+	private static T CreateProduct<T>(string itemID, int steamAppID, Action<T> setItem) where T : Config.Store.ProductConfigBase
+	{
+		var product = ScriptableObject.CreateInstance<T>();
+		product.InternalID = product.StoreSKU = "product_" + itemID;
+		product.SteamAppID = steamAppID;
+		setItem(product);
+		return product;
+	}
 
 	public Config.Store.StoreConfig CreateStoreConfig()
 	{
