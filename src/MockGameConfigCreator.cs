@@ -22,9 +22,9 @@ public class MockGameConfigCreator
         gameConfig.Daily = CreateDailyConfig();
         gameConfig.Store = CreateStoreConfig();
         gameConfig.FinalKillConfig = ScriptableObject.CreateInstance<FinalKillConfig>();
-        // Every episode is for sale, and so is every character that is no episode's default (those come with it).
+        // Every locked episode is for sale, and so is every character that is no episode's default (those come with it).
         var episodes = gameConfig.Series.SelectMany(s => s.Episodes).ToList();
-        gameConfig.Store.EpisodesForSale = episodes.Select((e, i) => CreateProduct<Config.Store.EpisodeProductConfig>(e.InternalID, 1000 + i, p => p.Episode = e)).ToList();
+        gameConfig.Store.EpisodesForSale = episodes.Where(e => e.Locked).Select((e, i) => CreateProduct<Config.Store.EpisodeProductConfig>(e.InternalID, 1000 + i, p => p.Episode = e)).ToList();
         gameConfig.Store.StandaloneCharactersForSale = gameConfig.Characters.Where(c => episodes.All(e => e.DefaultCharacter != c))
             .Select((c, i) => CreateProduct<Config.Store.CharacterProductConfig>(c.InternalID, 2000 + i, p => p.Character = c)).ToList();
 		// Assumes AllWeapons begins with Tier1[0], the weapon unlocked above.

@@ -165,7 +165,7 @@ public class UIEpisodeAlbumCoverItem : UIAlbumCoverItem, ILocalizable
 			return;
 		}
 		// Order matters: locked comes first, then completion views, then pending unlock, then
-		// plain viewed. When nothing matches, the state is left unchanged.
+		// plain unlocked.
 		if (_episodeModel.UnlockViewState == UnlockViewState.Locked)
 		{
 			SetState(State.Locked, true);
@@ -182,7 +182,7 @@ public class UIEpisodeAlbumCoverItem : UIAlbumCoverItem, ILocalizable
 		{
 			SetState(State.Unlocking, true);
 		}
-		else if (_episodeModel.CompleteViewState == CompleteViewState.Viewed)
+		else if (_episodeModel.UnlockViewState == UnlockViewState.Unlocked)
 		{
 			SetState(State.Unlocked, true);
 		}
@@ -282,9 +282,9 @@ public class UIEpisodeAlbumCoverItem : UIAlbumCoverItem, ILocalizable
 		{
 			if (_episodeModel.UnlockViewState != UnlockViewState.Unlocked)
 			{
-				// The first time Unlocked is reached, the selected episode's default character is
-				// also selected.
-				UIManager._instance._characterSelectScreen.SelectCharacter(UIManager._instance._episodeSelectScreen.SelectedEpisode.DefaultCharacter);
+				// The first time Unlocked is reached, this episode's default character is also
+				// selected.
+				UIManager._instance._characterSelectScreen.SelectCharacter(_episodeModel.DefaultCharacter);
 				_episodeModel.UnlockSequenceViewed();
 			}
 		}

@@ -4,6 +4,7 @@ public class UISplashScreen : UIScreen
 {
 	public float _secondsToShow;
 	private float _secondsShown;
+	private bool _tweeningOut;
 	public UITweenTransformInOutSettings tweenPanelSettings;
 
 	public void Start()
@@ -18,11 +19,11 @@ public class UISplashScreen : UIScreen
 	{
 		_secondsShown += Time.unscaledDeltaTime;
 
-		// After the time is up, TweenOut is called again on every frame, so OnComplete may run
-		// more than once.
-		if (_secondsShown < _secondsToShow)
+		// After the time is up, TweenOut is started once, so OnComplete runs once.
+		if (_secondsShown < _secondsToShow || _tweeningOut)
 			return;
 
+		_tweeningOut = true;
 		tweenPanelSettings.TweenOut(OnTweenOutComplete);
 	}
 

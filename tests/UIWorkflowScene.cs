@@ -49,6 +49,9 @@ public static class UIWorkflowScene
     public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
     {
         { "_itemCountPerPage", 8 },
+        { "_lockedMessageLocId", "locked <BodyCount>" },
+        { "_maxValue", 1f },
+        { "_snapSpeed", 10f },
     };
 
     /// <summary>Prefabs stored inactive: their spawner initializes a copy, then activates it.</summary>
@@ -57,6 +60,7 @@ public static class UIWorkflowScene
     const int MaxDepth = 4;
     static Dictionary<Type, Component> _shared;
     static GameObject _prefabRoot;
+    static Transform _root;
 
     /// <summary>Loads the scene as the game does after its boot: every object awakes, then one frame runs Start.</summary>
     public static UIManager Load()
@@ -66,6 +70,7 @@ public static class UIWorkflowScene
         _prefabRoot.SetActive(false);
 
         var root = new GameObject("UIWorkflow");
+        _root = root.transform;
         root.SetActive(false);
         Create(typeof(EventSystem), root.transform, "EventSystem", 0);
         Create(typeof(InputManager), root.transform, "InputManager", 0);
@@ -77,6 +82,12 @@ public static class UIWorkflowScene
         root.SetActive(true);
         EngineLoop.RunFrame();
         return manager;
+    }
+
+    /// <summary>Adds to the loaded scene an object of a type no field names, its fields filled as the scene sets them.</summary>
+    public static T Add<T>() where T : Component
+    {
+        return (T)Create(typeof(T), _root, typeof(T).Name, 0);
     }
 
     /// <summary>The one object of a screen or manager type in the scene.</summary>

@@ -1,0 +1,157 @@
+using System.Linq;
+using GameState.UIModels;
+using NUnit.Framework;
+using UnityEngine;
+
+public class UIFrontendTests : UITestBase
+{
+    [Test]
+    public void TheSplashScreenShowsTheTitleScreenOnceItsTimeIsUp()
+    {
+        LoadUI();
+        var splash = UIWorkflowScene.Add<UISplashScreen>();
+        splash._secondsToShow = 1f;
+        splash.tweenPanelSettings._secondsToEaseOut = 0.5f;
+        splash.Show();
+
+        EngineLoop.RunFrames(50);
+        Assert.That(UI.ActiveScreen, Is.SameAs(splash));
+        EngineLoop.RunFrames(60);
+
+        Assert.That(UI.ActiveScreen, Is.SameAs(UI._titleScreen));
+        Assert.That(UI.PreviousScreen, Is.SameAs(splash), "the title screen was shown more than once");
+    }
+
+    [Test]
+    public void TheSteamTitleScreenWaitsForPressStartAndItsMenuLeadsToEpisodeSelectAndSettings()
+    {
+        LoadUI();
+        var title = (UITitleScreenSteam)UI._titleScreen;
+        Animate(title._animator);
+        EngineLoop.RunFrames(5);
+
+        // No button has gone down: the press-start prompt stays and the menu takes no click.
+        Assert.That(title._animator.GetBool("PressStartIdle"), Is.True);
+        Assert.That(title._animator.GetBool("PressStartTweenOut"), Is.False);
+        title._playButton.onClick.Invoke();
+        EngineLoop.RunFrames(2);
+        Assert.That(UI.ActiveScreen, Is.SameAs(title));
+
+        // Back from episode select the menu tweens in at once.
+        UI._episodeSelectScreen.Show();
+        UI._frontendBackButton.onClick.Invoke();
+        Assert.That(title._animator.GetBool("MenuTweenIn"), Is.True);
+        EngineLoop.RunFrame();
+        title._settingsButton.onClick.Invoke();
+        EngineLoop.RunFrames(2);
+        Assert.That(UI._settingsPopup.gameObject.activeSelf, Is.True);
+        UI._settingsPopup.Hide();
+        EngineLoop.RunFrames(2);
+
+        title._playButton.onClick.Invoke();
+        Assert.That(title._animator.GetBool("MenuTweenOut"), Is.True);
+        EngineLoop.RunFrames(2);
+
+        Assert.That(UI.ActiveScreen, Is.SameAs(UI._episodeSelectScreen));
+        Assert.That(Errors, Is.Empty);
+    }
+
+    [Test]
+    public void TheHandheldTitleScreenOpensTheChosenScreenWhenItsAnimationIdles()
+    {
+        LoadUI();
+        var title = Object.Instantiate(UI._titleScreenHandHeldPrefab, UI._titleScreenRoot.transform).GetComponent<UITitleScreen>();
+        title.Initialize();
+        UI._titleScreen = title;
+        var idle = ScriptableObject.CreateInstance<AnimState_TitleScreenIdle>();
+        title.Show();
+        Assert.That(title._animator.GetBool("TweenIn"), Is.True);
+        Assert.That(title._dailyDeathButton.gameObject.activeSelf, Is.EqualTo(Game.UIGameModel.ShowLevelSelect));
+        idle.OnStateEnter(title._animator, default(AnimatorStateInfo), 0);
+        Assert.That(UI._settingGear.gameObject.activeSelf, Is.True);
+
+        title._playButton.onClick.Invoke();
+        title._murderMarathonButton.onClick.Invoke();
+        idle.OnStateEnter(title._animator, default(AnimatorStateInfo), 0);
+
+        Assert.That(UI.ActiveScreen, Is.SameAs(UI._episodeSelectScreen), "a click while tweening out changes nothing");
+        Assert.That(Errors, Is.Empty);
+    }
+}
+public class UIEpisodeTests : UITestBase
+{
+    static UIEpisodeAlbumCoverItem Cover(int index)
+    {
+        return (UIEpisodeAlbumCoverItem)UIManager._instance._episodeSelectScreen._episodeSelectScrollViewScrollRectSnap.Items[index];
+    }
+
+    [Test]
+    public void EpisodeSelectBrowsesTheEpisodesAndPlaysTheSelectedOneThroughCharacterSelect()
+    {
+        LoadUI();
+        var screen = UI._episodeSelectScreen;
+        screen.Show();
+        EngineLoop.RunFrames(2);
+        Assert.That(screen.SelectedEpisode, Is.SameAs(Game.UIGameModel.Series[0].Episodes[0]));
+        Assert.That(UI._frontendPlayButton.gameObject.activeSelf && !UI._frontendPayToUnlockButton.gameObject.activeSelf, Is.True);
+        Assert.That(Cover(0)._animator.GetBool("Unlocked"), Is.True, "the first episode shows as unlocked");
+
+        // A locked episode offers its purchase, its panel telling the body count that unlocks it.
+        screen._episodeSelectScrollViewScrollRectSnap.OnNextButtonClicked();
+        Assert.That(screen.SelectedEpisode.Locked, Is.True);
+        Assert.That(UI._frontendPlayButton.gameObject.activeSelf || !UI._frontendPayToUnlockButton.gameObject.activeSelf, Is.False);
+        Assert.That(Cover(1).GetComponentInChildren<UILockedEpisodePanel>()._title.text, Is.EqualTo("locked " + screen.SelectedEpisode.KillsToUnlock));
+        Assert.That(Cover(1)._animator.GetBool("Locked"), Is.True);
+        Assert.That(Logs, Has.Member("UnityAnalytics EpisodeSelect_ViewedEpisode: episode=TestEpisode_0_1"));
+
+        screen._episodeSelectScrollViewScrollRectSnap.OnPreviousButtonClicked();
+        UI._frontendPlayButton.onClick.Invoke();
+
+        Assert.That(UI.ActiveScreen, Is.SameAs(UI._characterSelectScreen));
+        Assert.That(UI.SelectedLevel, Is.SameAs(Game.UIGameModel.Series[0].Episodes[0].SelectedLevel));
+        Assert.That(Game.LevelRunner.LevelID, Is.EqualTo(UI.SelectedLevel.ID));
+        Assert.That(Errors, Is.Empty);
+    }
+
+    [Test]
+    public void ConfirmOnALockedEpisodeBuysItAndARefusedPurchaseLeavesItLocked()
+    {
+        LoadUI();
+        var screen = UI._episodeSelectScreen;
+        screen.Show();
+        screen._episodeSelectScrollViewScrollRectSnap.OnNextButtonClicked();
+
+        // The Steam store stand-in answers every purchase unpaid.
+        Press(InputManager.Action.Confirm);
+
+        Assert.That(Logs, Has.Member("UnityAnalytics MenuInteraction: screen=WaitingIconPopup, interaction=MenuOpened, detail="));
+        Assert.That(UI._waitingIconPopup._animator.GetBool("Waiting"), Is.False, "the waiting icon goes");
+        Assert.That(screen.SelectedEpisode.Locked && UI._frontendPayToUnlockButton.gameObject.activeSelf, Is.True);
+        Assert.That(UI.ActiveScreen, Is.SameAs(screen));
+        Assert.That(Errors, Is.Empty);
+    }
+
+    [Test]
+    public void AnEpisodeUnlockPlaysOnceItsCoverIsCenteredAndOffersThatEpisodesCharacter()
+    {
+        LoadUI();
+        GameState.GameStateBehaviour.DevelopmentUseOnlyMuthafuckas.UnlockEverything();
+        var screen = UI._episodeSelectScreen;
+        screen.Show();
+        var episode = Game.UIGameModel.Series[0].Episodes[1];
+
+        screen._episodeSelectScrollViewScrollRectSnap.OnNextButtonClicked();
+        Assert.That(Cover(1)._animator.GetBool("Unlocking"), Is.False, "the unlock waits for the cover to be centered");
+        EngineLoop.RunFrame();
+        Assert.That(Cover(1)._animator.GetBool("Unlocking"), Is.True);
+
+        // Leaving the cover mid-animation finishes its unlock.
+        screen._episodeSelectScrollViewScrollRectSnap.OnPreviousButtonClicked();
+        Assert.That(episode.UnlockViewState, Is.EqualTo(UnlockViewState.Unlocked));
+        Assert.That(Cover(1)._animator.GetBool("Unlocked"), Is.True);
+
+        UI._frontendPlayButton.onClick.Invoke();
+        Assert.That(UI._characterSelectScreen.SelectedCharacter, Is.SameAs(episode.DefaultCharacter));
+        Assert.That(Errors, Is.Empty);
+    }
+}
