@@ -155,3 +155,125 @@ public class UIEpisodeTests : UITestBase
         Assert.That(Errors, Is.Empty);
     }
 }
+
+public class UILevelAndCharacterSelectTests : UITestBase
+{
+    [Test]
+    public void LevelSelectListsTheEpisodesLevelsAndPlaysTheChosenOne()
+    {
+        LoadUI();
+        GameState.GameStateBehaviour.DevelopmentUseOnlyMuthafuckas.UnlockEverything();
+        var episode = Game.UIGameModel.Series[0].Episodes[0];
+        UI._episodeSelectScreen.Show();
+        var cover = (UIEpisodeAlbumCoverItem)UI._episodeSelectScreen._episodeSelectScrollViewScrollRectSnap.SelectedItem;
+        cover._levelSelectButton.onClick.Invoke();
+        EngineLoop.RunFrames(2);
+
+        var screen = UI._levelSelectScreen;
+        var rows = screen._contentRoot.GetComponentsInChildren<UILevelSelectListItem>();
+        Assert.That(UI.ActiveScreen, Is.SameAs(screen));
+        Assert.That(rows.Select(r => r.LevelModel), Is.EqualTo(episode.Levels));
+        Assert.That(screen._title.text, Is.EqualTo(episode.Name_BabelID + "_levelselect"));
+        Assert.That(rows[0]._toggle.isOn, Is.True);
+
+        rows[2]._toggle.isOn = true;
+        Assert.That(episode.SelectedLevel, Is.SameAs(episode.Levels[2]));
+        Assert.That(rows[0]._toggle.isOn, Is.False);
+        UI._frontendPlayButton.onClick.Invoke();
+        EngineLoop.RunFrames(2);
+
+        Assert.That(UI.SelectedLevel, Is.SameAs(episode.Levels[2]));
+        Assert.That(UI.ActiveScreen, Is.SameAs(UI._characterSelectScreen));
+
+        // Back from level select goes to episode select; reopening lists each level once.
+        cover._levelSelectButton.onClick.Invoke();
+        UI._frontendBackButton.onClick.Invoke();
+        EngineLoop.RunFrames(2);
+        Assert.That(UI.ActiveScreen, Is.SameAs(UI._episodeSelectScreen));
+        Assert.That(screen._contentRoot.transform.childCount, Is.EqualTo(episode.Levels.Length));
+        Assert.That(Errors, Is.Empty);
+    }
+
+    [Test]
+    public void LockedLevelsCannotBeChosen()
+    {
+        LoadUI();
+        UI._levelSelectScreen.Show();
+        var rows = UI._levelSelectScreen._contentRoot.GetComponentsInChildren<UILevelSelectListItem>();
+        Assert.That(rows.Select(r => r._toggle.interactable), Is.EqualTo(rows.Select(r => !r.LevelModel.Locked)));
+        Assert.That(rows.Count(r => r._lock.gameObject.activeSelf), Is.EqualTo(rows.Length - 1));
+    }
+
+    static UICharacterSelectAlbumCoverItem CharacterItem(CharacterUIModel character)
+    {
+        return UIManager._instance._characterSelectScreen._scrollRectSnap.Items.Cast<UICharacterSelectAlbumCoverItem>().Single(i => i.CharacterModel == character);
+    }
+
+    [Test]
+    public void CharacterSelectBrowsesTheCharactersAndPlaysTheLevelWithTheChosenOne()
+    {
+        LoadUI();
+        var screen = UI._characterSelectScreen;
+        UI._episodeSelectScreen.Show();
+        UI._frontendPlayButton.onClick.Invoke();
+        var first = Game.UIGameModel.Characters[0];
+        Assert.That(screen.SelectedCharacter, Is.SameAs(first));
+        Assert.That(screen._scrollRectSnap.Items.Length, Is.EqualTo(Game.UIGameModel.Characters.Length));
+        Assert.That(CharacterItem(first)._character.transform.parent, Is.SameAs(CharacterItem(first)._characterRoot.transform));
+
+        // A dot picks a locked character: it is shown alone, with its purchase offered.
+        var locked = Game.UIGameModel.Characters[3];
+        CharacterItem(locked)._uiAlbumCoverGridDot._button.onClick.Invoke();
+        Assert.That(Game.UIGameModel.SelectedCharacter, Is.SameAs(locked));
+        Assert.That(CharacterItem(locked)._characterRoot.activeSelf && !CharacterItem(first)._characterRoot.activeSelf, Is.True);
+        Assert.That(UI._frontendPayToUnlockButton.gameObject.activeSelf && !UI._frontendPlayButton.gameObject.activeSelf, Is.True);
+        Assert.That(Logs, Has.Member("UnityAnalytics CharacterSelect_ViewCharacter: character=" + locked.ID));
+
+        screen._scrollRectSnap.OnPreviousButtonClicked();
+        CharacterItem(first)._uiAlbumCoverGridDot._button.onClick.Invoke();
+        UI._frontendPlayButton.onClick.Invoke();
+        Assert.That(UI._levelIntroScreen.gameObject.activeSelf, Is.True, "the level intro covers the change");
+        EngineLoop.RunFrames(2);
+
+        Assert.That(Game.LevelRunner.State, Is.EqualTo(GameState.Levels.LevelState.InPlay));
+        Assert.That(Game.UIGameModel.CurrentCharacter, Is.SameAs(first));
+        Assert.That(screen.gameObject.activeSelf || UI._episodeSelectScreen._episodeSelectScrollViewScrollRectSnap.gameObject.activeSelf, Is.False);
+        Assert.That(Errors, Is.Empty);
+    }
+
+    [Test]
+    public void ACharacterFreeOfItsEpisodeTogglesItsMaskAndARefusedPurchaseKeepsItLocked()
+    {
+        LoadUI();
+        var screen = UI._characterSelectScreen;
+        UI._episodeSelectScreen.Show();
+        UI._frontendPlayButton.onClick.Invoke();
+        var character = Game.UIGameModel.Characters.Last();
+        var item = CharacterItem(character);
+        item._uiAlbumCoverGridDot._button.onClick.Invoke();
+        Assert.That(character.CanUnmask && character.IsMaskOn, Is.True);
+        EngineLoop.RunFrame();
+        Assert.That(item._unmaskButtonRoot.activeSelf && item._unmaskButton._unmaskButton.gameObject.activeSelf, Is.True);
+
+        Press(InputManager.Action.CharacterSelect_ToggleMask);
+        Assert.That(character.IsMaskOn || item._animator.GetBool("MaskEnabled"), Is.False);
+        Assert.That(item._unmaskButton._maskButton.gameObject.activeSelf && !item._unmaskButton._unmaskButton.gameObject.activeSelf, Is.True);
+        item._unmaskButton._maskButton.onClick.Invoke();
+        Assert.That(character.IsMaskOn, Is.True);
+
+        // The first character's mask stays on until its episode is completed.
+        screen._scrollRectSnap.SelectItem(0, false);
+        Press(InputManager.Action.CharacterSelect_ToggleMask);
+        Assert.That(Game.UIGameModel.Characters[0].IsMaskOn, Is.True);
+
+        item._uiAlbumCoverGridDot._button.onClick.Invoke();
+        Press(InputManager.Action.Confirm);
+        Assert.That(Logs, Has.Member("UnityAnalytics MenuInteraction: screen=WaitingIconPopup, interaction=MenuOpened, detail="));
+        Assert.That(UI._waitingIconPopup._animator.GetBool("Waiting"), Is.False);
+        Assert.That(character.Locked && UI._frontendPayToUnlockButton.gameObject.activeSelf, Is.True);
+
+        Press(InputManager.Action.Cancel);
+        Assert.That(UI.ActiveScreen, Is.SameAs(UI._episodeSelectScreen));
+        Assert.That(Errors, Is.Empty);
+    }
+}

@@ -54,6 +54,16 @@ public static class UIWorkflowScene
         { "_snapSpeed", 10f },
     };
 
+    /// <summary>"Type.field" of components the scene puts on the owner's own object.</summary>
+    public static readonly HashSet<string> OnOwnObject = new HashSet<string> { "UILevelSelectListItem._toggle" };
+
+    /// <summary>"Type.field" -> "ScreenType.field": the scene links the field to that screen's object.</summary>
+    public static readonly Dictionary<string, string> Links = new Dictionary<string, string>
+    {
+        { "UICharacterSelectScreen._episodeScrollRectSnap", "UIEpisodeSelectScreen._episodeSelectScrollViewScrollRectSnap" },
+        { "UILevelSelectScreen._episodeScrollRectSnap", "UIEpisodeSelectScreen._episodeSelectScrollViewScrollRectSnap" },
+    };
+
     /// <summary>Prefabs stored inactive: their spawner initializes a copy, then activates it.</summary>
     public static readonly HashSet<string> InactivePrefabs = new HashSet<string> { "_buyWeaponPackItemPrefab" };
 
@@ -216,6 +226,16 @@ public static class UIWorkflowScene
                 prefab.gameObject.SetActive(false);
             }
             return type == typeof(GameObject) ? (object)prefab.gameObject : prefab;
+        }
+        string link;
+        if (Links.TryGetValue(field.DeclaringType.Name + "." + field.Name, out link))
+        {
+            var screen = Create(type.Assembly.GetType(link.Split('.')[0]), _root, link.Split('.')[0], 0);
+            return screen.GetType().GetField(link.Split('.')[1]).GetValue(screen);
+        }
+        if (OnOwnObject.Contains(field.DeclaringType.Name + "." + field.Name))
+        {
+            return parent.gameObject.GetComponent(type) ?? parent.gameObject.AddComponent(type);
         }
         return MakeObject(type, field.Name, parent, depth);
     }
