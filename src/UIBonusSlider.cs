@@ -11,7 +11,7 @@ public class UIBonusSlider : MonoBehaviour
     public float _bounceTime;
     public float _successRequirement = .7f;
     public RectTransform _killZone;
-    public Color _killColor = new Color(131, 0, 0, 1);
+    public Color _killColor = new Color(131 / 255f, 0, 0, 1);
     public Image _skull;
     public RectTransform _sliderBarRectTransform;
 

@@ -184,8 +184,9 @@ public static class UIWorkflowScene
                 }
                 if (field.FieldType == typeof(string))
                 {
-                    // Unity loads an unset serialized string as an empty one.
-                    field.SetValue(target, value ?? "");
+                    // Unity loads an unset serialized string as an empty one; an animator parameter is named as its field.
+                    var name = field.Name.StartsWith("_anim") ? field.Name.Substring(field.Name.IndexOf('_', 1) + 1) : "";
+                    field.SetValue(target, value ?? name);
                     continue;
                 }
                 var array = value as Array;
