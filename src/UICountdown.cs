@@ -60,7 +60,7 @@ public class UICountdown : MonoBehaviour
         if (!_debugTakeTurn) return;
 
         _debugTakeTurn = false;
-        _turnsLeft++;
+        _turnsLeft--;
         UpdateTurnCount();
     }
 

@@ -22,6 +22,8 @@ public abstract class UITestBase : GameTestBase
 
     protected UIManager LoadUI()
     {
+        Errors.Clear();
+        Logs.Clear();
         Boot();
         Application.logMessageReceived += OnLog;
         UI = UIWorkflowScene.Load();
@@ -94,15 +96,18 @@ public class UIFlowTests : UITestBase
     {
         LoadUI();
         var title = UI._titleScreen;
-        UI._episodeSelectScreen.showFrontendBackArrow = UI._episodeSelectScreen.showSettingsGear = true;
+        UI._episodeSelectScreen.showFrontendBackArrow = UI._episodeSelectScreen.showSettingsGear = UI._episodeSelectScreen.showBodyCount = true;
+        GameState.GameStateBehaviour.DevelopmentUseOnlyMuthafuckas.AddToCharacterBodyCount(Game.UIGameModel.Characters[0], 7);
 
         UI._episodeSelectScreen.Show();
+        EngineLoop.RunFrame();
 
         Assert.That(UI.ActiveScreen, Is.SameAs(UI._episodeSelectScreen));
         Assert.That(UI.PreviousScreen, Is.SameAs(title));
         Assert.That(title.gameObject.activeSelf, Is.False);
         Assert.That(UI._frontendBackButton.gameObject.activeSelf && UI._settingGear.gameObject.activeSelf, Is.True);
         Assert.That(UI._sharedTopBar.activeSelf, Is.False);
+        Assert.That(UI._bodyCount._value.text, Is.EqualTo("7"));
 
         UI._frontendBackButton.onClick.Invoke();
 

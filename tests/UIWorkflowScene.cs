@@ -28,7 +28,7 @@ public static class UIWorkflowScene
         { "_unmaskButtonPrefab", typeof(UICharacterSelectUnmaskButton) },
         { "_scrollViewItemPrefab", typeof(UICharacterSelectAlbumCoverItem) },
         { "_cloudSyncCardPrefab", typeof(UICloudSyncCard) },
-        { "_countdownMarkerPrefab", typeof(RectTransform) },
+        { "_countdownMarkerPrefab", typeof(UnityEngine.UI.Image) },
         { "_bloodLustMeterPrefab", typeof(UIBloodLustMeter) },
         { "_lockedEpisodePrefab", typeof(UILockedEpisodePanel) },
         { "_deathMarkerPrefab", typeof(UIDeathMarker) },
@@ -52,6 +52,7 @@ public static class UIWorkflowScene
         { "_lockedMessageLocId", "locked <BodyCount>" },
         { "_maxValue", 1f },
         { "_snapSpeed", 10f },
+        { "_deathTypeLocID_Water", "death_water" },
     };
 
     /// <summary>"Type.field" of components the scene puts on the owner's own object.</summary>
