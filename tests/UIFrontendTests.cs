@@ -242,7 +242,7 @@ public class UILevelAndCharacterSelectTests : UITestBase
     }
 
     [Test]
-    public void ACharacterFreeOfItsEpisodeTogglesItsMaskAndARefusedPurchaseKeepsItLocked()
+    public void CharacterSelectTogglesTheMaskKeepsARefusedPurchaseLockedAndAsksTheRatingBeforeADailyLevel()
     {
         LoadUI();
         var screen = UI._characterSelectScreen;
@@ -274,6 +274,14 @@ public class UILevelAndCharacterSelectTests : UITestBase
 
         Press(InputManager.Action.Cancel);
         Assert.That(UI.ActiveScreen, Is.SameAs(UI._episodeSelectScreen));
+
+        // From the daily death screen, Play first asks for the rating.
+        UI._dailyDeathScreen.Show();
+        screen.Show();
+        screen._scrollRectSnap.SelectItem(0, false);
+        Assert.That(screen._background.activeSelf, Is.True);
+        UI._frontendPlayButton.onClick.Invoke();
+        Assert.That(UI._ratingSelectPopup.gameObject.activeSelf, Is.True);
         Assert.That(Errors, Is.Empty);
     }
 }
