@@ -21,16 +21,24 @@ public class MockGameConfigCreator
         gameConfig.Loot = CreateLootConfig();
         gameConfig.Daily = CreateDailyConfig();
         gameConfig.Store = CreateStoreConfig();
-		// The store sells the last episode, the last character and a weapon pack; both sold items
-		// need the purchase. A recipe trades three Tier1 weapons for a Tier2 one, and the last
+		gameConfig.FinalKillConfig = ScriptableObject.CreateInstance<FinalKillConfig>();
+		// The store sells every locked episode, every character that comes with no episode and a
+		// weapon pack; the last episode and the last character need the purchase. A recipe trades three Tier1 weapons for a Tier2 one, and the last
 		// level has one event of each schedule.
 		var episodes = gameConfig.Series[0].Episodes;
 		episodes[episodes.Count - 1].RequiresPurchase = true;
 		gameConfig.Characters[gameConfig.Characters.Count - 1].RequiresPurchase = true;
-		gameConfig.Store.EpisodesForSale = new List<Config.Store.EpisodeProductConfig>() { CreateProduct<Config.Store.EpisodeProductConfig>("episode_dlc", 1001) };
-		gameConfig.Store.EpisodesForSale[0].Episode = episodes[episodes.Count - 1];
-		gameConfig.Store.StandaloneCharactersForSale = new List<Config.Store.CharacterProductConfig>() { CreateProduct<Config.Store.CharacterProductConfig>("character_dlc", 1002) };
-		gameConfig.Store.StandaloneCharactersForSale[0].Character = gameConfig.Characters[gameConfig.Characters.Count - 1];
+		var allEpisodes = gameConfig.Series.SelectMany(s => s.Episodes).ToList();
+		gameConfig.Store.EpisodesForSale = allEpisodes.Where(e => e.Locked).Select((e, i) => {
+			var product = CreateProduct<Config.Store.EpisodeProductConfig>("product_" + e.InternalID, 1000 + i);
+			product.Episode = e;
+			return product;
+		}).ToList();
+		gameConfig.Store.StandaloneCharactersForSale = gameConfig.Characters.Where(c => allEpisodes.All(e => e.DefaultCharacter != c)).Select((c, i) => {
+			var product = CreateProduct<Config.Store.CharacterProductConfig>("product_" + c.InternalID, 2000 + i);
+			product.Character = c;
+			return product;
+		}).ToList();
 		var weaponPack = CreateProduct<Config.Store.WeaponPackProductConfig>("weapon_pack", 0);
 		weaponPack.Price = 199;
 		weaponPack.PackSize = 3;
@@ -49,10 +57,7 @@ public class MockGameConfigCreator
 			gameEvent.InternalID = "event_" + schedule;
 			gameEvent.TriggerType = TriggerType.LevelStart;
 			gameEvent.Schedule = schedule;
-			var control = new GameObject("GameEvent_" + schedule);
-			// A prefab outlives the scene that is loaded when the config is made.
-			UnityEngine.Object.DontDestroyOnLoad(control);
-			gameEvent.GameEventControl = control.AddComponent<MockGameEventBehaviour>();
+			gameEvent.GameEventControl = CreatePlaceholderPrefab("GameEvent_" + schedule).AddComponent<MockGameEventBehaviour>();
 			return gameEvent;
 		}).ToList();
 		// Assumes AllWeapons begins with Tier1[0], the weapon unlocked above.
@@ -160,6 +165,7 @@ public class MockGameConfigCreator
 					episodeConfig.InternalID = "TestEpisode_" + si + "_" + ei;
 					episodeConfig.Name_BabelID = "episode_" + si + "_" + ei;
 					episodeConfig.Locked = ei > 0;
+					episodeConfig._EpisodeSelectScreenPrefab = CreateEpisodeCoverPrefab("EpisodeCover_" + si + "_" + ei);
 					episodeConfig.Price = ei * 500;
 					// Characters are handed out in order across all series and episodes through
 					// the shared charIndex; once every character has been used, each remaining
@@ -203,11 +209,50 @@ public class MockGameConfigCreator
 		}).ToList();
 	}
 
+	// Placeholder art: each prefab is a blank object under one inactive root held out of every scene.
+	private GameObject _prefabRoot;
+
+	private GameObject CreatePlaceholderPrefab(string name)
+	{
+		if (_prefabRoot == null)
+		{
+			_prefabRoot = new GameObject("MockPrefabs");
+			_prefabRoot.SetActive(false);
+			UnityEngine.Object.DontDestroyOnLoad(_prefabRoot);
+		}
+		return CreateChild(_prefabRoot.transform, name);
+	}
+
+	private static GameObject CreateChild(Transform parent, string name)
+	{
+		var child = new GameObject(name, typeof(RectTransform));
+		child.transform.SetParent(parent, false);
+		return child;
+	}
+
+	private GameObject CreateEpisodeCoverPrefab(string name)
+	{
+		var cover = CreatePlaceholderPrefab(name).AddComponent<UIEpisodeAlbumCoverItem>();
+		cover._animator = cover.gameObject.AddComponent<Animator>();
+		cover._text = CreateChild(cover.transform, "Text");
+		cover._title = CreateChild(cover._text.transform, "Title").AddComponent<TMPro.TextMeshProUGUI>();
+		cover._subtitle = CreateChild(cover._text.transform, "Subtitle").AddComponent<TMPro.TextMeshProUGUI>();
+		cover._forground = CreateChild(cover.transform, "Foreground").AddComponent<UnityEngine.UI.Image>();
+		// The level select button's grandparent is the part shown or hidden with level select.
+		var levelSelect = CreateChild(CreateChild(cover.transform, "LevelSelect").transform, "Frame");
+		cover._levelSelectButton = CreateChild(levelSelect.transform, "Button").AddComponent<UnityEngine.UI.Button>();
+		return cover.gameObject;
+	}
+
 	public List<CharacterConfig> CreateCharacterConfigs(int numCharacters, List<WeaponConfig> weapons)
 	{
 		int weaponIndex = 0;
 		return Enumerable.Range(0, numCharacters).Select((i) => {
 			var config = ScriptableObject.CreateInstance<CharacterConfig>();
+			config.Prefab = CreatePlaceholderPrefab("Character_" + i).AddComponent<CharacterBehaviour>();
+			config.Prefab.CharacterAnimator = config.Prefab.gameObject.AddComponent<Animator>();
+			config.Prefab.Scale = config.Prefab.WeaponParent = config.Prefab.transform;
+			config.AnimatorOverrideController = new AnimatorOverrideController();
 			config.InternalID = "character_" + i;
 			config.Price = 0;
 			config.Name_BabelID = "character_name_" + i;
@@ -240,6 +285,8 @@ public class MockGameConfigCreator
 
 	public List<WeaponConfig> CreateWeapons(GameState.Models.WeaponTier tier, int numWeapons)
 	{
+		var weaponPrefab = CreatePlaceholderPrefab("Weapon_" + tier);
+		weaponPrefab.AddComponent<MeshRenderer>();
 		return Enumerable.Range(0, numWeapons).Select((i) => {
 			var config = ScriptableObject.CreateInstance<WeaponConfig>();
 			// The tier name keeps InternalIDs distinct across tiers, while Name_BabelID repeats
@@ -251,10 +298,8 @@ public class MockGameConfigCreator
 			config.Name_BabelID = "weapon_" + i;
 			config.Locked = true;
 			config.Tier = tier;
+			config.WeaponPrefab = weaponPrefab;
 			config.AnimationPrefabs = new List<GameObject>() { new GameObject("WeaponAnimPrefab1"), new GameObject("WeaponAnimPrefab2")};
-			// The model prefab is an asset: it outlives LoadingScene, where this config is made.
-			config.WeaponPrefab = new GameObject("WeaponPrefab", typeof(MeshRenderer));
-			UnityEngine.Object.DontDestroyOnLoad(config.WeaponPrefab);
 			config.BonusKillAnimations = new List<BonusKillInfo>() {new BonusKillInfo(), new BonusKillInfo()};
 			return config;
 		}).ToList();

@@ -86,7 +86,9 @@ public class PersistenceTests : GameTestBase
             Assert.That(ui.Weapons.All(w => !w.Locked), Is.True);
             var episodes = ui.Series[0].Episodes;
             Assert.That(episodes.SelectMany(e => e.Levels).Any(l => l.Completed), Is.False);
-            Assert.That(episodes.Skip(1).All(e => e.Locked), Is.True);
+            // The development unlock bought every episode the store sells: the reset keeps those purchases, and the
+            // DLC that billing revoked stays locked.
+            Assert.That(episodes.All(e => e.Locked == e.RequiresPurchase), Is.True);
             Assert.That(episodes[0].Levels.Skip(1).All(l => l.Locked), Is.True);
             Assert.That(ui.TotalBodyCount, Is.Zero);
             Assert.That(ui.SelectedCharacter.ID, Is.EqualTo(episodes[0].DefaultCharacter.ID));

@@ -14,7 +14,10 @@ using UnityEngine.EventSystems;
 /// </summary>
 public static class UIWorkflowScene
 {
-    /// <summary>Prefab field name -> the component its copies hold. Tests may add their own before Load.</summary>
+    /// <summary>
+    /// Prefab field name (or "owner field name.prefab field name") -> the component its copies hold. Tests may add
+    /// their own before Load.
+    /// </summary>
     public static readonly Dictionary<string, Type> Prefabs = new Dictionary<string, Type>
     {
         { "_settingsPopupSteamPrefab", typeof(UISettingsPopup) },
@@ -25,7 +28,7 @@ public static class UIWorkflowScene
         { "_unmaskButtonPrefab", typeof(UICharacterSelectUnmaskButton) },
         { "_scrollViewItemPrefab", typeof(UICharacterSelectAlbumCoverItem) },
         { "_cloudSyncCardPrefab", typeof(UICloudSyncCard) },
-        { "_countdownMarkerPrefab", typeof(RectTransform) },
+        { "_countdownMarkerPrefab", typeof(UnityEngine.UI.Image) },
         { "_bloodLustMeterPrefab", typeof(UIBloodLustMeter) },
         { "_lockedEpisodePrefab", typeof(UILockedEpisodePanel) },
         { "_deathMarkerPrefab", typeof(UIDeathMarker) },
@@ -37,17 +40,30 @@ public static class UIWorkflowScene
         { "_weaponSelectTradeItemPrefab", typeof(UIWeaponSelectTradeItem) },
         { "_weaponSelectAlbumCoverItemPrefab", typeof(UIWeaponSelectAlbumCoverItem) },
         { "_weaponGridItemPrefab", typeof(UIWeaponSelectGridItem) },
-        { "UIScrollRectSnap._gridDotPrefab", typeof(UIWeaponSelectAlbumCoverGridDot) },
+        { "_scrollRectSnap._gridDotPrefab", typeof(UILockedAlbumCoverGridDot) },
+        { "_episodeSelectScrollViewScrollRectSnap._gridDotPrefab", typeof(UILockedAlbumCoverGridDot) },
+        { "_weaponSelectScrollViewScrollRectSnap._gridDotPrefab", typeof(UIWeaponSelectAlbumCoverGridDot) },
         { "StreakRoot._prefab", typeof(UIDailyDeathScreen_StreakMark) },
     };
 
-    /// <summary>Prefabs saved inactive: the code activates their copies after setting them up.</summary>
-    public static readonly HashSet<string> InactivePrefabs = new HashSet<string> { "_buyWeaponPackItemPrefab" };
-
-    /// <summary>Field name -> the value the scene gives it, where the declared default would not do.</summary>
+    /// <summary>Inspector values the scene sets that the code cannot do without (field name -> value).</summary>
     public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
     {
         { "_itemCountPerPage", 8 },
+        { "_lockedMessageLocId", "locked <BodyCount>" },
+        { "_maxValue", 1f },
+        { "_snapSpeed", 10f },
+        { "_deathTypeLocID_Water", "death_water" },
+    };
+
+    /// <summary>"Type.field" of components the scene puts on the owner's own object.</summary>
+    public static readonly HashSet<string> OnOwnObject = new HashSet<string> { "UILevelSelectListItem._toggle" };
+
+    /// <summary>"Type.field" -> "ScreenType.field": the scene links the field to that screen's object.</summary>
+    public static readonly Dictionary<string, string> Links = new Dictionary<string, string>
+    {
+        { "UICharacterSelectScreen._episodeScrollRectSnap", "UIEpisodeSelectScreen._episodeSelectScrollViewScrollRectSnap" },
+        { "UILevelSelectScreen._episodeScrollRectSnap", "UIEpisodeSelectScreen._episodeSelectScrollViewScrollRectSnap" },
     };
 
     /// <summary>List field name -> the number of entries the scene gives it, each made as a single field would be.</summary>
@@ -62,9 +78,16 @@ public static class UIWorkflowScene
         { typeof(UIMotherMessageSkipLevelController), typeof(UIMotherMessagePopup) },
     };
 
+    /// <summary>Fields the scene leaves empty, for the code to set.</summary>
+    public static readonly HashSet<string> Unset = new HashSet<string> { "_draggedItem", "_itemToDrag", "UIWeaponSelectDragHandler._dropHandler" };
+
+    /// <summary>Prefabs stored inactive: their spawner initializes a copy, then activates it.</summary>
+    public static readonly HashSet<string> InactivePrefabs = new HashSet<string> { "_buyWeaponPackItemPrefab" };
+
     const int MaxDepth = 4;
     static Dictionary<Type, Component> _shared;
     static GameObject _prefabRoot;
+    static Transform _root;
 
     /// <summary>Loads the scene as the game does after its boot: every object awakes, then one frame runs Start.</summary>
     public static UIManager Load()
@@ -74,16 +97,24 @@ public static class UIWorkflowScene
         _prefabRoot.SetActive(false);
 
         var root = new GameObject("UIWorkflow");
+        _root = root.transform;
         root.SetActive(false);
         Create(typeof(EventSystem), root.transform, "EventSystem", 0);
         Create(typeof(InputManager), root.transform, "InputManager", 0);
         Create(typeof(AudioManagerBehaviour), root.transform, "AudioManager", 0);
         Create(typeof(CameraManager), root.transform, "CameraManager", 0);
+        Create(typeof(CinematicManager), root.transform, "CinematicManager", 0);
         var manager = (UIManager)Create(typeof(UIManager), root.transform, "UIManager", 0);
         manager._canvas.worldCamera = new GameObject("UICamera").AddComponent<Camera>();
         root.SetActive(true);
         EngineLoop.RunFrame();
         return manager;
+    }
+
+    /// <summary>Adds to the loaded scene an object of a type no field names, its fields filled as the scene sets them.</summary>
+    public static T Add<T>() where T : Component
+    {
+        return (T)Create(typeof(T), _root, typeof(T).Name, 0);
     }
 
     /// <summary>The one object of a screen or manager type in the scene.</summary>
@@ -103,7 +134,8 @@ public static class UIWorkflowScene
     static bool IsShared(Type type)
     {
         return typeof(UIPopup).IsAssignableFrom(type) || type == typeof(UIManager) || type == typeof(InputManager)
-            || type == typeof(AudioManagerBehaviour) || type == typeof(CameraManager) || type == typeof(EventSystem);
+            || type == typeof(AudioManagerBehaviour) || type == typeof(CameraManager) || type == typeof(EventSystem)
+            || type == typeof(CinematicManager);
     }
 
     static Component Create(Type type, Transform parent, string name, int depth)
@@ -118,7 +150,7 @@ public static class UIWorkflowScene
         {
             var added = Create(host, parent, name, depth).gameObject.AddComponent(type);
             _shared[type] = added;
-            Fill(added, depth + 1);
+            Fill(added, 1);
             return added;
         }
         var go = new GameObject(name, typeof(RectTransform));
@@ -130,39 +162,32 @@ public static class UIWorkflowScene
         {
             _shared[type] = component;
         }
-        if (IsGameType(type) && depth < MaxDepth)
+        // A screen or manager is filled in full wherever the fields first reach it.
+        if (IsGameType(type) && (depth < MaxDepth || IsShared(type)))
         {
-            Fill(component, depth + 1);
-        }
-        // The pager's pages are the contents of its scroll view.
-        var snap = component as UIScrollRectSnap;
-        if (snap != null && depth < MaxDepth)
-        {
-            snap._contentsRoot = snap._scrollRect.content;
+            Fill(component, IsShared(type) ? 1 : depth + 1);
         }
         var scrollRect = component as UnityEngine.UI.ScrollRect;
         if (scrollRect != null)
         {
-            scrollRect.content = (RectTransform)new GameObject("Content", typeof(RectTransform)).transform;
-            scrollRect.content.SetParent(go.transform);
             scrollRect.viewport = (RectTransform)new GameObject("Viewport", typeof(RectTransform)).transform;
             scrollRect.viewport.SetParent(go.transform);
+            scrollRect.content = (RectTransform)new GameObject("Content", typeof(RectTransform)).transform;
+            scrollRect.content.SetParent(scrollRect.viewport);
+        }
+        // A snapping carousel lays its items out in its scroll view's content.
+        var snap = component as UIScrollRectSnap;
+        if (snap != null && snap._scrollRect != null)
+        {
+            snap._contentsRoot = snap._scrollRect.content;
         }
         return component;
     }
 
     static void Fill(Component component, int depth)
     {
-        _owners.Push(component);
         Fill(component, component.transform, depth);
-        _owners.Pop();
     }
-
-    /// <summary>The components being filled: a part's field of its owner's type refers to that owner.</summary>
-    static readonly Stack<Component> _owners = new Stack<Component>();
-
-    /// <summary>Fields the scene leaves empty, for the code to set.</summary>
-    public static readonly HashSet<string> Unset = new HashSet<string> { "_draggedItem", "_itemToDrag", "UIWeaponSelectDragHandler._dropHandler" };
 
     /// <summary>Sets the inspector fields of a game component, or of a serializable object it holds.</summary>
     static void Fill(object target, Transform parent, int depth)
@@ -176,22 +201,49 @@ public static class UIWorkflowScene
                     continue;
                 }
                 var value = field.GetValue(target);
-                object set;
-                if (Values.TryGetValue(field.Name, out set))
+                object preset;
+                if (Values.TryGetValue(field.Name, out preset))
                 {
-                    field.SetValue(target, set);
+                    field.SetValue(target, preset);
                     continue;
                 }
-                if (value is IList)
+                if (field.FieldType == typeof(string))
                 {
-                    FillList(field, (IList)value, parent, depth);
+                    // Unity loads an unset serialized string as an empty one; an animator parameter is named as its field.
+                    var name = field.Name.StartsWith("_anim") ? field.Name.Substring(field.Name.IndexOf('_', 1) + 1) : "";
+                    field.SetValue(target, value ?? name);
                     continue;
                 }
-                if (value is UnityEngine.Object && (UnityEngine.Object)value != null || value is string || Unset.Contains(field.Name) || Unset.Contains(type.Name + "." + field.Name))
+                var array = value as Array;
+                if (array != null && typeof(UnityEngine.Object).IsAssignableFrom(array.GetType().GetElementType()))
+                {
+                    // The scene fills each slot of a sized array.
+                    for (var i = 0; i < array.Length; i++)
+                    {
+                        if ((UnityEngine.Object)array.GetValue(i) == null)
+                        {
+                            array.SetValue(MakeObject(array.GetType().GetElementType(), field.Name + i, parent, depth), i);
+                        }
+                    }
+                    continue;
+                }
+                int size;
+                var list = value as IList;
+                if (list != null && list.Count == 0 && ListSizes.TryGetValue(field.Name, out size))
+                {
+                    var elementType = list.GetType().GetGenericArguments()[0];
+                    for (var i = 0; i < size; i++)
+                    {
+                        list.Add(elementType.IsEnum ? Enum.GetValues(elementType).GetValue(i) : MakeObject(elementType, field.Name + i, parent, depth));
+                    }
+                    continue;
+                }
+                if (value is UnityEngine.Object && (UnityEngine.Object)value != null || value is IList
+                    || Unset.Contains(field.Name) || Unset.Contains(type.Name + "." + field.Name))
                 {
                     continue;
                 }
-                var made = Make(field, field.FieldType, parent, depth);
+                var made = Make(field, parent, depth);
                 if (made != null)
                 {
                     field.SetValue(target, made);
@@ -200,30 +252,11 @@ public static class UIWorkflowScene
         }
     }
 
-    /// <summary>Fills the empty slots of a sized array, and gives a listed list field its entries.</summary>
-    static void FillList(FieldInfo field, IList list, Transform parent, int depth)
+    static object Make(FieldInfo field, Transform parent, int depth)
     {
-        var elementType = list.GetType().IsArray ? list.GetType().GetElementType() : list.GetType().GetGenericArguments().FirstOrDefault();
-        int size;
-        if (elementType == null || !ListSizes.TryGetValue(field.Name, out size) && !list.GetType().IsArray)
-        {
-            return;
-        }
-        for (var i = 0; i < (list.IsFixedSize ? list.Count : size); i++)
-        {
-            if (list.IsFixedSize && list[i] != null && !list[i].Equals(null))
-            {
-                continue;
-            }
-            var made = elementType.IsEnum ? Enum.GetValues(elementType).GetValue(i) : Make(field, elementType, parent, depth);
-            if (list.IsFixedSize) list[i] = made; else list.Add(made);
-        }
-    }
-
-    static object Make(FieldInfo field, Type type, Transform parent, int depth)
-    {
+        var type = field.FieldType;
         Type prefabComponent;
-        if (Prefabs.TryGetValue(_owners.Peek().GetType().Name + "." + field.Name, out prefabComponent)
+        if (Prefabs.TryGetValue(parent.name + "." + field.Name, out prefabComponent)
             || Prefabs.TryGetValue(field.DeclaringType.Name + "." + field.Name, out prefabComponent) || Prefabs.TryGetValue(field.Name, out prefabComponent))
         {
             var prefab = Create(prefabComponent, _prefabRoot.transform, field.Name, depth);
@@ -233,20 +266,26 @@ public static class UIWorkflowScene
             }
             return type == typeof(GameObject) ? (object)prefab.gameObject : prefab;
         }
+        string link;
+        if (Links.TryGetValue(field.DeclaringType.Name + "." + field.Name, out link))
+        {
+            var screen = Create(type.Assembly.GetType(link.Split('.')[0]), _root, link.Split('.')[0], 0);
+            return screen.GetType().GetField(link.Split('.')[1]).GetValue(screen);
+        }
+        if (OnOwnObject.Contains(field.DeclaringType.Name + "." + field.Name))
+        {
+            return parent.gameObject.GetComponent(type) ?? parent.gameObject.AddComponent(type);
+        }
+        return MakeObject(type, field.Name, parent, depth);
+    }
+
+    static object MakeObject(Type type, string name, Transform parent, int depth)
+    {
         if (type == typeof(GameObject))
         {
-            var go = new GameObject(field.Name, typeof(RectTransform));
+            var go = new GameObject(name, typeof(RectTransform));
             go.transform.SetParent(parent);
             return go;
-        }
-        if (type == typeof(string))
-        {
-            return field.Name;
-        }
-        var owner = _owners.Skip(1).FirstOrDefault(o => type.IsInstanceOfType(o));
-        if (owner != null && !IsShared(type))
-        {
-            return owner;
         }
         if (typeof(Component).IsAssignableFrom(type))
         {
@@ -254,7 +293,10 @@ public static class UIWorkflowScene
             {
                 type = typeof(UIManager).Assembly.GetTypes().SingleOrDefault(t => type.IsAssignableFrom(t) && !t.IsAbstract);
             }
-            return type == null ? null : Create(type, parent, field.Name, depth);
+            // A game component naming the type of the object that holds it refers back to that object.
+            var owner = type != null && IsGameType(type) && !IsShared(type) ? parent.gameObject.GetComponentInParent(type, true) : null;
+            // Past the depth limit a game component would be left unfilled: the field stays empty instead.
+            return owner ?? (type == null || IsGameType(type) && !IsShared(type) && depth >= MaxDepth ? null : Create(type, parent, name, depth));
         }
         if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
         {
