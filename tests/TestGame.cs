@@ -23,6 +23,7 @@ public abstract class GameTestBase
     static void NewProcess()
     {
         EngineLoop.Reset();
+        Rewired.ReInput.Reset();
         UnityEngine.Random.InitState(0);
         GameStateBehaviour.Instance = null;
         GameStateBehaviour.DevelopmentUseOnlyMuthafuckas = null;

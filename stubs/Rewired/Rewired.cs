@@ -72,8 +72,16 @@ namespace Rewired
     {
         public static event Action<ControllerStatusChangedEventArgs> ControllerPreDisconnectEvent;
 
-        public static PlayerHelper players { get; } = new PlayerHelper();
-        public static ControllerHelper controllers { get; } = new ControllerHelper();
+        public static PlayerHelper players { get; private set; } = new PlayerHelper();
+        public static ControllerHelper controllers { get; private set; } = new ControllerHelper();
+
+        // Stand-in only: Rewired as a new run of the program finds it, with no players, controllers or handlers.
+        public static void Reset()
+        {
+            players = new PlayerHelper();
+            controllers = new ControllerHelper();
+            ControllerPreDisconnectEvent = null;
+        }
 
         public class PlayerHelper
         {
