@@ -537,7 +537,7 @@ public class UIBonusKillScreen : UIScreen
 		_missStreak++;
 
 		GameStateBehaviour.Instance.Analytics.MenuInteraction(PopupType.ToString(),
-		AnalyticsClient.AnalyticsClientManager.MenuInteractionType.BonusGame_Hit, _missStreak.ToString());
+		AnalyticsClient.AnalyticsClientManager.MenuInteractionType.BonusGame_Miss, _missStreak.ToString());
 
 		_animator.SetTrigger(_animTrigger_ShowMiss);
 		if (_bonusKillCinematic)

@@ -83,6 +83,7 @@ public class UIBonusKillTests : UITestBase
         TapSlider(true);
         EngineLoop.RunFrames(2);
         TapSlider(false);
+        Assert.That(Logs, Has.Member("UnityAnalytics MenuInteraction: screen=BonusScreen, interaction=BonusGame_Miss, detail=1"));
         Assert.That(_bonus._animator.GetBool(_bonus._animTrigger_MurderMarathonKillCount), Is.False);
         EngineLoop.RunFrames(2);
         TapSlider(false);

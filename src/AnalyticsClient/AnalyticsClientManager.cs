@@ -26,6 +26,7 @@ namespace AnalyticsClient
             RewardReveal_Ok,
             RewardReveal_OkAll,
             BonusGame_Hit,
+            BonusGame_Miss,
             MurderMarathon_Streak,
             DailyDeath_StreakComplete,
             DailyDeath_StreakRewareded,

@@ -17,8 +17,7 @@ namespace GameState.UIModels
     {
         Incomplete,
         PendingCompleted,
-        Completed,
-        Viewed
+        Completed
     }
 
     public interface IViewableUnlock
