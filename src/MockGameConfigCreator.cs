@@ -4,6 +4,7 @@ using System.Linq;
 using Config;
 using GameState.Persistence.Compressors;
 using UnityEngine;
+using Victims;
 
 public class MockGameConfigCreator
 {
@@ -104,7 +105,9 @@ public class MockGameConfigCreator
         {
             InternalID = "daily",
             StreakLength = 13,
-            RandomVictims = new List<VictimConfig>() { new VictimConfig() { InternalID = "FakeVictim" } },
+            LevelDecorationPrefab = CreatePlaceholderPrefab("DailyDecorations").AddComponent<DecorationsBehaviour>(),
+            Floor = CreateFloorConfig(),
+            RandomVictims = new List<VictimConfig>() { CreateVictimConfig("FakeVictim", Gender.Female) },
             SpecialVictims = new List<VictimConfig>(),
             DailyLevelXmlFiles = Enumerable.Range(0, 3).Select((i) => new TextAsset() { name = "daily_" + i }).ToList()
         };
@@ -136,6 +139,12 @@ public class MockGameConfigCreator
 		// Captured by the episode lambda below, so the counter keeps running across series rather
 		// than restarting for each one.
 		int charIndex = 0;
+
+		// Every level shares one floor; every episode the same random victim and the special victim "1" that
+		// level maps may name.
+		var floor = CreateFloorConfig();
+		var randomVictims = new List<VictimConfig>() { CreateVictimConfig("FakeVictim", Gender.Female) };
+		var specialVictims = new List<VictimConfig>() { CreateVictimConfig("1", Gender.Male) };
 
 		System.Func<string, TextAsset> createXml = (n) => {
 			return new TextAsset(){ name = n };
@@ -186,19 +195,15 @@ public class MockGameConfigCreator
 							// different episodes share XML and decoration names.
 							levelConfig.XmlFile = createXml(li.ToString());
 							levelConfig.LevelDecorationPrefab = createDecoPrefab(li.ToString());
+							levelConfig.Floor = floor;
 
 							return levelConfig;
 						}).ToList();
 
 					
 					episodeConfig.DefaultBonusKillCinematics = new List<GameObject>();
-					episodeConfig.RandomVictims = new List<VictimConfig>()
-					{
-						new VictimConfig()
-						{
-							InternalID = "FakeVictim"
-						}
-					};
+					episodeConfig.RandomVictims = randomVictims;
+					episodeConfig.SpecialVictims = specialVictims;
 					return episodeConfig;		
 				})
 				.ToList();
@@ -228,6 +233,81 @@ public class MockGameConfigCreator
 		var child = new GameObject(name, typeof(RectTransform));
 		child.transform.SetParent(parent, false);
 		return child;
+	}
+
+	private static T CreatePart<T>(Component parent, string name) where T : Component
+	{
+		return CreateChild(parent.transform, name).AddComponent<T>();
+	}
+
+	private static Material CreateMaterial(string name)
+	{
+		return new Material((Shader)null) { name = name };
+	}
+
+	public FloorConfig CreateFloorConfig()
+	{
+		var floor = ScriptableObject.CreateInstance<FloorConfig>();
+		floor.TopMaterial = floor.RightEdgeMaterial = floor.BottomEdgeMaterial = CreateMaterial("Floor");
+		return floor;
+	}
+
+	/// <summary>
+	/// A victim with one choice of each part, all blank: a body prefab with every part and renderer (glasses and
+	/// stubble hidden until added), a skin, a face without glasses or stubble, a hairstyle and a full outfit.
+	/// </summary>
+	public VictimConfig CreateVictimConfig(string id, Gender gender)
+	{
+		var config = ScriptableObject.CreateInstance<VictimConfig>();
+		config.InternalID = id;
+		config.Gender = gender;
+		var material = CreateMaterial("Victim_" + id);
+		var body = CreatePlaceholderPrefab("Victim_" + id).AddComponent<VictimSetupBehaviour>();
+		body.gameObject.AddComponent<Animator>();
+		body.gameObject.AddComponent<AnimationBehaviour>();
+		body.gameObject.AddComponent<ShakeObject>();
+		body.Scale = body.transform;
+		var head = body.Head = CreatePart<VictimHeadBehaviour>(body, "Head");
+		head.MeshRenderer = CreatePart<MeshRenderer>(head, "Skin");
+		head.EyesMeshRenderer = CreatePart<MeshRenderer>(head, "Eyes");
+		head.EyebrowsMeshRenderer = CreatePart<MeshRenderer>(head, "Eyebrows");
+		head.MouthMeshRenderer = CreatePart<MeshRenderer>(head, "Mouth");
+		head.GlassesMeshRenderer = CreatePart<MeshRenderer>(head, "Glasses");
+		head.GlassesMeshFilter = head.GlassesMeshRenderer.gameObject.AddComponent<MeshFilter>();
+		head.StubbleMeshRenderer = CreatePart<MeshRenderer>(head, "Stubble");
+		head.GlassesMeshRenderer.gameObject.SetActive(false);
+		head.StubbleMeshRenderer.gameObject.SetActive(false);
+		body.Body = CreatePart<VictimBodyBehaviour>(body, "Body");
+		body.Body.SkinnedMeshRenderer = CreatePart<SkinnedMeshRenderer>(body.Body, "Mesh");
+		body.Body.ShirtDecalMeshRenderer = CreatePart<SkinnedMeshRenderer>(body.Body, "ShirtDecal");
+		body.Hair = CreatePart<VictimHairBehaviour>(body, "Hair");
+		body.Hair.MeshRenderer = CreatePart<MeshRenderer>(body.Hair, "Mesh");
+		body.Hair.MeshFilter = body.Hair.MeshRenderer.gameObject.AddComponent<MeshFilter>();
+		body.LeftArm = CreatePart<VictimArmBehaviour>(body, "LeftArm");
+		body.LeftArm.SkinnedMeshRenderer = CreatePart<SkinnedMeshRenderer>(body.LeftArm, "Mesh");
+		body.RightArm = CreatePart<VictimArmBehaviour>(body, "RightArm");
+		body.RightArm.SkinnedMeshRenderer = CreatePart<SkinnedMeshRenderer>(body.RightArm, "Mesh");
+		body.Legs = CreatePart<VictimLegsBehaviour>(body, "Legs");
+		body.Legs.SkinnedMeshRenderer = CreatePart<SkinnedMeshRenderer>(body.Legs, "Mesh");
+		config.Bodies = new List<VictimSetupBehaviour>() { body };
+		config.SkinMaterials = new List<Material>() { material };
+		config.GutsMaterial = material;
+		var face = ScriptableObject.CreateInstance<FaceConfig>();
+		face.EyeMaterials = face.EyebrowMaterials = face.Mouths = new List<Material>() { material };
+		config.Faces = new List<FaceConfig>() { face };
+		var hairstyle = ScriptableObject.CreateInstance<HairstyleConfig>();
+		hairstyle.Meshes = new List<Mesh>() { new Mesh() { name = "Hair" } };
+		hairstyle.PrimaryMaterials = hairstyle.SecondaryMaterials = new List<Material>() { material };
+		config.Hairstyles = new List<HairstyleConfig>() { hairstyle };
+		var cloth = ScriptableObject.CreateInstance<MaterialConfig>();
+		cloth.Material = material;
+		cloth.Texture = new Texture2D(1, 1);
+		cloth.Color = Color.white;
+		var cloths = new List<MaterialConfig>() { cloth };
+		var outfit = ScriptableObject.CreateInstance<OutfitConfig>();
+		outfit.ShirtOutside = outfit.ShirtInside = outfit.UpperArm = outfit.LowerArm = outfit.UpperLegs = outfit.LowerLegs = outfit.Shoes = cloths;
+		config.Outfits = new List<OutfitConfig>() { outfit };
+		return config;
 	}
 
 	private GameObject CreateEpisodeCoverPrefab(string name)

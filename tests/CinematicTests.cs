@@ -38,18 +38,13 @@ public class CinematicTests : GameTestBase
     }
 
     /// <summary>
-    /// Boots; the config asset gives the episodes' victim (female) its parts (the mock config's victim has none), the
-    /// current character a model, and weapon 1 a model and the kill scene.
+    /// Boots; the config asset gives the current character a model, and weapon 1 a model and the kill scene.
     /// </summary>
     static Cinematic BootWithCast()
     {
         var scene = KillScene();
         Stage.Start();
         var config = StartGameBehaviour.Instance.GameConfig;
-        foreach (var victim in config.Series.SelectMany(s => s.Episodes).SelectMany(e => e.RandomVictims).Distinct())
-        {
-            VictimTests.Dress(victim, false).Gender = Gender.Female;
-        }
         Stage.Live<CinematicManager>();
         config.Characters.First(c => c.InternalID == Game.UIGameModel.CurrentCharacter.ID).Prefab = Stage.Character();
         var weapon = Game.UIGameModel.Weapons[1];

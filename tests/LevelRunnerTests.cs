@@ -47,9 +47,6 @@ static class Stage
         Fill(ui, 2);
         Wake(ui._bloodTransitionCharacterSelectToLevelIntroNoText);
         Wake(ui._levelIntroScreen);
-        // The config asset holds the final-kill settings; the mock config has none (reported).
-        var config = StartGameBehaviour.Instance.GameConfig;
-        config.FinalKillConfig = config.FinalKillConfig ?? ScriptableObject.CreateInstance<Config.FinalKillConfig>();
         return ui;
     }
 

@@ -40,21 +40,16 @@ public class VictimTests : GameTestBase
         return v;
     }
 
-    public static VictimConfig Config(string id, Gender gender, bool bare)
+    /// <summary>
+    /// A victim config with one choice for each part: dressed, in glasses, with hair; or (bare) shirtless with its
+    /// guts showing clothing, barefoot and bald.
+    /// </summary>
+    static VictimConfig Config(string id, Gender gender, bool bare)
     {
         var c = ScriptableObject.CreateInstance<VictimConfig>();
         c.InternalID = id;
         c.Gender = gender;
         c.FinalVictimText_BabelID = "victim_" + id;
-        return Dress(c, bare);
-    }
-
-    /// <summary>
-    /// Gives a victim config one choice for each part: dressed, in glasses, with hair; or (bare) shirtless with its
-    /// guts showing clothing, barefoot and bald.
-    /// </summary>
-    public static VictimConfig Dress(VictimConfig c, bool bare)
-    {
         c.Bodies = L(Body());
         c.SkinMaterials = L(new Material((Shader)null) { name = "Skin", color = Color.yellow });
         c.GutsMaterial = M("Guts");
