@@ -195,7 +195,6 @@ public class UIManager : MonoBehaviour
         _cutsceneMask = 1 << LayerMask.NameToLayer("BloodTransition") | 1 << LayerMask.NameToLayer("CutsceneUI");    //Note: Cutscene UI is a separate layer so that the HUNT catches don't block it.
         _normalMask = 1 << LayerMask.NameToLayer("BloodTransition") | 1 << LayerMask.NameToLayer("CutsceneUI") | 1 << LayerMask.NameToLayer("UI") | 1 << LayerMask.NameToLayer("UICharacter") | 1 << LayerMask.NameToLayer("UIWeapon");
 
-        _camera = _canvas.worldCamera;
         _hasFocus = true;
         _pauseStatus = false;
 

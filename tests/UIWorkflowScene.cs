@@ -105,7 +105,6 @@ public static class UIWorkflowScene
         Create(typeof(CameraManager), root.transform, "CameraManager", 0);
         Create(typeof(CinematicManager), root.transform, "CinematicManager", 0);
         var manager = (UIManager)Create(typeof(UIManager), root.transform, "UIManager", 0);
-        manager._canvas.worldCamera = new GameObject("UICamera").AddComponent<Camera>();
         root.SetActive(true);
         EngineLoop.RunFrame();
         return manager;
