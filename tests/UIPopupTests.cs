@@ -8,17 +8,10 @@ using UnityEngine.UI;
 using Msg = UIMotherMessagePopup.Message;
 
 /// <summary>The game booted and UIWorkflow loaded; the player acts through buttons, input actions and taps.</summary>
-public abstract class UIWorkflowTestBase : GameTestBase
+public abstract class UIWorkflowTestBase : UITestBase
 {
-    protected UIManager UI;
-
-    protected void LoadUI()
-    {
-        Boot();
-        UI = UIWorkflowScene.Load();
-    }
-
-    protected static void Press(InputManager.Action action)
+    /// <summary>The action's press event, handled at once (no frame runs).</summary>
+    protected static void PressNow(InputManager.Action action)
     {
         Rewired.ReInput.players.GetPlayer(0).RaiseButtonPressed(action.ToString());
     }
@@ -104,14 +97,14 @@ public class UIPopupTests : UIWorkflowTestBase
         Assert.That(popup._cancelButton.gameObject.activeSelf, Is.True);
 
         // Cancel answers the question only; the next message takes its place and waits for its own answer.
-        Press(InputManager.Action.Cancel);
+        PressNow(InputManager.Action.Cancel);
         Assert.That(dismissed, Is.EqualTo(new[] { "ask:CancelClicked" }));
         popup.AnimationEvent_RevealNextMessage();
         Assert.That(popup._motherMessageText.text, Is.EqualTo("tell"));
         Assert.That(popup._cancelButton.gameObject.activeSelf, Is.False);
 
         // On an Ok-only message Cancel confirms; with nothing left, the popup plays its dismiss.
-        Press(InputManager.Action.Cancel);
+        PressNow(InputManager.Action.Cancel);
         Assert.That(dismissed.Last(), Is.EqualTo("tell:ConfirmClicked"));
         Assert.That(popup.IsMessageQueued(), Is.False);
         popup.AnimationEvent_DismissMessageComplete();
@@ -119,7 +112,7 @@ public class UIPopupTests : UIWorkflowTestBase
 
         popup.QueueMessage("wait", UIMotherMessagePopup.Emote.Sleepy, 0.5f, UIMotherMessagePopup.Emote.Worried, false, record);
         EngineLoop.RunFrames(20);
-        Press(InputManager.Action.Confirm);
+        PressNow(InputManager.Action.Confirm);
         Assert.That(dismissed.Last(), Is.EqualTo("tell:ConfirmClicked"), "a timer message has no button to press");
         EngineLoop.RunFrames(20);
         Assert.That(dismissed.Last(), Is.EqualTo("wait:Timeout"));
@@ -137,7 +130,7 @@ public class UIPopupTests : UIWorkflowTestBase
 
         for (var round = 0; round < 2; round++)
         {
-            Press(InputManager.Action.Gameplay_MotherHelp);
+            PressNow(InputManager.Action.Gameplay_MotherHelp);
             EngineLoop.RunFrame();
             mother.AnimationEvent_RevealNextMessage();
             Reach(mother._animator_Popup, "Revealed_Idle");
@@ -166,7 +159,7 @@ public class UIPopupTests : UIWorkflowTestBase
         Assert.That(popup._message.text, Is.EqualTo(popup._resetProgressMessage));
         Assert.That(popup._cancelButton.gameObject.activeSelf, Is.True);
 
-        Press(InputManager.Action.Cancel);
+        PressNow(InputManager.Action.Cancel);
         EngineLoop.RunFrames(2);
         Assert.That(popup.IsEnabled(), Is.False);
         Assert.That(Game.UIGameModel.GetFlag("played"), Is.True);
@@ -180,7 +173,7 @@ public class UIPopupTests : UIWorkflowTestBase
 
         popup.ShowInAppPurchasingInactive();
         Assert.That(popup._cancelButton.gameObject.activeSelf, Is.False);
-        Press(InputManager.Action.Confirm);
+        PressNow(InputManager.Action.Confirm);
         EngineLoop.RunFrame();
         Assert.That(popup.IsEnabled(), Is.False);
     }
@@ -282,7 +275,7 @@ public class UIPopupTests : UIWorkflowTestBase
         Assert.That(popup._message.text, Is.EqualTo(popup._controllerDisconnectedMessage));
 
         UI._genericPopup.ShowInAppPurchasingInactive();
-        Press(InputManager.Action.Confirm);
+        PressNow(InputManager.Action.Confirm);
         Assert.That(UI._genericPopup.IsEnabled(), Is.True, "the notice takes the input first");
 
         popup._confirmButton.onClick.Invoke();
@@ -302,12 +295,12 @@ public class UIPopupTests : UIWorkflowTestBase
         Assert.That(screen._timesPlayedValue.text, Is.EqualTo("1"));
         Assert.That(screen._overallKillsValue.text, Is.EqualTo("3"));
 
-        Press(InputManager.Action.Cancel);
+        PressNow(InputManager.Action.Cancel);
         Assert.That(UI.ActiveScreen, Is.SameAs(UI._titleScreen));
         screen.Show();
-        Press(InputManager.Action.Confirm);
+        PressNow(InputManager.Action.Confirm);
         Assert.That(UI._ratingSelectPopup.IsEnabled(), Is.True);
-        Press(InputManager.Action.Confirm);
+        PressNow(InputManager.Action.Confirm);
         Assert.That(UI.IsBloodTransitionActive(), Is.False, "the rating popup holds the press");
         UI._ratingSelectPopup._rButton.onClick.Invoke();
         Assert.That(UI.IsBloodTransitionActive(), Is.True);
@@ -327,7 +320,7 @@ public class UIPopupTests : UIWorkflowTestBase
         UI._frontendPlayButton.onClick.Invoke();
         Assert.That(UI.ActiveScreen, Is.SameAs(UI._characterSelectScreen));
         screen.ShowFromTitleScreen();
-        Press(InputManager.Action.Cancel);
+        PressNow(InputManager.Action.Cancel);
         Assert.That(UI.ActiveScreen, Is.SameAs(UI._titleScreen));
 
         // Today's level won: back on the screen, the first mark plays its completion.

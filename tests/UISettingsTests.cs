@@ -46,7 +46,7 @@ public class UISettingsTests : UIWorkflowTestBase
         Assert.That(settings.GoreOn.Value, Is.False);
         Assert.That(Screen.width + QualitySettings.GetQualityLevel(), Is.EqualTo(1920 + _quality), "changes wait for the popup to close");
 
-        Press(InputManager.Action.Cancel);
+        PressNow(InputManager.Action.Cancel);
         EngineLoop.RunFrames(2);
         Assert.That(popup.IsEnabled(), Is.False);
         Assert.That(Screen.width, Is.EqualTo(1280));
@@ -66,12 +66,12 @@ public class UISettingsTests : UIWorkflowTestBase
         var popup = UI._settingsPopup;
         UI.ShowSettingsPopup();
         Assert.That(popup._videoPage.activeSelf, Is.True);
-        Press(InputManager.Action.Navigate_TabLeft);
+        PressNow(InputManager.Action.Navigate_TabLeft);
         Assert.That(popup._videoPage.activeSelf, Is.True);
         popup._gameTabButton.onClick.Invoke();
-        Press(InputManager.Action.Navigate_TabRight);
+        PressNow(InputManager.Action.Navigate_TabRight);
         Assert.That(popup._gamePage.activeSelf, Is.True);
-        Press(InputManager.Action.Navigate_TabLeft);
+        PressNow(InputManager.Action.Navigate_TabLeft);
         Assert.That(popup._audioPage.activeSelf && !popup._gamePage.activeSelf, Is.True);
 
         popup._bonusCodeButton.onClick.Invoke();
