@@ -84,6 +84,9 @@ public static class UIWorkflowScene
     /// <summary>Prefabs stored inactive: their spawner initializes a copy, then activates it.</summary>
     public static readonly HashSet<string> InactivePrefabs = new HashSet<string> { "_buyWeaponPackItemPrefab" };
 
+    /// <summary>Non-popup types the scene keeps hidden until their code shows them.</summary>
+    public static readonly HashSet<Type> Hidden = new HashSet<Type> { typeof(UICloudSyncPopup), typeof(UICloudSyncConfirmPopup) };
+
     const int MaxDepth = 4;
     static Dictionary<Type, Component> _shared;
     static GameObject _prefabRoot;
@@ -155,7 +158,7 @@ public static class UIWorkflowScene
         var go = new GameObject(name, typeof(RectTransform));
         go.transform.SetParent(parent);
         // The screens and popups are kept inactive in the scene until UIManager shows them.
-        go.SetActive(!typeof(UIPopup).IsAssignableFrom(type));
+        go.SetActive(!typeof(UIPopup).IsAssignableFrom(type) && !Hidden.Contains(type));
         var component = type == typeof(Transform) ? go.transform : go.GetComponent(type) ?? go.AddComponent(type);
         if (IsShared(type))
         {

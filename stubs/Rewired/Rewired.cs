@@ -1,7 +1,8 @@
 // Stand-in for Rewired (input): no controller is attached and nothing fires on its own; input event delegates are
-// stored, and the stand-in-only Simulate*/Raise* members let a test connect a joystick or press an action.
+// stored, and the stand-in-only Simulate*/Raise* members let a test connect a joystick or press an action or button.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace Rewired
 {
@@ -54,10 +55,23 @@ namespace Rewired
         public int id { get; private set; }
         public ControllerType type { get; private set; }
 
-        // No device: no button ever goes down.
+        internal int _buttonDownFrame = -1;
+
+        // No device: no button goes down unless a test presses one.
         public bool GetAnyButtonDown()
         {
-            return false;
+            return _buttonDownFrame == Time.frameCount;
+        }
+
+        // Stand-in only: a button of the controller goes down for one frame, this one if inside a frame, else the next.
+        public void SimulateAnyButtonDown()
+        {
+            _buttonDownFrame = PressFrame();
+        }
+
+        internal static int PressFrame()
+        {
+            return EngineLoop.inFrame ? Time.frameCount : Time.frameCount + 1;
         }
     }
 
@@ -149,6 +163,8 @@ namespace Rewired
         }
 
         private readonly List<InputEventDelegate> _delegates = new List<InputEventDelegate>();
+        // Action name -> the frame its button went down in.
+        private readonly Dictionary<string, int> _pressFrames = new Dictionary<string, int>();
 
         internal Player()
         {
@@ -191,10 +207,18 @@ namespace Rewired
                 return _controllers.Exists(c => c.type == controllerType && c.id == controllerId);
             }
 
-            // No controller is ever used, so there is none.
+            // The assigned controller whose button went down last; none before a press.
             public Controller GetLastActiveController()
             {
-                return null;
+                Controller last = null;
+                foreach (Controller controller in _controllers)
+                {
+                    if (controller._buttonDownFrame >= 0 && (last == null || controller._buttonDownFrame > last._buttonDownFrame))
+                    {
+                        last = controller;
+                    }
+                }
+                return last;
             }
         }
 
@@ -210,12 +234,14 @@ namespace Rewired
 
         public bool GetButtonDown(string actionName)
         {
-            return false;
+            int frame;
+            return _pressFrames.TryGetValue(actionName, out frame) && frame == Time.frameCount;
         }
 
+        // A press counts as the first repeat; the stand-in holds no button longer than a frame.
         public bool GetButtonRepeating(string actionName)
         {
-            return false;
+            return GetButtonDown(actionName);
         }
 
         public float GetAxis(string actionName)
@@ -223,9 +249,11 @@ namespace Rewired
             return 0f;
         }
 
-        // Stand-in only: the action's button goes down; the delegates registered for it with ButtonJustPressed run.
+        // Stand-in only: the action's button goes down; the delegates registered for it with ButtonJustPressed run, and
+        // GetButtonDown/GetButtonRepeating answer true for one frame (this one if inside a frame, else the next).
         public void RaiseButtonPressed(string actionName)
         {
+            _pressFrames[actionName] = Controller.PressFrame();
             foreach (InputEventDelegate d in _delegates.ToArray())
             {
                 if (d.actionName == actionName && d.eventType == InputActionEventType.ButtonJustPressed)
