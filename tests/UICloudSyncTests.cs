@@ -37,8 +37,8 @@ public class UICloudSyncTests : UIWorkflowTestBase
         int ok = 0, cancel = 0;
         confirm.ShowGeneric(popup._locaId_OverwriteLocal, popup._locId_Ok, null, () => ok++, () => cancel++);
         Assert.That(confirm._cancelButton.gameObject.activeSelf || confirm._cancelButtonController.gameObject.activeSelf, Is.False);
-        Press(InputManager.Action.Confirm);
-        Press(InputManager.Action.Confirm);
+        PressNow(InputManager.Action.Confirm);
+        PressNow(InputManager.Action.Confirm);
         Assert.That(ok + " " + cancel + " " + confirm.gameObject.activeSelf, Is.EqualTo("1 0 False"));
         confirm.ShowGeneric(popup._locaId_OverwriteLocal, popup._locId_Ok, popup._locId_Nothanks, () => ok++, () => cancel++);
         Assert.That(confirm._cancelButton.gameObject.activeSelf, Is.True);
