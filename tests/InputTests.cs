@@ -36,6 +36,21 @@ public class BoardTests : GameTestBase
         RunFrames(7);
     }
 
+    /// <summary>The player's input on the board, the first level started and control handed to the player.</summary>
+    static HandleInputBehaviour StartWithInput(ActorBehaviour player)
+    {
+        var input = player.gameObject.AddComponent<HandleInputBehaviour>();
+        input.MovementArrow = new GameObject("Arrow");
+        input._movementArrowAnimator = input.MovementArrow.AddComponent<Animator>();
+        Game.LevelRunner.SetLevel(Game.UIGameModel.Series[0].Episodes[0].Levels[0]);
+        Game.LevelRunner.StartPlay();
+        RunFrame();
+        // The board hands control to the player once the level is set up.
+        input.CanMove = true;
+        input.IgnoreInput = false;
+        return input;
+    }
+
     static string At(params ActorBehaviour[] actors)
     {
         return string.Join(" ", actors.Select(a => a.LogicalGridX + "," + a.LogicalGridY));
@@ -54,15 +69,7 @@ public class BoardTests : GameTestBase
         var player = map.NewActor(0, 0, ActorType.Crewman, true);
         var victim = map.NewActor(2, 0, ActorType.Victim1, false);
         map.NewActor(2, 2, ActorType.Cat, false);
-        var input = player.gameObject.AddComponent<HandleInputBehaviour>();
-        input.MovementArrow = new GameObject("Arrow");
-        input._movementArrowAnimator = input.MovementArrow.AddComponent<Animator>();
-        Game.LevelRunner.SetLevel(Game.UIGameModel.Series[0].Episodes[0].Levels[0]);
-        Game.LevelRunner.StartPlay();
-        RunFrame();
-        // The board hands control to the player once the level is set up.
-        input.CanMove = true;
-        input.IgnoreInput = false;
+        var input = StartWithInput(player);
 
         // Right: a step, then a bump into the victim ends the turn.
         Swipe(60, 10);
@@ -167,6 +174,25 @@ public class BoardTests : GameTestBase
         Assert.That(level.enabled && characters.enabled, Is.True);
         level.gameObject.SetActive(false);
         Assert.That(uiCamera.clearFlags, Is.EqualTo(CameraClearFlags.SolidColor));
+        Stage.AssertNoErrors();
+    }
+
+    [Test]
+    public void AKeyMoveOnTheBoardMovesThePlayerOneTile()
+    {
+        Stage.Start();
+        Stage.Live<InputManager>();
+        Stage.Live<CinematicManager>();
+        Stage.Live<SolutionPlayerBehaviour>();
+        Stage.Live<RewindBehaviour>();
+        var map = Stage.Board(3, 1);
+        map.TurnsLeft = 5;
+        var player = map.NewActor(0, 0, ActorType.Crewman, true);
+        StartWithInput(player);
+
+        Rewired.ReInput.players.GetPlayer(0).RaiseButtonPressed(InputManager.Action.Gameplay_MoveRight.ToString());
+        RunFrames(7);
+        Assert.That(At(player), Is.EqualTo("1,0"));
         Stage.AssertNoErrors();
     }
 }

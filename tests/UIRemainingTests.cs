@@ -76,32 +76,3 @@ public class UIRemainingTests : UITestBase
         Assert.That(source.pitch, Is.InRange(1.1f, 1.2f));
     }
 }
-
-public class BoardKeyTests : GameTestBase
-{
-    [Test]
-    public void AKeyMoveOnTheBoardMovesThePlayerOneTile()
-    {
-        Stage.Start();
-        Stage.Live<InputManager>();
-        Stage.Live<CinematicManager>();
-        Stage.Live<SolutionPlayerBehaviour>();
-        Stage.Live<RewindBehaviour>();
-        var map = Stage.Board(3, 1);
-        map.TurnsLeft = 5;
-        var player = map.NewActor(0, 0, ActorType.Crewman, true);
-        var input = player.gameObject.AddComponent<HandleInputBehaviour>();
-        input.MovementArrow = new GameObject("Arrow");
-        input._movementArrowAnimator = input.MovementArrow.AddComponent<Animator>();
-        Game.LevelRunner.SetLevel(Game.UIGameModel.Series[0].Episodes[0].Levels[0]);
-        Game.LevelRunner.StartPlay();
-        RunFrame();
-        input.CanMove = true;
-        input.IgnoreInput = false;
-
-        ReInput.players.GetPlayer(0).RaiseButtonPressed(InputManager.Action.Gameplay_MoveRight.ToString());
-        RunFrames(7);
-        Assert.That(player.LogicalGridX + "," + player.LogicalGridY, Is.EqualTo("1,0"));
-        Stage.AssertNoErrors();
-    }
-}
