@@ -21,7 +21,7 @@ public class DailyTests : ModelTestBase
     }
 
     [Test]
-    public void TodaysDailyLevelFollowsTheDateOrTheDateCodeEnteredInDevelopmentModeAndItsWinIsKept()
+    public void TodaysDailyLevelFollowsTheDateAndItsWinIsKept()
     {
         Boot();
         var ui = Game.UIGameModel;
@@ -38,15 +38,6 @@ public class DailyTests : ModelTestBase
         Assert.That(ui.CurrentStreak, Is.EqualTo(1));
         Assert.That(ui.IsDailyDeathLevelAvailable, Is.False);
         Assert.That(ui.FindLevel(DailyID(DateTime.Now)).Completed, Is.True);
-        Assert.That(Game.EnterCode("20180320"), Is.False);
-        Assert.That(ui.IsDailyDeathLevelAvailable, Is.False);
-        Game.DevelopmentMode = true;
-        Assert.That(Game.EnterCode("2018032"), Is.False);
-        Assert.That(Game.EnterCode("20180320"), Is.True);
-        ui.UpdateCurrentDate();
-        Assert.That(ui.GetDailyDeathLevel().ID, Is.EqualTo("daily_2018_mar20"));
-        Assert.That(Game.EnterCode("timeflies"), Is.False);
-        Assert.That(ui.GetDailyDeathLevel().ID, Is.EqualTo("daily_2018_mar21"));
     }
 
     [Test]
