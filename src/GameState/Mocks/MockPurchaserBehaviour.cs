@@ -3,11 +3,12 @@ using UnityEngine;
 namespace GameState.Mocks
 {
     /// <summary>
-    /// Inspector switch for MockPurchaser, placed on the GameStateBehaviour's object. Purchases
-    /// fail unless PurchasesSucceed is set.
+    /// MockPurchaser's store, placed on the GameStateBehaviour's object. Purchases fail unless a
+    /// test's own code sets PurchasesSucceed; the scene cannot serialise it.
     /// </summary>
     public class MockPurchaserBehaviour : MonoBehaviour
     {
+        [System.NonSerialized]
         public bool PurchasesSucceed;
     }
 }
