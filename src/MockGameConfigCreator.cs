@@ -4,6 +4,8 @@ using System.Linq;
 using Config;
 using GameState.Persistence.Compressors;
 using UnityEngine;
+using UnityEngine.Playables;
+using UnityEngine.Timeline;
 using Victims;
 
 public class MockGameConfigCreator
@@ -23,9 +25,9 @@ public class MockGameConfigCreator
         gameConfig.Daily = CreateDailyConfig();
         gameConfig.Store = CreateStoreConfig();
 		gameConfig.FinalKillConfig = ScriptableObject.CreateInstance<FinalKillConfig>();
-		// The store sells every locked episode, every character that comes with no episode and a
-		// weapon pack; the last episode and the last character need the purchase. A recipe trades three Tier1 weapons for a Tier2 one, and the last
-		// level has one event of each schedule.
+		// The store sells every locked episode and every character that comes with no episode; the
+		// last episode and the last character need the purchase. A recipe trades three Tier1 weapons
+		// for a Tier2 one, and the last level has one event of each schedule.
 		var episodes = gameConfig.Series[0].Episodes;
 		episodes[episodes.Count - 1].RequiresPurchase = true;
 		gameConfig.Characters[gameConfig.Characters.Count - 1].RequiresPurchase = true;
@@ -35,25 +37,23 @@ public class MockGameConfigCreator
 			product.Episode = e;
 			return product;
 		}).ToList();
-		gameConfig.Store.StandaloneCharactersForSale = gameConfig.Characters.Where(c => allEpisodes.All(e => e.DefaultCharacter != c)).Select((c, i) => {
+		var standaloneCharacters = gameConfig.Characters.Where(c => allEpisodes.All(e => e.DefaultCharacter != c));
+		gameConfig.Store.StandaloneCharactersForSale = standaloneCharacters.Select((c, i) => {
 			var product = CreateProduct<Config.Store.CharacterProductConfig>("product_" + c.InternalID, 2000 + i);
 			product.Character = c;
 			return product;
 		}).ToList();
-		var weaponPack = CreateProduct<Config.Store.WeaponPackProductConfig>("weapon_pack", 0);
-		weaponPack.Price = 199;
-		weaponPack.PackSize = 3;
-		weaponPack.NumGuaranteedTier2 = 1;
-		weaponPack.PercentChanceTier2 = 20;
-		weaponPack.PercentChanceTier3 = 5;
-		gameConfig.Store.WeaponPacksForSale = new List<Config.Store.WeaponPackProductConfig>() { weaponPack };
 		var tier1 = gameConfig.WeaponList.Tier1;
 		gameConfig.Loot.WeaponTradeRecipes = new List<WeaponTradeRecipeConfig>()
 		{
-			new WeaponTradeRecipeConfig() { Weapon1 = tier1[20], Weapon2 = tier1[21], Weapon3 = tier1[22], Prize = gameConfig.WeaponList.Tier2[0] }
+			new WeaponTradeRecipeConfig()
+			{
+				Weapon1 = tier1[20], Weapon2 = tier1[21], Weapon3 = tier1[22], Prize = gameConfig.WeaponList.Tier2[0]
+			}
 		};
 		var lastLevels = episodes[episodes.Count - 1].Levels;
-		lastLevels[lastLevels.Count - 1].LevelEvents = new[] { GameEventSchedule.Once, GameEventSchedule.OneTimeEver }.Select((schedule) => {
+		var schedules = new[] { GameEventSchedule.Once, GameEventSchedule.OneTimeEver };
+		lastLevels[lastLevels.Count - 1].LevelEvents = schedules.Select((schedule) => {
 			var gameEvent = ScriptableObject.CreateInstance<GameEventConfig>();
 			gameEvent.InternalID = "event_" + schedule;
 			gameEvent.TriggerType = TriggerType.LevelStart;
@@ -94,6 +94,9 @@ public class MockGameConfigCreator
         lootConfig.CurrencyRollsOver = false;
         lootConfig.GrindAmountPerKill = 1;
         lootConfig.GrindMultipleModifier = 2;
+        lootConfig.GrindDifficultyModifier = 0.9f;
+        lootConfig.GrindOneEasyHitChance = 0.25f;
+        lootConfig.GrindOneEasyHitMinRoundsBeforeActive = 3;
         lootConfig.DailyLootDropSize = 5;
         lootConfig.DailyGuaranteedGold = 1;
         return lootConfig;
@@ -118,6 +121,14 @@ public class MockGameConfigCreator
 	{
 		var storeConfig = ScriptableObject.CreateInstance<Config.Store.StoreConfig>();
         storeConfig.InternalID = "test_store";
+		// One weapon pack, which the store's weapon pack popup needs.
+		var weaponPack = CreateProduct<Config.Store.WeaponPackProductConfig>("weapon_pack", 0);
+		weaponPack.Price = 199;
+		weaponPack.PackSize = 3;
+		weaponPack.NumGuaranteedTier2 = 1;
+		weaponPack.PercentChanceTier2 = 20;
+		weaponPack.PercentChanceTier3 = 5;
+		storeConfig.WeaponPacksForSale = new List<Config.Store.WeaponPackProductConfig>() { weaponPack };
         return storeConfig;
 	}
 
@@ -158,8 +169,8 @@ public class MockGameConfigCreator
 			var seriesConfig = ScriptableObject.CreateInstance<SeriesConfig>();
 			seriesConfig.InternalID = "TestSeries_" + si;
 			seriesConfig.Name_BabelID = "series_" + si;
-			// Only the first series, first episode of each series and first level of each episode
-			// start unlocked. Prices grow with the index: series 2 costs 2000, episode 3 costs
+			// Only the first series, first episode of each series and first level of each unlocked
+			// episode start unlocked. Prices grow with the index: series 2 costs 2000, episode 3 costs
 			// 1500.
 			seriesConfig.Locked = si > 0;
 			seriesConfig.Price = si * 1000;
@@ -189,7 +200,7 @@ public class MockGameConfigCreator
 							levelConfig.InternalID = "TestLevel_" + si + "_" + ei + "_" + li;
 							levelConfig.Name_BabelID = "level_" + si + "_" + ei + "_" + li;
 							levelConfig.Difficulty = LevelDifficulty.Medium;
-							levelConfig.Locked = li > 0;
+							levelConfig.Locked = li > 0 || episodeConfig.Locked;
 							levelConfig.Price = 0;
 							// Names come only from the level index, so levels at the same index in
 							// different episodes share XML and decoration names.
@@ -261,6 +272,7 @@ public class MockGameConfigCreator
 		var config = ScriptableObject.CreateInstance<VictimConfig>();
 		config.InternalID = id;
 		config.Gender = gender;
+		config.FinalVictimText_BabelID = "";
 		var material = CreateMaterial("Victim_" + id);
 		var body = CreatePlaceholderPrefab("Victim_" + id).AddComponent<VictimSetupBehaviour>();
 		body.gameObject.AddComponent<Animator>();
@@ -305,12 +317,13 @@ public class MockGameConfigCreator
 		cloth.Color = Color.white;
 		var cloths = new List<MaterialConfig>() { cloth };
 		var outfit = ScriptableObject.CreateInstance<OutfitConfig>();
-		outfit.ShirtOutside = outfit.ShirtInside = outfit.UpperArm = outfit.LowerArm = outfit.UpperLegs = outfit.LowerLegs = outfit.Shoes = cloths;
+		outfit.ShirtOutside = outfit.ShirtInside = outfit.UpperArm = outfit.LowerArm = cloths;
+		outfit.UpperLegs = outfit.LowerLegs = outfit.Shoes = cloths;
 		config.Outfits = new List<OutfitConfig>() { outfit };
 		return config;
 	}
 
-	private GameObject CreateEpisodeCoverPrefab(string name)
+	public GameObject CreateEpisodeCoverPrefab(string name)
 	{
 		var cover = CreatePlaceholderPrefab(name).AddComponent<UIEpisodeAlbumCoverItem>();
 		cover._animator = cover.gameObject.AddComponent<Animator>();
@@ -322,6 +335,43 @@ public class MockGameConfigCreator
 		var levelSelect = CreateChild(CreateChild(cover.transform, "LevelSelect").transform, "Frame");
 		cover._levelSelectButton = CreateChild(levelSelect.transform, "Button").AddComponent<UnityEngine.UI.Button>();
 		return cover.gameObject;
+	}
+
+	private static PlayableDirector CreateDirector(Component parent, string name)
+	{
+		var director = CreatePart<PlayableDirector>(parent, name);
+		director.playableAsset = ScriptableObject.CreateInstance<TimelineAsset>();
+		return director;
+	}
+
+	/// <summary>
+	/// A level kill scene: an empty timeline, a root for the character and one for the victim, and a weapon anchor.
+	/// </summary>
+	private GameObject CreateKillScenePrefab(string name)
+	{
+		var scene = CreatePlaceholderPrefab(name).AddComponent<Cinematic>();
+		scene._playableDirector = CreateDirector(scene, "Timeline");
+		scene._jasonRoot = CreateChild(scene.transform, "JasonRoot");
+		scene._victimRoot = CreateChild(scene.transform, "VictimRoot");
+		CreateChild(scene.transform, "WeaponAnchor").tag = "weapon";
+		return scene.gameObject;
+	}
+
+	/// <summary>
+	/// A bonus kill scene: empty idle, hit and miss timelines, a stand-in character holding a weapon anchor and a
+	/// stand-in victim, both replaced when it plays.
+	/// </summary>
+	private GameObject CreateBonusKillPrefab(string name)
+	{
+		var scene = CreatePlaceholderPrefab(name).AddComponent<BonusKillCinematic>();
+		scene._idle = CreateDirector(scene, "Idle");
+		scene._hit = CreateDirector(scene, "Hit");
+		scene._miss = CreateDirector(scene, "Miss");
+		scene._animate = CreateChild(scene.transform, "Animate");
+		scene._defaultJason = CreateChild(scene.transform, "Jason");
+		CreateChild(scene._defaultJason.transform, "WeaponAnchor").tag = "weapon";
+		scene._defaultVictim = CreateChild(scene._animate.transform, "Victim");
+		return scene.gameObject;
 	}
 
 	public List<CharacterConfig> CreateCharacterConfigs(int numCharacters, List<WeaponConfig> weapons)
@@ -367,6 +417,8 @@ public class MockGameConfigCreator
 	{
 		var weaponPrefab = CreatePlaceholderPrefab("Weapon_" + tier);
 		weaponPrefab.AddComponent<MeshRenderer>();
+		var killScenes = new List<GameObject>() { CreateKillScenePrefab("KillScene_" + tier) };
+		var bonusKill = new BonusKillInfo() { Prefab = CreateBonusKillPrefab("BonusKill_" + tier) };
 		return Enumerable.Range(0, numWeapons).Select((i) => {
 			var config = ScriptableObject.CreateInstance<WeaponConfig>();
 			// The tier name keeps InternalIDs distinct across tiers, while Name_BabelID repeats
@@ -379,8 +431,8 @@ public class MockGameConfigCreator
 			config.Locked = true;
 			config.Tier = tier;
 			config.WeaponPrefab = weaponPrefab;
-			config.AnimationPrefabs = new List<GameObject>() { new GameObject("WeaponAnimPrefab1"), new GameObject("WeaponAnimPrefab2")};
-			config.BonusKillAnimations = new List<BonusKillInfo>() {new BonusKillInfo(), new BonusKillInfo()};
+			config.AnimationPrefabs = killScenes;
+			config.BonusKillAnimations = new List<BonusKillInfo>() { bonusKill };
 			return config;
 		}).ToList();
 	}

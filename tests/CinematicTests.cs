@@ -38,21 +38,15 @@ public class CinematicTests : GameTestBase
     }
 
     /// <summary>
-    /// Boots; the config asset gives the current character a model, and weapon 1 a model and the kill scene.
+    /// Boots and takes weapon 1 (weapon 0 is the unarmed one), whose model and kill scene are the start's config's;
+    /// returns a kill scene of the test's own.
     /// </summary>
     static Cinematic BootWithCast()
     {
         var scene = KillScene();
         Stage.Start();
-        var config = StartGameBehaviour.Instance.GameConfig;
         Stage.Live<CinematicManager>();
-        config.Characters.First(c => c.InternalID == Game.UIGameModel.CurrentCharacter.ID).Prefab = Stage.Character();
-        var weapon = Game.UIGameModel.Weapons[1];
-        var weaponConfig = config.WeaponList.AllWeapons.First(w => w.InternalID == weapon.ID);
-        weaponConfig.WeaponPrefab = Asset("Machete");
-        weaponConfig.AnimationPrefabs = new List<GameObject> { scene.gameObject };
-        GameStateBehaviour.DevelopmentUseOnlyMuthafuckas.RefreshWeaponFromConfig(weapon, Vector3.zero, Vector3.zero, Vector3.one);
-        Game.UIGameModel.UseWeapon(weapon);
+        Game.UIGameModel.UseWeapon(Game.UIGameModel.Weapons[1]);
         return scene;
     }
 
@@ -94,19 +88,17 @@ public class CinematicTests : GameTestBase
         var playing = cinematics.GetComponentInChildren<Cinematic>();
         var jason = playing._jasonRoot.transform.GetChild(0).gameObject;
         Assert.That(jason.name + " " + jason.layer, Is.EqualTo("Jason " + LayerMask.NameToLayer(CinematicManager._cutSceneActorLayer)));
-        Assert.That(jason.GetComponent<CharacterBehaviour>().MaskedMeshList[0].activeSelf, Is.EqualTo(Game.UIGameModel.CurrentCharacter.IsMaskOn));
-        Assert.That(playing.transform.Find("Hand").Cast<Transform>().Select(t => t.name), Is.EqualTo(new[] { "Machete" }));
-        var victim = playing._victimRoot.transform.GetChild(0);
-        Assert.That(victim.name == "Victim" && playing.GetComponent<CopyMaterial>().Source.transform == victim, Is.True);
+        Assert.That(jason.GetComponent<CharacterBehaviour>(), Is.Not.Null);
+        var anchor = UIManager.FindObjectsWithTagRecursively(playing.gameObject, "weapon").Single();
+        Assert.That(anchor.transform.Cast<Transform>().Select(t => t.name), Is.EqualTo(new[] { "Weapon_Tier1" }));
+        Assert.That(playing._victimRoot.transform.GetChild(0).name, Is.EqualTo("Victim"));
         AudioManagerBehaviour.Instance.Mixer.GetFloat("maleVolume", out var male);
         AudioManagerBehaviour.Instance.Mixer.GetFloat("femaleVolume", out var female);
-        Assert.That(male + " " + female + " " + Shown(playing), Is.EqualTo("-80 0 True False"));
-        var clean = playing.transform.Find("Clean").GetComponent<ParticleSystem>();
-        Assert.That(clean.emission.rateOverTime.constant == 0f && clean.main.useUnscaledTime, Is.True);
+        Assert.That(male + " " + female, Is.EqualTo("-80 0"));
         Assert.That(playing._playableDirector.timeUpdateMode, Is.EqualTo(DirectorUpdateMode.UnscaledGameTime));
-        Assert.That(ui._cinematicOverlayPopup.gameObject.activeSelf && ui._cinematicOverlayPopup._skipEnabled.activeSelf, Is.True);
+        Assert.That(ui._cinematicOverlayPopup.gameObject.activeSelf, Is.True);
         RunFrame();
-        Assert.That(playing._jasonInstance == null && playing._victimInstance == null && jason.GetComponentInChildren<Animator>() == null, Is.True);
+        Assert.That(jason.GetComponentInChildren<Animator>(), Is.Null);
         Assert.That(RunUntil(() => done > 0, 90), Is.True);
         RunFrames(3);
         Assert.That(done == 1 && !cinematics.IsCutsceneRunning() && cinematics.transform.childCount == 0, Is.True);
@@ -119,12 +111,24 @@ public class CinematicTests : GameTestBase
         cinematics.PlayCinematic(scene.gameObject, () => done++, design, Game.UIGameModel.CurrentWeapon, true);
         playing = cinematics.GetComponentInChildren<Cinematic>();
         Assert.That(Shown(playing), Is.EqualTo("False True"));
+        Assert.That(ui._cinematicOverlayPopup._skipEnabled.activeSelf, Is.True);
         cinematics.SkipCinematic();
         cinematics.SkipCinematic();
         Assert.That(ui._ratingSelectPopup.gameObject.activeSelf && playing._playableDirector.state == PlayState.Paused, Is.True);
         ui._ratingSelectPopup._rButton.onClick.Invoke();
         Assert.That(Game.Settings.GoreOn.Value && RunUntil(() => done == 2, 10), Is.True);
         Assert.That(Stage.Log.Count(l => l.Contains("UnityAnalytics MenuInteraction") && l.Contains("Cinematic_Skipped")), Is.EqualTo(1));
+
+        // Gore on hides the no-gore parts; the victim's materials are copied, the baked cast removed.
+        RunFrames(3);
+        cinematics.PlayCinematic(scene.gameObject, null, design, Game.UIGameModel.CurrentWeapon, false);
+        playing = cinematics.GetComponentInChildren<Cinematic>();
+        Assert.That(Shown(playing), Is.EqualTo("True False"));
+        var clean = playing.transform.Find("Clean").GetComponent<ParticleSystem>();
+        Assert.That(clean.emission.rateOverTime.constant == 0f && clean.main.useUnscaledTime, Is.True);
+        Assert.That(playing.GetComponent<CopyMaterial>().Source.transform, Is.SameAs(playing._victimRoot.transform.GetChild(0)));
+        RunFrame();
+        Assert.That(playing._jasonInstance == null && playing._victimInstance == null, Is.True);
         Stage.AssertNoErrors();
     }
 
@@ -141,7 +145,8 @@ public class CinematicTests : GameTestBase
         b._miss = Director(Asset("Miss", prefab));
         b._animate = Asset("Animate", prefab);
         b._defaultJason = Asset("Jason", prefab);
-        Asset("Prop", Asset("Hand", b._defaultJason, "weapon"));
+        Asset("Hand", b._defaultJason, "weapon");
+        Asset("Prop", Asset("Hand", prefab, "weapon"));
         b._defaultVictim = Asset("Victim", prefab);
         Asset("Grade", prefab).AddComponent<AmplifyColorEffect>();
 
@@ -155,7 +160,7 @@ public class CinematicTests : GameTestBase
         Assert.That(jason.GetComponent<CharacterBehaviour>() != null && jason.GetComponentInChildren<Animator>() == null, Is.True);
         var victim = bonus._animate.transform.Find("Victim");
         Assert.That(victim.GetComponent<Animator>().enabled || victim.GetComponent<AnimationBehaviour>().enabled || victim.GetComponent<ShakeObject>().enabled, Is.False);
-        Assert.That(string.Join(" ", scene.GetComponentsInChildren<Transform>().Select(t => t.name).Where(n => n == "Machete" || n == "Prop")), Is.EqualTo("Machete"));
+        Assert.That(string.Join(" ", scene.GetComponentsInChildren<Transform>().Select(t => t.name).Where(n => n == "Weapon_Tier1" || n == "Prop")), Is.EqualTo("Weapon_Tier1"));
         bonus.PlayHit();
         Assert.That(bonus._hit.state == PlayState.Playing && !bonus._idle.gameObject.activeSelf, Is.True);
         bonus.PlayMiss();

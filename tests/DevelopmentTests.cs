@@ -153,8 +153,9 @@ public class DevelopmentTests : GameTestBase
         BootWith(g =>
         {
             var mock = g.gameObject.AddComponent<Test1MockGameBehaviour>();
-            mock.DefaultCharacterConfig = ScriptableObject.CreateInstance<CharacterConfig>();
-            mock.DefaultWeaponConfig = ScriptableObject.CreateInstance<WeaponConfig>();
+            var assets = new MockGameConfigCreator().CreateGameConfig(1);
+            mock.DefaultCharacterConfig = assets.Characters[0];
+            mock.DefaultWeaponConfig = assets.WeaponList.Tier1[0];
             g.UseMock = true;
             g.MockGameState = mock;
             g.MockLevelRunner = g.gameObject.AddComponent<MockLevelRunnerBehaviour>();
@@ -174,5 +175,10 @@ public class DevelopmentTests : GameTestBase
         Assert.That(SceneManager.GetSceneByName("MainScene").isLoaded, Is.True);
         Assert.That(runner.State, Is.EqualTo(LevelState.InPlay));
         Assert.That(ui.TotalSecondsPlayed, Is.EqualTo(1));
+
+        // UIWorkflow wakes on the mock game's store.
+        Stage.Log.Clear();
+        UIWorkflowScene.Load();
+        Stage.AssertNoErrors();
     }
 }

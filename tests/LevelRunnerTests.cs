@@ -272,7 +272,8 @@ public class LevelRunnerTests : GameTestBase
         Assert.That(Runner.State == LevelState.WonEpisode && Runner.LevelID == null && ui.ActiveScreen == ui._episodeSelectScreen, Is.True);
         Assert.That(Stage.Log.Count(l => l.Contains("UnityAnalytics EpisodeFinished: episode=1, levelsWon=0, levelsNotWon=" + levels.Length)), Is.EqualTo(1));
 
-        // Winning the last level of the credits episode ends the episode; the board then wins it: the end game.
+        // Winning the last level of the credits episode (all unlocked) ends the episode; the board then wins it: the end game.
+        GameStateBehaviour.DevelopmentUseOnlyMuthafuckas.UnlockEverything();
         var credits = Game.UIGameModel.Series[0].Episodes.Last().Levels;
         Runner.SetLevel(credits[0]);
         foreach (var level in credits)

@@ -71,6 +71,10 @@ public class ProgressTests : ModelTestBase
         Assert.That(first.CompleteViewState, Is.EqualTo(CompleteViewState.Completed));
         Assert.That(ui.DefaultSeries.Completed, Is.False);
 
+        foreach (var episode in Model.AllEpisodes.Where(e => e.Locked))
+        {
+            episode.Purchase();
+        }
         foreach (var level in Model.AllEpisodicLevels.Where(l => !l.Completed))
         {
             level.LevelStarted();

@@ -132,26 +132,33 @@ public class UIEpisodeTests : UITestBase
     }
 
     [Test]
-    public void AnEpisodeUnlockPlaysOnceItsCoverIsCenteredAndOffersThatEpisodesCharacter()
+    public void AnEpisodeUnlockedByKillsPlaysItsUnlockOnceItsCoverIsCenteredAndPlaysItsFirstLevelWithItsCharacter()
     {
         LoadUI();
-        GameState.GameStateBehaviour.DevelopmentUseOnlyMuthafuckas.UnlockEverything();
+        StartLevel();
+        var episode = Game.UIGameModel.Series[0].Episodes[1];
+        GameState.GameStateBehaviour.DevelopmentUseOnlyMuthafuckas.AddToCharacterBodyCount(Game.UIGameModel.CurrentCharacter, episode.KillsToUnlock);
+        Game.LevelRunner.WinLevel();
         var screen = UI._episodeSelectScreen;
         screen.Show();
-        var episode = Game.UIGameModel.Series[0].Episodes[1];
 
         screen._episodeSelectScrollViewScrollRectSnap.OnNextButtonClicked();
         Assert.That(Cover(1)._animator.GetBool("Unlocking"), Is.False, "the unlock waits for the cover to be centered");
         EngineLoop.RunFrame();
         Assert.That(Cover(1)._animator.GetBool("Unlocking"), Is.True);
 
-        // Leaving the cover mid-animation finishes its unlock.
+        // Leaving the cover mid-animation finishes its unlock, which offers the episode's character.
         screen._episodeSelectScrollViewScrollRectSnap.OnPreviousButtonClicked();
         Assert.That(episode.UnlockViewState, Is.EqualTo(UnlockViewState.Unlocked));
         Assert.That(Cover(1)._animator.GetBool("Unlocked"), Is.True);
-
         UI._frontendPlayButton.onClick.Invoke();
         Assert.That(UI._characterSelectScreen.SelectedCharacter, Is.SameAs(episode.DefaultCharacter));
+
+        UI._frontendBackButton.onClick.Invoke();
+        EngineLoop.RunFrames(2);
+        screen._episodeSelectScrollViewScrollRectSnap.OnNextButtonClicked();
+        UI._frontendPlayButton.onClick.Invoke();
+        Assert.That(Game.LevelRunner.LevelID, Is.EqualTo(episode.Levels[0].ID));
         Assert.That(Errors, Is.Empty);
     }
 }

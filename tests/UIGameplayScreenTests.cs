@@ -18,11 +18,12 @@ public class UIBonusKillTests : UITestBase
         slider.Initialize();
     }
 
-    /// <summary>The slider animation shows the slider; the player taps when the skull is in the kill zone (or out of it).</summary>
+    /// <summary>The slider animation shows the slider and the scene; the player taps when the skull is in the kill zone (or out of it).</summary>
     void TapSlider(bool inZone)
     {
         var slider = _bonus._uiBonusSlider;
         slider.gameObject.SetActive(true);
+        _bonus._cinematicRoot.SetActive(true);
         Assert.That(EngineLoop.RunUntil(() => slider.IsSuccesful() == inZone, 600), Is.True);
         Input.PressMouseButton(0);
         EngineLoop.RunFrame();
@@ -40,11 +41,12 @@ public class UIBonusKillTests : UITestBase
     }
 
     [Test]
-    public void AHitBonusKillFillsTheBloodlustMeterThenStartsTheNextLevel()
+    public void AHitBonusKillWithGoreOnPlaysTheWeaponsSceneFillsTheBloodlustMeterThenStartsTheNextLevel()
     {
         LoadUI();
         StartLevel();
         LayOutSlider();
+        Game.Settings.GoreOn.OnChange(true);
         var episode = Game.UIGameModel.Series[0].Episodes[0];
 
         Game.LevelRunner.WinLevel();
@@ -55,6 +57,7 @@ public class UIBonusKillTests : UITestBase
         EngineLoop.RunFrames(61);
         Assert.That(_bonus._animator.GetBool(_bonus._animTrigger_ShowHit), Is.False);
 
+        Assert.That(_bonus._cinematicRoot.GetComponentInChildren<BonusKillCinematic>(true).name, Does.StartWith("BonusKill_Tier1"));
         TapSlider(true);
         Assert.That(_bonus._uiBonusSlider._skull.color, Is.EqualTo(new Color(131 / 255f, 0, 0, 1)));
         Assert.That(Logs, Has.Member("UnityAnalytics MenuInteraction: screen=BonusScreen, interaction=BonusGame_Hit, detail=1"));
@@ -72,14 +75,17 @@ public class UIBonusKillTests : UITestBase
     }
 
     [Test]
-    public void TheMurderMarathonGoesOnAfterAHitAndEndsOnTheSecondMissWithTheKillCount()
+    public void TheMurderMarathonWithGoreOnGoesOnAfterEachHitAndEndsOnTheSecondMissWithTheKillCount()
     {
         LoadUI();
         LayOutSlider();
+        Game.Settings.GoreOn.OnChange(true);
         _bonus._murderMarathonScoreLocIds.Add(new UIBonusKillScreen.MurderMarathonScoreLocId { _locId = "judgement_low", _score = 3 });
         UI.StartMurderMarathon();
         EngineLoop.RunFrames(62);
 
+        TapSlider(true);
+        EngineLoop.RunFrames(2);
         TapSlider(true);
         EngineLoop.RunFrames(2);
         TapSlider(false);
@@ -88,14 +94,15 @@ public class UIBonusKillTests : UITestBase
         EngineLoop.RunFrames(2);
         TapSlider(false);
 
-        Assert.That(_bonus._murderMarathonKillCountValue.text, Is.EqualTo("1"));
+        Assert.That(_bonus._murderMarathonKillCountValue.text, Is.EqualTo("2"));
         Assert.That(_bonus._murderMarathonKillCountJudgement.text, Is.EqualTo("judgement_low"));
         AddValueNow();
         EngineLoop.RunFrames(120);
 
-        Assert.That(Game.UIGameModel.MurderMarathonHighestKillCount, Is.EqualTo(1));
+        Assert.That(Game.UIGameModel.MurderMarathonHighestKillCount, Is.EqualTo(2));
         Assert.That(UI.ActiveScreen, Is.SameAs(UI._murderMarathonScreen));
         Assert.That(Errors, Is.Empty);
+        Assert.That(Logs, Has.None.Contains("Exception"));
     }
 
     [Test]

@@ -26,6 +26,9 @@ namespace GameState.Mocks
             // are left over.
             var characters = CreateCharacterConfigs(12);
             var series = CreateSeriesConfig(1, 10, 10, characters);
+            var configCreator = new MockGameConfigCreator();
+            // Episode select spawns each episode's cover.
+            series[0].Episodes.ForEach(e => e._EpisodeSelectScreenPrefab = configCreator.CreateEpisodeCoverPrefab(e.InternalID));
             // Weapon 0 becomes the starting weapon; tiers split at 59 and 95.
             var weapons = CreateWeaponConfigs(108, 59, 95);
             // Each character takes the weapon of its own index as its default.
@@ -42,7 +45,6 @@ namespace GameState.Mocks
             config.WeaponList.Tier3 = weapons.Where(w => w.Tier == WeaponTier.Tier3).ToList();
             config.StartingWeapon = weapons[0];
             config.UnarmedWeapon = weapons[0];
-            var configCreator = new MockGameConfigCreator();
             config.Loot = configCreator.CreateLootConfig();
             config.Daily = configCreator.CreateDailyConfig();
             config.Store = configCreator.CreateStoreConfig();
