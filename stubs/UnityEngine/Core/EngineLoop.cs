@@ -98,14 +98,6 @@ namespace UnityEngine
             return condition();
         }
 
-        public static void SendApplicationPause(bool paused)
-        {
-            foreach (MonoBehaviour mb in Lifecycle.Behaviours())
-            {
-                if (mb.awoken && !mb.destroyed && mb.gameObject.activeInHierarchy) Messages.Send(mb, "OnApplicationPause", paused);
-            }
-        }
-
         public static void SendApplicationQuit()
         {
             foreach (MonoBehaviour mb in Lifecycle.Behaviours())
@@ -121,7 +113,6 @@ namespace UnityEngine
             Lifecycle.DestroyAll();
             SceneManager.Reset();
             Time.Reset();
-            Application.Reset();
             PlayerPrefs.Reset();
             fixedAccumulator = 0;
         }
@@ -168,7 +159,7 @@ namespace UnityEngine
             }
             var routine = result as IEnumerator;
             var mb = target as MonoBehaviour;
-            if (routine != null && mb != null) Coroutines.Start(mb, routine, null);
+            if (routine != null && mb != null) Coroutines.Start(mb, routine);
             return true;
         }
     }
@@ -178,7 +169,6 @@ namespace UnityEngine
         static readonly List<GameObject> gameObjects = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Object> pendingDestroy = new List<Object>();
-        static readonly List<KeyValuePair<Object, float>> delayedDestroy = new List<KeyValuePair<Object, float>>();
         internal static int suspended;
 
         internal static void Register(GameObject go) { gameObjects.Add(go); }
@@ -204,20 +194,6 @@ namespace UnityEngine
         }
 
         internal static int RootIndex(Transform t) { return RootObjects(t.gameObject.sceneData).IndexOf(t.gameObject); }
-
-        internal static IEnumerable<Object> FindLiveObjects(Type type)
-        {
-            bool wantObjects = type.IsAssignableFrom(typeof(GameObject));
-            foreach (GameObject go in AllGameObjects())
-            {
-                if (go.destroyed || !go.activeInHierarchy) continue;
-                if (wantObjects) yield return go;
-                foreach (Component c in go.components.ToArray())
-                {
-                    if (!c.destroyed && type.IsInstanceOfType(c)) yield return c;
-                }
-            }
-        }
 
         static void CollectTree(GameObject go, List<GameObject> into)
         {
@@ -271,28 +247,15 @@ namespace UnityEngine
             }
         }
 
-        internal static void Destroy(Object obj, float delay)
+        internal static void Destroy(Object obj)
         {
             if (obj == null || obj.destroyPending) return;
-            if (delay > 0f)
-            {
-                delayedDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
-                return;
-            }
             obj.destroyPending = true;
             pendingDestroy.Add(obj);
         }
 
         internal static void ProcessDestroys()
         {
-            for (int i = delayedDestroy.Count - 1; i >= 0; i--)
-            {
-                if (delayedDestroy[i].Value <= Time.time)
-                {
-                    Destroy(delayedDestroy[i].Key, 0f);
-                    delayedDestroy.RemoveAt(i);
-                }
-            }
             while (pendingDestroy.Count > 0)
             {
                 Object[] batch = pendingDestroy.ToArray();
@@ -412,7 +375,6 @@ namespace UnityEngine
             gameObjects.Clear();
             behaviours.Clear();
             pendingDestroy.Clear();
-            delayedDestroy.Clear();
             suspended = 0;
         }
     }

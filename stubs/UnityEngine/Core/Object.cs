@@ -1,7 +1,4 @@
-// Stand-in for UnityEngine.Object: identity, destroyed objects compare equal to null, Instantiate/Destroy/Find as Unity orders them.
-using System;
-using System.Collections.Generic;
-
+// Stand-in for UnityEngine.Object: identity, destroyed objects compare equal to null, Instantiate/Destroy as Unity orders them.
 namespace UnityEngine
 {
     public class Object
@@ -21,8 +18,6 @@ namespace UnityEngine
 
         internal virtual string GetObjectName() { return objectName; }
         internal virtual void SetObjectName(string value) { objectName = value ?? string.Empty; }
-
-        public int GetInstanceID() { return instanceId; }
 
         // Clone of a plain asset (Instantiate of a material, texture...)
         internal virtual Object CloneAsset()
@@ -61,19 +56,13 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, false, null, null); }
         public static Object Instantiate(Object original, Transform parent) { return Cloner.Instantiate(original, parent, false, null, null); }
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Instantiate(original, null, true, position, rotation); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Cloner.Instantiate(original, parent, true, position, rotation); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 
-        public static void Destroy(Object obj) { Lifecycle.Destroy(obj, 0f); }
-        public static void Destroy(Object obj, float t) { Lifecycle.Destroy(obj, t); }
+        public static void Destroy(Object obj) { Lifecycle.Destroy(obj); }
         public static void DestroyImmediate(Object obj) { Lifecycle.DestroyNow(obj); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Lifecycle.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -86,28 +75,6 @@ namespace UnityEngine
                 return;
             }
             go.SetSceneRecursively(SceneManagement.SceneManager.DontDestroyOnLoadScene);
-        }
-
-        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            foreach (Object o in Lifecycle.FindLiveObjects(type))
-                return o;
-            return null;
-        }
-
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            var list = new List<T>();
-            foreach (Object o in Lifecycle.FindLiveObjects(typeof(T)))
-                list.Add((T)o);
-            return list.ToArray();
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            return new List<Object>(Lifecycle.FindLiveObjects(type)).ToArray();
         }
     }
 }

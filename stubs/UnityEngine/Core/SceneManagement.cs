@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public class AsyncOperation : YieldInstruction
     {
-        Action<AsyncOperation> completedHandlers;
         internal int createdFrame;
         internal Action work;
 
@@ -16,17 +15,6 @@ namespace UnityEngine
         public bool isDone { get; private set; }
         public float progress { get; private set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (isDone) value(this);
-                else completedHandlers += value;
-            }
-            remove { completedHandlers -= value; }
-        }
 
         // true once done
         internal bool TryComplete()
@@ -41,19 +29,6 @@ namespace UnityEngine
             if (work != null) work();
             progress = 1f;
             isDone = true;
-            Action<AsyncOperation> handlers = completedHandlers;
-            completedHandlers = null;
-            if (handlers != null)
-            {
-                try
-                {
-                    handlers(this);
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
-            }
             return true;
         }
     }
@@ -73,30 +48,10 @@ namespace UnityEngine.SceneManagement
 
         internal Scene(SceneManager.SceneData data) { this.data = data; }
 
-        internal SceneManager.SceneData Data { get { return data; } }
-
         public string name { get { return data == null ? null : data.name; } }
-        public string path { get { return data == null ? null : data.name; } }
         public int handle { get { return data == null ? 0 : data.handle; } }
-        public int buildIndex { get { return data == null ? -1 : data.buildIndex; } }
         public bool isLoaded { get { return data != null && data.loaded; } }
-        public int rootCount { get { return data == null ? 0 : Lifecycle.RootObjects(data).Count; } }
 
-        public bool IsValid() { return data != null; }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            return data == null ? new GameObject[0] : Lifecycle.RootObjects(data).ToArray();
-        }
-
-        public void GetRootGameObjects(List<GameObject> rootGameObjects)
-        {
-            rootGameObjects.Clear();
-            if (data != null) rootGameObjects.AddRange(Lifecycle.RootObjects(data));
-        }
-
-        public static bool operator ==(Scene lhs, Scene rhs) { return lhs.data == rhs.data; }
-        public static bool operator !=(Scene lhs, Scene rhs) { return lhs.data != rhs.data; }
         public override bool Equals(object other) { return other is Scene s && s.data == data; }
         public override int GetHashCode() { return handle; }
     }
@@ -107,7 +62,6 @@ namespace UnityEngine.SceneManagement
         {
             internal string name;
             internal int handle;
-            internal int buildIndex = -1;
             internal bool loaded;
         }
 
@@ -118,10 +72,6 @@ namespace UnityEngine.SceneManagement
 
         internal static readonly SceneData DontDestroyOnLoadScene = new SceneData { name = "DontDestroyOnLoad", handle = -1, loaded = true };
 
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
-        public static event Action<Scene, Scene> activeSceneChanged;
-
         internal static SceneData ActiveSceneData { get { return active; } }
 
         public static int sceneCount { get { return scenes.Count; } }
@@ -130,15 +80,6 @@ namespace UnityEngine.SceneManagement
         {
             if (index < 0 || index >= scenes.Count) throw new ArgumentException("Invalid scene index " + index);
             return new Scene(scenes[index]);
-        }
-
-        public static Scene GetActiveScene() { return new Scene(active); }
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (scene.Data == null || !scenes.Contains(scene.Data)) return false;
-            SetActive(scene.Data);
-            return true;
         }
 
         public static Scene GetSceneByName(string name)
@@ -158,17 +99,12 @@ namespace UnityEngine.SceneManagement
         static void SetActive(SceneData scene)
         {
             if (active == scene) return;
-            SceneData previous = active;
             active = scene;
-            var handler = activeSceneChanged;
-            if (handler != null) handler(new Scene(previous), new Scene(scene));
         }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Load(sceneName, mode); }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
@@ -179,8 +115,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(Find(sceneName)); }
-
-        public static AsyncOperation UnloadSceneAsync(Scene scene) { return UnloadSceneAsync(scene.Data); }
 
         static AsyncOperation UnloadSceneAsync(SceneData scene)
         {
@@ -206,8 +140,6 @@ namespace UnityEngine.SceneManagement
             var scene = new SceneData { name = sceneName, handle = ++nextHandle, loaded = true };
             scenes.Add(scene);
             if (mode == LoadSceneMode.Single || active == null) SetActive(scene);
-            var handler = sceneLoaded;
-            if (handler != null) handler(new Scene(scene), mode);
         }
 
         static void Unload(SceneData scene)
@@ -217,8 +149,6 @@ namespace UnityEngine.SceneManagement
             scenes.Remove(scene);
             scene.loaded = false;
             if (active == scene) SetActive(scenes.Count > 0 ? scenes[0] : null);
-            var handler = sceneUnloaded;
-            if (handler != null) handler(new Scene(scene));
         }
 
         internal static void ProcessPendingOperations()
@@ -234,9 +164,6 @@ namespace UnityEngine.SceneManagement
             scenes.Clear();
             pending.Clear();
             active = null;
-            sceneLoaded = null;
-            sceneUnloaded = null;
-            activeSceneChanged = null;
         }
     }
 }

@@ -4,7 +4,6 @@ namespace UnityEngine
     public static class Time
     {
         static double time_;
-        static double unscaledTime_;
         static double realtime_;
 
         public static float deltaTime { get; private set; }
@@ -13,9 +12,7 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static int frameCount { get; private set; }
-        public static float time { get { return (float)time_; } }
         public static double timeAsDouble { get { return time_; } }
-        public static float unscaledTime { get { return (float)unscaledTime_; } }
         public static float realtimeSinceStartup { get { return (float)realtime_; } }
 
         internal static void Advance(float step)
@@ -24,14 +21,12 @@ namespace UnityEngine
             unscaledDeltaTime = step;
             deltaTime = step * timeScale;
             time_ += deltaTime;
-            unscaledTime_ += step;
             realtime_ += step;
         }
 
         internal static void Reset()
         {
             time_ = 0;
-            unscaledTime_ = 0;
             realtime_ = 0;
             deltaTime = 0f;
             unscaledDeltaTime = 0f;
