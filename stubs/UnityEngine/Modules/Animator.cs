@@ -67,7 +67,6 @@ namespace UnityEngine
         }
 
         public void SetFloat(string name, float value) { Declare(name); _floats[name] = value; }
-        public float GetFloat(string name) { float value; return _floats.TryGetValue(name, out value) ? value : 0f; }
 
         public void SetInteger(string name, int value) { Declare(name); _ints[name] = value; }
         public int GetInteger(string name) { int value; return _ints.TryGetValue(name, out value) ? value : 0; }

@@ -6,7 +6,6 @@ namespace UnityEngine
         public int sortingOrder;
         public int sortingLayerID;
         public string sortingLayerName = "Default";
-        public Camera worldCamera;
 
         public Rect pixelRect
         {

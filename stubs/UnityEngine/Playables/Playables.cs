@@ -20,8 +20,7 @@ namespace UnityEngine.Playables
     {
         DSPClock,
         GameTime,
-        UnscaledGameTime,
-        Manual
+        UnscaledGameTime
     }
 
     public struct FrameData

@@ -1,8 +1,7 @@
-// Stand-in for UnityEngine.TestTools.IMonoBehaviourTest (Unity's test framework): a behaviour that says when its test is finished.
+// Stand-in for UnityEngine.TestTools.IMonoBehaviourTest (Unity's test framework): the interface a test behaviour implements; nothing asks it whether its test is finished.
 namespace UnityEngine.TestTools
 {
     public interface IMonoBehaviourTest
     {
-        bool IsTestFinished { get; }
     }
 }

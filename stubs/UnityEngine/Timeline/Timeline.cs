@@ -13,7 +13,6 @@ namespace UnityEngine.Timeline
 
     public interface ITimelineClipAsset
     {
-        ClipCaps clipCaps { get; }
     }
 
     [Serializable]

@@ -9,7 +9,6 @@ namespace UnityEngine.UI
     {
         public enum Transition
         {
-            None,
             ColorTint,
             SpriteSwap,
             Animation
@@ -39,7 +38,6 @@ namespace UnityEngine.UI
         [SerializeField] private AnimationTriggers m_AnimationTriggers = new AnimationTriggers();
         [SerializeField] private bool m_Interactable = true;
 
-        [NonSerialized] private bool _isPointerInside;
         [NonSerialized] private bool _isPointerDown;
         [NonSerialized] private bool _hasSelection;
 
@@ -101,7 +99,7 @@ namespace UnityEngine.UI
                     return SelectionState.Disabled;
                 if (_isPointerDown)
                     return SelectionState.Pressed;
-                if (_hasSelection || _isPointerInside)
+                if (_hasSelection)
                     return SelectionState.Highlighted;
                 return SelectionState.Normal;
             }
@@ -117,7 +115,6 @@ namespace UnityEngine.UI
 
         protected override void OnDisable()
         {
-            _isPointerInside = false;
             _isPointerDown = false;
             _hasSelection = false;
             base.OnDisable();
@@ -182,15 +179,8 @@ namespace UnityEngine.UI
             EvaluateAndTransitionToSelectionState();
         }
 
-        public virtual void OnPointerEnter(PointerEventData eventData)
-        {
-            _isPointerInside = true;
-            EvaluateAndTransitionToSelectionState();
-        }
-
         public virtual void OnPointerExit(PointerEventData eventData)
         {
-            _isPointerInside = false;
             EvaluateAndTransitionToSelectionState();
         }
 
