@@ -3,15 +3,11 @@ using UnityEngine;
 
 public class FpsThrottleBehaviour : MonoBehaviour
 {
-    public static bool IsFullFps;
-
     public static void SetFullFps()
     {
-        IsFullFps = true;
     }
 
     public static void SetRestingFps()
     {
-        IsFullFps = false;
     }
 }

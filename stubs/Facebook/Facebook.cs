@@ -1,9 +1,5 @@
-// Stand-in for the Facebook SDK (Facebook.Unity, Facebook.MiniJSON): the game imports these namespaces and calls nothing
-// from them, so they are empty.
-namespace Facebook.Unity
-{
-}
-
+// Stand-in for the Facebook SDK (Facebook.MiniJSON): the game imports this namespace and calls nothing from it, so it
+// is empty.
 namespace Facebook.MiniJSON
 {
 }

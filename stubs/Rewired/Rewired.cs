@@ -24,12 +24,6 @@ namespace Rewired
 
     public struct InputActionEventData
     {
-        public readonly string actionName;
-
-        internal InputActionEventData(string actionName)
-        {
-            this.actionName = actionName;
-        }
     }
 
     public class ControllerStatusChangedEventArgs : EventArgs
@@ -258,7 +252,7 @@ namespace Rewired
             {
                 if (d.actionName == actionName && d.eventType == InputActionEventType.ButtonJustPressed)
                 {
-                    d.callback(new InputActionEventData(actionName));
+                    d.callback(new InputActionEventData());
                 }
             }
         }

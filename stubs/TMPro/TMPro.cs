@@ -29,7 +29,6 @@ namespace TMPro
                 }
                 return m_fontMaterial;
             }
-            set { m_fontMaterial = value; }
         }
     }
 

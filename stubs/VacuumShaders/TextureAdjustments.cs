@@ -1,36 +1,30 @@
-// Stand-in for VacuumShaders Texture Adjustments: the adjustments hold their settings; RenderAll gives a plain copy of
-// the source at its size (the pixels of a Texture2D source) and renders no adjustment.
+// Stand-in for VacuumShaders Texture Adjustments: RenderAll gives a plain copy of the source at its size (the pixels of
+// a Texture2D source) and renders no adjustment.
 using UnityEngine;
 
 namespace VacuumShaders.TextureAdjustments
 {
     public abstract class AdjustmentBase
     {
-        public bool enabled;
-
-        protected AdjustmentBase(bool enabled)
-        {
-            this.enabled = enabled;
-        }
     }
 
     public class Adjust_HueSaturateLightness : AdjustmentBase
     {
-        public Adjust_HueSaturateLightness(bool enabled) : base(enabled)
+        public Adjust_HueSaturateLightness(bool enabled)
         {
         }
     }
 
     public class Adjust_BlurGaussian : AdjustmentBase
     {
-        public Adjust_BlurGaussian(bool enabled) : base(enabled)
+        public Adjust_BlurGaussian(bool enabled)
         {
         }
     }
 
     public class Adjust_BrightnessContrast : AdjustmentBase
     {
-        public Adjust_BrightnessContrast(bool enabled) : base(enabled)
+        public Adjust_BrightnessContrast(bool enabled)
         {
         }
     }
