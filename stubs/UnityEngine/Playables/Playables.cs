@@ -56,7 +56,6 @@ namespace UnityEngine.Playables
     // One playable in a graph: its behaviour and the span of graph time it is active in.
     internal class PlayableNode
     {
-        public PlayableGraph.Data Graph;
         public PlayableBehaviour Behaviour;
         public double Start;
         public double End = double.PositiveInfinity;
@@ -117,7 +116,7 @@ namespace UnityEngine.Playables
 
         internal PlayableNode AddNode(PlayableBehaviour behaviour)
         {
-            var node = new PlayableNode { Graph = Graph, Behaviour = behaviour };
+            var node = new PlayableNode { Behaviour = behaviour };
             Graph.Nodes.Add(node);
             return node;
         }

@@ -38,7 +38,6 @@ namespace UnityEngine.UI
         [SerializeField] private AnimationTriggers m_AnimationTriggers = new AnimationTriggers();
         [SerializeField] private bool m_Interactable = true;
 
-        [NonSerialized] private bool _isPointerDown;
         [NonSerialized] private bool _hasSelection;
 
         public Navigation navigation
@@ -97,8 +96,6 @@ namespace UnityEngine.UI
             {
                 if (!IsInteractable())
                     return SelectionState.Disabled;
-                if (_isPointerDown)
-                    return SelectionState.Pressed;
                 if (_hasSelection)
                     return SelectionState.Highlighted;
                 return SelectionState.Normal;
@@ -115,7 +112,6 @@ namespace UnityEngine.UI
 
         protected override void OnDisable()
         {
-            _isPointerDown = false;
             _hasSelection = false;
             base.OnDisable();
         }
@@ -163,20 +159,6 @@ namespace UnityEngine.UI
             if (eventSystem == null)
                 return;
             eventSystem.SetSelectedGameObject(gameObject);
-        }
-
-        public virtual void OnPointerDown(PointerEventData eventData)
-        {
-            if (IsInteractable() && m_Navigation.mode != Navigation.Mode.None && EventSystem.current != null)
-                EventSystem.current.SetSelectedGameObject(gameObject);
-            _isPointerDown = true;
-            EvaluateAndTransitionToSelectionState();
-        }
-
-        public virtual void OnPointerUp(PointerEventData eventData)
-        {
-            _isPointerDown = false;
-            EvaluateAndTransitionToSelectionState();
         }
 
         public virtual void OnPointerExit(PointerEventData eventData)
