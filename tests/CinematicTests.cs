@@ -1,7 +1,4 @@
-using System.Collections.Generic;
 using System.Linq;
-using Config;
-using GameState;
 using NUnit.Framework;
 using UnityEngine;
 using UnityEngine.Playables;

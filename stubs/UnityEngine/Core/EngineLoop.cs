@@ -120,11 +120,11 @@ namespace UnityEngine
 
     internal static class Messages
     {
-        static readonly Dictionary<(Type, string, int), MethodInfo> cache = new Dictionary<(Type, string, int), MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> cache = new Dictionary<(Type, string), MethodInfo>();
 
-        internal static MethodInfo FindMethod(Type type, string name, int parameterCount)
+        internal static MethodInfo FindMethod(Type type, string name)
         {
-            var key = (type, name, parameterCount);
+            var key = (type, name);
             MethodInfo found;
             if (cache.TryGetValue(key, out found)) return found;
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -132,7 +132,7 @@ namespace UnityEngine
             {
                 foreach (MethodInfo m in t.GetMethods(flags))
                 {
-                    if (m.Name == name && m.GetParameters().Length == parameterCount && !m.IsGenericMethodDefinition)
+                    if (m.Name == name && m.GetParameters().Length == 0 && !m.IsGenericMethodDefinition)
                     {
                         found = m;
                         break;
@@ -143,14 +143,14 @@ namespace UnityEngine
             return found;
         }
 
-        internal static bool Send(object target, string name, params object[] args)
+        internal static bool Send(object target, string name)
         {
-            MethodInfo method = FindMethod(target.GetType(), name, args.Length);
+            MethodInfo method = FindMethod(target.GetType(), name);
             if (method == null) return false;
             object result;
             try
             {
-                result = method.Invoke(target, args.Length == 0 ? null : args);
+                result = method.Invoke(target, null);
             }
             catch (TargetInvocationException e)
             {
