@@ -56,6 +56,20 @@ public class CloudSyncTests : GameTestBase
     }
 
     [Test]
+    public void ACloudLoadTimeoutIsStillReportedAfterAnEarlierLoadFinished()
+    {
+        Boot();
+        var pm = StartGameBehaviour.Instance.PersistenceManager;
+        var log = Record(pm);
+        pm.StartLoad(false);
+
+        log.Clear();
+        pm.CloudLoadTimeoutLength = 0f;
+        pm.StartLoad(true);
+        Assert.That(log.Take(3), Is.EqualTo(new[] { "StartCloudLoad", "FinishCloudLoad", "CloudLoadTimeout" }));
+    }
+
+    [Test]
     public void TheMockCloudLoadsOneSaveRaisesAConflictForSeveralAndSaves()
     {
         Boot();

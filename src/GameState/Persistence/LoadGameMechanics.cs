@@ -66,6 +66,7 @@ namespace GameState.Persistence
             // Resetting here lets a cancelled load be started again.
             _loadCancelled = false;
             LocalSavedGame = null;
+            CloudSavedGame = null;
 
             // If game is configured for cloud saves AND
             // player selected cloud load during first time setup
@@ -174,9 +175,9 @@ namespace GameState.Persistence
                 }
                 catch (Exception e)
                 {
-                    // After this exception LoadFinished never runs and FinishedLoading is not
-                    // raised.
+                    // As with the local load, a throw still ends in LoadFinished and FinishedLoading.
                     Debug.Log("Exception caught while loading from cloud. Message: " + e.Message);
+                    LoadFinished();
                 }
             }
             else
@@ -230,8 +231,6 @@ namespace GameState.Persistence
                     SaveGameSource.Local);
             }
 
-            // CloudSavedGame is not cleared in StartLoad, so a value from an earlier load can
-            // remain.
             var cloudSavedGameData = TryUnpackData(_cloudLoader);
             var cloudSaveExists = cloudSavedGameData != null;
             Log("Cloud save exists: " + cloudSaveExists);

@@ -66,8 +66,7 @@ namespace GameState.Persistence
                 throw new Exception("Cannot start loading game state before initializing PersistenceBehaviour");
             }
 
-            // The loaded-but-deciding states never set LoadState back; after this call it stays
-            // Loading.
+            // Set back to Idle when the load reports its outcome (FireFinishCloudLoadEvent).
             this.LoadState = LoadState.Loading;
 
             _useCloudLoad = useCloudLoad;
@@ -168,9 +167,6 @@ namespace GameState.Persistence
         void _loadMechanics_OnFinishedLoading(object sender, EventArgs e)
         {
             _loadMechanics.FinishedLoading -= _loadMechanics_OnFinishedLoading;
-            // Clearing the timeout event drops every subscriber, including ones added from
-            // outside.
-            CloudLoadTimeout = null;
             _cloudLoadInProgress = false;
 
             // Without cloud loading, or when no cloud copy came back, only the local copy matters.
@@ -220,7 +216,6 @@ namespace GameState.Persistence
         void _loadMechanics_OnCloudConflictDetected(object sender, ConflictEventArgs e)
         {
             _loadMechanics.CloudConflictDetected -= _loadMechanics_OnCloudConflictDetected;
-            CloudLoadTimeout = null;
             _cloudLoadInProgress = false;
            
             FireFinishCloudLoadEvent();
@@ -246,6 +241,7 @@ namespace GameState.Persistence
         /// </summary>
         void FireFinishCloudLoadEvent()
         {
+            this.LoadState = LoadState.Idle;
             if(FinishCloudLoad != null)
             {
                 // Listeners get null instead of EventArgs.Empty, so handlers must not read e.

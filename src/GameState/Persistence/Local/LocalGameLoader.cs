@@ -36,14 +36,11 @@ namespace GameState.Persistence.Local
                 return;
             }
 
-            // These two calls sit outside the try, so an I/O failure here (file removed after the
-            // existence check, access denied) propagates to the caller instead of setting Error,
-            // and the callback is not run.
-            DateTime lastModified = File.GetLastWriteTime(fullPath);
-            string serializedData = File.ReadAllText(fullPath);
-
             try
             {
+                DateTime lastModified = File.GetLastWriteTime(fullPath);
+                string serializedData = File.ReadAllText(fullPath);
+
                 var metadata = new SaveGameMetadata
                 {
                     ID = "local",
