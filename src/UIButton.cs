@@ -223,8 +223,8 @@ public class UIButton : Button
             var color = targetColor * colorMultiplier;
             
             graphic.CrossFadeColor(color, duration, ignoreTImeScale, useAlpha);
-            // Scale tweens over the same duration as the colour fade; duration 0 snaps both.
-            graphic.transform.DOScale(scale, duration);
+            // Scale tweens over the same duration and timescale as the colour fade; duration 0 snaps both.
+            graphic.transform.DOScale(scale, duration).SetUpdate(ignoreTImeScale);
             
         }
 

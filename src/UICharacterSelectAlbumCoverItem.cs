@@ -320,6 +320,10 @@ public class UICharacterSelectAlbumCoverItem : UIAlbumCoverItem, ILocalizable
          }
          UpdateSepiatone(subMesh.material);
       }
+      foreach (var subMesh in _description.GetComponentsInChildren<TMP_SubMeshUI>(true))
+      {
+         UpdateSepiatone(subMesh.material);
+      }
    }
 
    public bool CanUnmask()

@@ -34,14 +34,13 @@ public class UISettingsSliderListItem : UISettingsListItem
 
 	/// <summary>
 	/// Each step is a tenth of the range, for example 0.1 for a 0 to 1 slider. Slider clamps at the
-	/// ends, but the unclamped newValue is what gets reported.
+	/// ends and reports the clamped value through onValueChanged, once and only if it changed.
 	/// </summary>
 	public override void SelectNextValue()
 	{
 		float steps = (_slider.maxValue - _slider.minValue) / 10;
 		float newValue = _slider.value + steps;
 		_slider.value = newValue;
-		OnValueChanged(newValue);
 	}
 
 	public override void SelectPreviousValue()
@@ -49,7 +48,6 @@ public class UISettingsSliderListItem : UISettingsListItem
 		float steps = (_slider.maxValue - _slider.minValue) / 10;
 		float newValue = _slider.value - steps;
 		_slider.value = newValue;
-		OnValueChanged(newValue);
 	}
 
 	public override void ToggleValue()

@@ -41,7 +41,7 @@ public class UITweenColor
             DOTween.To(() => _targetImage.color, delegate (Color x)
             {
                 _targetImage.color = x;
-            }, _tweenIn, _secondsToEaseIn).OnComplete(delegate
+            }, _tweenIn, _secondsToEaseIn).SetEase(_easeIn).OnComplete(delegate
             {
                 if (onTweenComplete != null)
                 {
@@ -66,7 +66,7 @@ public class UITweenColor
             DOTween.To(() => _targetImage.color, delegate (Color x)
             {
                 _targetImage.color = x;
-            }, _tweenOut, _secondsToEaseOut).OnComplete(delegate
+            }, _tweenOut, _secondsToEaseOut).SetEase(_easeOut).OnComplete(delegate
             {
                 if (onTweenComplete != null)
                 {

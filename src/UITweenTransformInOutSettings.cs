@@ -45,8 +45,10 @@ public class UITweenTransformInOutSettings
 
     public void TweenIn(bool immediate, OnTweenComplete onTweenComplete)
     {
-        // The target is activated and snapped to the out pose, so a tween in always starts from
-        // the out pose even mid-animation.
+        // The target's running tweens are killed without their callbacks, then it is activated
+        // and snapped to the out pose, so a tween in always starts from the out pose even
+        // mid-animation.
+        _tweenTarget.DOKill();
         _tweenTarget.gameObject.SetActive(true);
         _tweenTarget.localPosition = _outTransform.localPosition;
         _tweenTarget.localRotation = _outTransform.localRotation;
@@ -56,7 +58,7 @@ public class UITweenTransformInOutSettings
         // fires through DOTween.
         float num = immediate ? 0f : _secondsToEaseIn;
         target.DOLocalMove(_inTransform.localPosition, num).SetEase(_easeIn);
-        target.DORotate(_inTransform.localRotation.eulerAngles, num).SetEase(_easeIn);
+        target.DOLocalRotate(_inTransform.localRotation.eulerAngles, num).SetEase(_easeIn);
         // The callback hangs on the scale tween only; the three tweens share one duration so they
         // finish together.
         target.DOScale(_inTransform.localScale, num).SetEase(_easeIn).OnComplete(delegate
@@ -94,7 +96,7 @@ public class UITweenTransformInOutSettings
         Transform target = _tweenTarget;
         float num = immediate ? 0f : _secondsToEaseOut;
         target.DOLocalMove(_outTransform.localPosition, num).SetEase(_easeOut);
-        target.DORotate(_outTransform.localRotation.eulerAngles, num).SetEase(_easeOut);
+        target.DOLocalRotate(_outTransform.localRotation.eulerAngles, num).SetEase(_easeOut);
         target.DOScale(_outTransform.localScale, num).SetEase(_easeOut).OnComplete(delegate
         {
             if (onTweenComplete != null)

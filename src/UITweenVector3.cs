@@ -51,7 +51,7 @@ public class UITweenVector3
         {
             // Rotation values are Euler angles in degrees, converted here for the starting pose.
             _tweenTarget.localRotation = Quaternion.Euler(_tweenOut);
-            tweenTarget.DORotate(_tweenIn, num).SetEase(_easeIn).OnComplete(delegate
+            tweenTarget.DOLocalRotate(_tweenIn, num).SetEase(_easeIn).OnComplete(delegate
             {
                 OnTweenInComplete(tweenTarget, onTweenComplete);
             });
@@ -90,7 +90,7 @@ public class UITweenVector3
         }
         else if (_type == Type.Rotation)
         {
-            tweenTarget.DORotate(_tweenOut, num).SetEase(_easeOut).OnComplete(delegate
+            tweenTarget.DOLocalRotate(_tweenOut, num).SetEase(_easeOut).OnComplete(delegate
             {
                 OnTweenOutComplete(tweenTarget, onTweenComplete);
             });

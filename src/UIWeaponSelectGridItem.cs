@@ -60,6 +60,7 @@ public class UIWeaponSelectGridItem : MonoBehaviour, ISelectHandler {
     if(_albumCoverItem)
     {
 			nav.mode = _albumCoverItem.IsSelected ? Navigation.Mode.Automatic : Navigation.Mode.None;
+			_button.navigation = nav;
     }
   }
 

@@ -23,9 +23,8 @@ public class UIWeaponSelectGridItemHelper : MonoBehaviour {
     var f13Assets = ((f13WeaponAssets)GameStateBehaviour.Instance.UIGameModel.Weapons[index].WeaponAssets);
     if (f13Assets.Prefab) {
       _uiWeaponSelectGridItem._weaponMesh = Instantiate(f13Assets.Prefab);
-      // Only the root's layer is set. Children keep the prefab's layers, unlike the recursive
-      // layer set in grid item initialization.
-      _uiWeaponSelectGridItem._weaponMesh.layer = LayerMask.NameToLayer("UI");
+      // The layer is set on the whole model, children included, as in grid item initialization.
+      UIManager.SetLayerRecursively(_uiWeaponSelectGridItem._weaponMesh, LayerMask.NameToLayer("UI"));
       _uiWeaponSelectGridItem._weaponMesh.transform.SetParent(_uiWeaponSelectGridItem._weaponMeshRoot.transform);
 
       _position = f13Assets.UIPresentationPosition;

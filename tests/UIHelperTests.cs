@@ -145,6 +145,25 @@ public class UIHelperTests : UIWorkflowTestBase
     }
 
     [Test]
+    public void ATweenInDuringATweenOutEndsShownWithoutTheOutCallback()
+    {
+        LoadUI();
+        var target = Part(UI).transform;
+        var tween = new UITweenTransformInOutSettings { _inTransform = Part(UI).transform, _outTransform = Part(UI).transform, _secondsToEaseIn = 0.5f, _secondsToEaseOut = 0.5f };
+        tween._outTransform.localPosition = new Vector3(-100, 0, 0);
+        var outs = 0;
+        tween.TweenIn(target, null);
+        EngineLoop.RunFrames(40);
+        tween.TweenOut(t => { outs++; t.gameObject.SetActive(false); });
+        EngineLoop.RunFrames(10);
+        tween.TweenIn(null);
+        EngineLoop.RunFrames(40);
+        Assert.That(outs, Is.EqualTo(0));
+        Assert.That(target.gameObject.activeSelf, Is.True);
+        Assert.That(target.localPosition, Is.EqualTo(Vector3.zero));
+    }
+
+    [Test]
     public void AUIButtonTintsAndScalesItsGraphicsByState()
     {
         LoadUI();

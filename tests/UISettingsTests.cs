@@ -60,6 +60,29 @@ public class UISettingsTests : UIWorkflowTestBase
     }
 
     [Test]
+    public void ASliderStepStopsAtTheEndsOfItsRangeAndReportsOnce()
+    {
+        LoadUI();
+        var slider = UI._settingsPopup._musicSlider;
+        var music = Game.Settings.MusicVolume;
+        UI.ShowSettingsPopup();
+        EngineLoop.RunFrame();
+        var reported = 0;
+        slider._slider.value = 0.95f;
+        slider._onChangeAction += v => reported++;
+
+        slider.SelectNextValue();
+        Assert.That(music.Value, Is.EqualTo(1f));
+        Assert.That(slider._value.text, Is.EqualTo("1"));
+        slider.SelectNextValue();
+        Assert.That(music.Value, Is.EqualTo(1f));
+        slider._slider.value = 0.05f;
+        slider.SelectPreviousValue();
+        Assert.That(music.Value, Is.EqualTo(0f));
+        Assert.That(reported, Is.EqualTo(3), "one report for each change");
+    }
+
+    [Test]
     public void TabsClampAtBothEndsAndABonusCodeIsEnteredOnlyWhenAccepted()
     {
         LoadUI();

@@ -106,6 +106,32 @@ public class UIWeaponTests : UIWorkflowTestBase
     }
 
     [Test]
+    public void OnlyTheSelectedPagesCellsTakePadNavigationOnceShown()
+    {
+        LoadUI();
+        Popup.Show();
+        var pages = Popup._weaponSelectScrollViewScrollRectSnap.Items.Cast<UIWeaponSelectAlbumCoverItem>().ToList();
+        Assert.That(pages[0]._gridItems[0]._button.navigation.mode, Is.EqualTo(UnityEngine.UI.Navigation.Mode.Automatic));
+        Assert.That(pages[1]._gridItems[0]._button.navigation.mode, Is.EqualTo(UnityEngine.UI.Navigation.Mode.None));
+    }
+
+    [Test]
+    public void SwitchingTheShownWeaponPutsItsWholeModelOnTheUILayer()
+    {
+        LoadUI();
+        Popup.Show();
+        var weapons = Game.UIGameModel.Weapons;
+        var prefab = ((GameState.Weapons.f13WeaponAssets)weapons.Last().WeaponAssets).Prefab;
+        new GameObject("blade").AddComponent<MeshRenderer>().transform.SetParent(prefab.transform);
+        var helper = new GameObject("Helper").AddComponent<UIWeaponSelectGridItemHelper>();
+        helper._uiWeaponSelectGridItem = Cell(weapons[0]);
+        helper.SwitchWeapon(weapons.Length - 1);
+        var layers = helper._uiWeaponSelectGridItem._weaponMesh.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject.layer);
+        var ui = LayerMask.NameToLayer("UI");
+        Assert.That(layers, Is.EqualTo(new[] { ui, ui }), "the model and its child mesh");
+    }
+
+    [Test]
     public void WeaponPacksAreOfferedOnlyWhenTheStoreSellsAndAnUnpaidOrderGrantsNothing()
     {
         LoadUI();

@@ -66,6 +66,12 @@ namespace DG.Tweening
                 a.x + ShortestAngle(a.x, b.x) * t, a.y + ShortestAngle(a.y, b.y) * t, a.z + ShortestAngle(a.z, b.z) * t), target);
         }
 
+        public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration)
+        {
+            return Tweener.Create(() => target.localRotation.eulerAngles, x => target.localRotation = Quaternion.Euler(x), endValue, duration, (a, b, t) => new Vector3(
+                a.x + ShortestAngle(a.x, b.x) * t, a.y + ShortestAngle(a.y, b.y) * t, a.z + ShortestAngle(a.z, b.z) * t), target);
+        }
+
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
         {
             return Tweener.Create(() => target.localScale, x => target.localScale = x, endValue, duration, LerpVector3, target);
@@ -74,6 +80,12 @@ namespace DG.Tweening
         public static Tweener DOScale(this Transform target, float endValue, float duration)
         {
             return target.DOScale(new Vector3(endValue, endValue, endValue), duration);
+        }
+
+        // Kills the running tweens whose target this is, without their callbacks unless complete is true.
+        public static int DOKill(this Component target, bool complete = false)
+        {
+            return DOTweenRunner.Kill(target, complete);
         }
 
         // The turn in degrees from a to b, in [-180, 180).

@@ -78,7 +78,7 @@ namespace DG.Tweening
     {
         private readonly Action _startup;
         private readonly Action<float> _apply;
-        private readonly UnityEngine.Object _target;
+        internal readonly UnityEngine.Object _target;
         private readonly bool _hasTarget;
         private bool _started;
 
@@ -219,6 +219,13 @@ namespace DG.Tweening
             {
                 _instance._tweens.Remove(tween);
             }
+        }
+
+        internal static int Kill(UnityEngine.Object target, bool complete)
+        {
+            List<Tween> tweens = _instance == null ? new List<Tween>() : _instance._tweens.FindAll(t => !t.killed && t is Tweener && ReferenceEquals(((Tweener)t)._target, target));
+            tweens.ForEach(t => t.Kill(complete));
+            return tweens.Count;
         }
 
         private void Update()
