@@ -82,10 +82,10 @@ namespace DG.Tweening
             return target.DOScale(new Vector3(endValue, endValue, endValue), duration);
         }
 
-        // Kills the running tweens whose target this is, without their callbacks unless complete is true.
-        public static int DOKill(this Component target, bool complete = false)
+        // Kills the running tweens whose target this is, without their callbacks.
+        public static void DOKill(this Component target)
         {
-            return DOTweenRunner.Kill(target, complete);
+            DOTweenRunner.Kill(target);
         }
 
         // The turn in degrees from a to b, in [-180, 180).

@@ -221,11 +221,12 @@ namespace DG.Tweening
             }
         }
 
-        internal static int Kill(UnityEngine.Object target, bool complete)
+        internal static void Kill(UnityEngine.Object target)
         {
-            List<Tween> tweens = _instance == null ? new List<Tween>() : _instance._tweens.FindAll(t => !t.killed && t is Tweener && ReferenceEquals(((Tweener)t)._target, target));
-            tweens.ForEach(t => t.Kill(complete));
-            return tweens.Count;
+            if (_instance != null)
+            {
+                _instance._tweens.FindAll(t => t is Tweener && ReferenceEquals(((Tweener)t)._target, target)).ForEach(t => t.Kill());
+            }
         }
 
         private void Update()
