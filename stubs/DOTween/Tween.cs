@@ -78,7 +78,7 @@ namespace DG.Tweening
     {
         private readonly Action _startup;
         private readonly Action<float> _apply;
-        private readonly UnityEngine.Object _target;
+        internal readonly UnityEngine.Object _target;
         private readonly bool _hasTarget;
         private bool _started;
 
@@ -218,6 +218,14 @@ namespace DG.Tweening
             if (_instance != null)
             {
                 _instance._tweens.Remove(tween);
+            }
+        }
+
+        internal static void Kill(UnityEngine.Object target)
+        {
+            if (_instance != null)
+            {
+                _instance._tweens.FindAll(t => t is Tweener && ReferenceEquals(((Tweener)t)._target, target)).ForEach(t => t.Kill());
             }
         }
 
