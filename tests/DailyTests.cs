@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using GameState.Models;
 using GameState.UIModels;
@@ -77,5 +78,24 @@ public class DailyTests : ModelTestBase
             goldPlaces.Add(loot.FindIndex(w => w.Tier == WeaponTier.Tier3));
         }
         Assert.That(goldPlaces.Distinct().Count(), Is.GreaterThan(1), "the gold weapon always comes at " + goldPlaces[0]);
+    }
+
+    [Test]
+    public void TheDailyLevelIDIsTheSameInEveryCulture()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Boot();
+            Game.DevelopmentMode = true;
+            Game.EnterCode("20240315");
+            Game.UIGameModel.UpdateCurrentDate();
+            Assert.That(Game.UIGameModel.GetDailyDeathLevel().ID, Is.EqualTo("daily_2024_mar15"));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 }

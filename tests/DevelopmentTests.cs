@@ -119,8 +119,8 @@ public class DevelopmentTests : GameTestBase
             Directory.CreateDirectory(Path.Combine(DataFolder, "Resources", "Locales"));
             Dev.GenerateLevelLocalizationFile();
             var lines = File.ReadAllLines(Path.Combine(DataFolder, "Resources", "Locales", "BlankLevelLocalization.json"));
-            Assert.That(lines.Length, Is.EqualTo(2 * ui.Series[0].Episodes.Sum(e => e.Levels.Length)));
-            Assert.That(lines[1], Is.EqualTo("\"hint_level_0_0_0\": \"PlaceholderHint\""));
+            Assert.That(lines.Length, Is.EqualTo(2 * ui.Series[0].Episodes.Sum(e => e.Levels.Length) + 2));
+            Assert.That(lines[2], Is.EqualTo("\"hint_level_0_0_0\": \"PlaceholderHint\""));
         }
         finally
         {

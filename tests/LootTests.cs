@@ -1,5 +1,6 @@
 using System.Linq;
 using GameState;
+using GameState.Loot.Trades;
 using GameState.Models;
 using GameState.UIModels;
 using NUnit.Framework;
@@ -84,5 +85,42 @@ public class LootTests : ModelTestBase
         Assert.That(result.Number, Is.GreaterThan(20));
         Assert.That(traded.Select(w => w.Quantity), Is.All.EqualTo(0));
         Assert.That(result.Locked, Is.False);
+    }
+
+    [Test]
+    public void ABarFilledExactlyRanksUpWhateverItsSize()
+    {
+        Boot();
+        StartGameBehaviour.Instance.GameConfig.Loot.LootUnlockAmount = 41;
+        StartGameBehaviour.Instance.GameConfig.Loot.WatchAdAmount = 41;
+        var fill = Game.UIGameModel.WatchedAd();
+        Assert.That(new[] { fill.NormalizedAfter }, Is.EqualTo(new[] { 1f }));
+        Assert.That(new[] { fill.BloodlustRankBefore, fill.BloodlustRankAfter }, Is.EqualTo(new[] { 1, 2 }));
+    }
+
+    [Test]
+    public void ATradeTakesNoMoreCopiesThanOwnedAndAGoldTradeGivesNoRecipePrize()
+    {
+        Boot();
+        var ui = Game.UIGameModel;
+        var tier1 = ui.Weapons.Where(w => w.Tier == WeaponTier.Tier1).ToArray();
+        var tier3 = ui.Weapons.Where(w => w.Tier == WeaponTier.Tier3).ToArray();
+        // The recipe gives the first gold weapon, as a config may.
+        var recipe = Model.Loot.WeaponTradeRecipes[0];
+        typeof(LootModel).GetProperty("WeaponTradeRecipes").SetValue(Model.Loot, new[] { new WeaponTradeRecipe(recipe.Weapon1, recipe.Weapon2, recipe.Weapon3, Model.FindWeapon(tier3[0].ID)) });
+        foreach (var weapon in tier1.Skip(30).Take(2).Concat(tier3.Skip(1)))
+        {
+            var model = Model.FindWeapon(weapon.ID);
+            model.Unlock();
+            model.IncrementQuantity();
+        }
+
+        Assert.That(() => ui.TradeWeapons(tier1[30], tier1[30], tier1[31]), Throws.ArgumentException);
+        Assert.That(new[] { tier1[30].Quantity, tier1[31].Quantity }, Is.EqualTo(new[] { 1, 1 }));
+
+        // Every other gold weapon is owned, so the trade gives one of those.
+        var result = ui.TradeWeapons(tier3[1], tier3[2], tier3[3]);
+        Assert.That(result.Tier, Is.EqualTo(WeaponTier.Tier3));
+        Assert.That(result.ID, Is.Not.EqualTo(tier3[0].ID));
     }
 }

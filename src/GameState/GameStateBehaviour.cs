@@ -650,7 +650,7 @@ namespace GameState
 				.SelectMany((s) => s.Episodes)
 				.SelectMany((e) => e.Levels)
 				.Select((l) => string.Format("\"{0}\": \"PlaceholderName\",{1}\"hint_{0}\": \"PlaceholderHint\"{1}", l.Name_BabelID, Environment.NewLine))
-				.Aggregate((t1, t2) => t1 + t2);
+				.Aggregate((t1, t2) => t1 + "," + t2);
 			
 			var filename = "BlankLevelLocalization";
 			var filepath = string.Format ("{0}/Resources/Locales/{1}.json", Application.dataPath, filename);
@@ -658,7 +658,7 @@ namespace GameState
 			{
 				File.Delete(filepath);
 			}
-			File.WriteAllText(filepath, fileBody);
+			File.WriteAllText(filepath, "{" + Environment.NewLine + fileBody + "}");
 		}
 
 		void IDevelopment.UnlockEverything()

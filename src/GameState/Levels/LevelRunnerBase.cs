@@ -118,7 +118,7 @@ namespace GameState.Levels
 
         bool ILevelRunner.SetLevel(string levelID)
         {
-            if(State == LevelState.Null)
+            if(State == LevelState.Null || State == LevelState.AwaitingSetup)
             {
                 throw new Exception("LevelRunner has not been setup yet");
             }
@@ -313,7 +313,10 @@ namespace GameState.Levels
                 throw new Exception("Cannot leave after level already won");
             }
             State = LevelState.Left;
-            _runningLevel.LevelEnded(levelWon: false, levelSkipped: false, timePlayed: LevelTime);
+            if (_runningLevel != null)
+            {
+                _runningLevel.LevelEnded(levelWon: false, levelSkipped: false, timePlayed: LevelTime);
+            }
             Leave();
         }
 

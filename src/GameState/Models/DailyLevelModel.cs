@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Config;
 
 namespace GameState.Models
@@ -58,9 +59,9 @@ namespace GameState.Models
 
         public void SetDate(DateTime date)
         {
-            // Calendar ID, e.g. 13 March 2018 gives "daily_2018_mar13"; month names follow the
-            // current culture.
-            ID =  string.Format("daily_{0}_{1}{2}", date.Year, date.ToString("MMM").ToLower(), date.ToString("dd"));
+            // Calendar ID, e.g. 13 March 2018 gives "daily_2018_mar13"; month names are the
+            // invariant (English) ones whatever the current culture.
+            ID =  string.Format("daily_{0}_{1}{2}", date.Year, date.ToString("MMM", CultureInfo.InvariantCulture).ToLowerInvariant(), date.ToString("dd", CultureInfo.InvariantCulture));
             Name_BabelID = ID + "_name";
             Year = date.Year;
             Month = date.Month;

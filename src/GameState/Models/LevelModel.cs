@@ -80,7 +80,7 @@ namespace GameState.Models
 
         public float HeightPadding
         {
-            get { return _levelConfig.WidthPadding; }
+            get { return _levelConfig.HeightPadding; }
         }
 
         public bool FreeHint
@@ -180,10 +180,10 @@ namespace GameState.Models
             if (levelWon)
             {
                 Completed = true;
-                CompleteDate = DateTime.Now;
                 NumTimesWon++;
 
-                // Only the first win records SolveTime; later wins leave it as it was.
+                // Only the first win records CompleteDate and SolveTime; later wins leave them as
+                // they were.
                 if (NumTimesWon == 1)
                 {
                     Completed = true;

@@ -55,7 +55,7 @@ namespace GameState.UIModels
         {
             // No guard for zero: a fullAmount of 0 gives infinity or NaN. Negative results are not
             // clamped.
-            var normaliedAmount = (1f / _fullAmount) * amount;
+            var normaliedAmount = amount / _fullAmount;
             if (normaliedAmount > 1f)
             {
                 normaliedAmount = 1f;

@@ -65,14 +65,11 @@ namespace GameState.UIModels
             }
         }
 
-        /// <summary>
-        /// Returns WidthPadding, not the model's height value.
-        /// </summary>
         public float HeightPadding
         {
             get
             {
-                return _levelModel.WidthPadding;
+                return _levelModel.HeightPadding;
             }
         }
 

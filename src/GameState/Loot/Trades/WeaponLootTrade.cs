@@ -26,7 +26,7 @@ namespace GameState.Loot.Trades
 
         /// <summary>
         /// The input must be exactly three non-null weapon items, each with a quantity of at least
-        /// one.
+        /// the number of times it is passed.
         /// </summary>
         protected override ILootItem ExecuteTrade(IEnumerable<ILootItem> lootItems)
         {
@@ -50,9 +50,9 @@ namespace GameState.Loot.Trades
             var weaponsToTrade = lootItems.Cast<WeaponModel>()
                                           .ToList();
 
-            if (weaponsToTrade.Any(w => w.Quantity == 0))
+            if (weaponsToTrade.Any(w => w.Quantity < weaponsToTrade.Count(t => t == w)))
             {
-                throw new ArgumentException("Trying to trade a weapon with 0 quantity");
+                throw new ArgumentException("Trying to trade more of a weapon than its quantity");
             }
 
             // The new weapon is granted before the traded weapons are taken away. So a weapon that
@@ -144,11 +144,13 @@ namespace GameState.Loot.Trades
 
         protected List<WeaponModel> GetWeaponsForTier3Trade()
         {
-            var potentialTrades  = _getWeaponsInTier(WeaponTier.Tier3);
+            // Weapons no trade may give are filtered first, so the all-owned check below sees
+            // only those that can be given.
+            var potentialTrades  = RemoveUnarmedWeaponFromList(RemoveCharacterDefaultWeaponsFromList(RemoveEpisodeDefaultWeaponsFromList(RemoveRecipePrizeWeaponsFromList(_getWeaponsInTier(WeaponTier.Tier3)))));
             var tier3WeaponsUsed = potentialTrades.Where(w => w.Quantity > 0)
                                                   .ToArray();
 
-            // If every Tier3 weapon is already owned, the whole tier stays eligible rather than
+            // If every Tier3 weapon left is already owned, all of them stay eligible rather than
             // leaving nothing to give.
             var allNew = potentialTrades.Count() == tier3WeaponsUsed.Count();
             if (allNew)
