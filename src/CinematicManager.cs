@@ -336,9 +336,11 @@ public class CinematicManager : MonoBehaviour
         CleanupCinematic();
         if (_callbackWhenDone != null)
         {
-            _callbackWhenDone.Invoke();
-            // Cleared after the call so it runs only once per cinematic.
+            // Cleared before the call so it runs only once per cinematic, and a cinematic the call
+            // starts keeps its own callback.
+            Action callbackWhenDone = _callbackWhenDone;
             _callbackWhenDone = null;
+            callbackWhenDone.Invoke();
         }
     }
 

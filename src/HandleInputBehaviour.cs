@@ -250,8 +250,8 @@ public class HandleInputBehaviour : SwipeBehaviour, IPlayerInput
             return;
         }
 
-        // The arrow is only shown while time runs at normal speed.
-        if (Time.timeScale >= 1.0f * AnimationBehaviour.SpeedFactor) {
+        // The arrow is only shown while time runs at normal speed and not over UI elements.
+        if (Time.timeScale >= 1.0f * AnimationBehaviour.SpeedFactor && !EventSystem.current.IsPointerOverGameObject()) {
             ArrowVisible();
         }
 

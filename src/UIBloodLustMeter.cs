@@ -271,6 +271,7 @@ public class UIBloodLustMeter : MonoBehaviour
     {
         if (_valueToAdd <= 0f)
         {
+            SetState(State.StopPourAudio);
             return;
         }
 
@@ -350,6 +351,13 @@ public class UIBloodLustMeter : MonoBehaviour
     private void UpdateState_LevelUp()
     {
         if (!IsIdle())
+        {
+            return;
+        }
+
+        // The meter then empties over _secondsToEmpty.
+        _value = Mathf.Max(0f, _value - (1f / _secondsToEmpty) * Time.unscaledDeltaTime * _maxValue);
+        if (_value > 0f)
         {
             return;
         }

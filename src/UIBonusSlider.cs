@@ -45,7 +45,7 @@ public class UIBonusSlider : MonoBehaviour
         // units.
         _killZone.sizeDelta = new Vector2(_originalWidth * zoneSize * modifier, _originalHeight);
   
-        float width = _sliderBarRectTransform.localPosition.x + _sliderBarRectTransform.rect.xMax;
+        float width = _sliderBarRectTransform.rect.width;
         // The shift is measured from the bar's left edge, with a 0.05 margin at each end.
         _killZoneShift = Random.Range(.05f, width - .05f);
         _killZone.localPosition = new Vector3(_sliderBarRectTransform.localPosition.x + _sliderBarRectTransform.rect.xMin + _killZoneShift, _killZoneInitialPosition.y, 0);

@@ -363,12 +363,14 @@ public class UIEpisodeAlbumCoverItem : UIAlbumCoverItem, ILocalizable
 		if (_pendingUnlock || (_state == State.Unlocking))
 		{
 			//unlock out of band
+			_pendingUnlock = false;
 			SetState(State.Unlocked, false);
 		}
 
 		if (_pendingComplete || (_state == State.Completing))
 		{
 			//complete out of band
+			_pendingComplete = false;
 			SetState(State.Completed, false);
 		}
 	}

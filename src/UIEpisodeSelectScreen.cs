@@ -358,9 +358,8 @@ public class UIEpisodeSelectScreen : UIScreen
         }
 
         int nextIndex = _episodeSelectScrollViewScrollRectSnap.SelectedIndex + 1;
-        // Stops one short of the end, so the last item is never auto-selected; with 3 items,
-        // selected index 1 gives next index 2, which is not less than 2, so nothing moves.
-        if (nextIndex >= (_episodeSelectScrollViewScrollRectSnap.Items.Length - 1))
+        // Stops at the end: with 3 items, selected index 2 gives next index 3, so nothing moves.
+        if (nextIndex >= _episodeSelectScrollViewScrollRectSnap.Items.Length)
         {
             return;
         }

@@ -206,7 +206,7 @@ public class UIHUDScreen : UIScreen
 			return;
 		}
 
-		if(CinematicManager._instance.IsPlayingCinematic)
+		if(CinematicManager._instance && CinematicManager._instance.IsPlayingCinematic)
 		{
 			return;
 		}

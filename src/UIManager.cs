@@ -618,7 +618,7 @@ public class UIManager : MonoBehaviour
             _settingsPopup.IsEnabled() ||
             _gameOverPopup.IsEnabled() ||
             AdManager.Instance.IsShowing() ||
-            CinematicManager._instance.IsCutsceneRunning();
+            IsCutsceneRunning();
     }
 
     public bool IsCutsceneRunning()

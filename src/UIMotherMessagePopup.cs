@@ -398,11 +398,10 @@ public class UIMotherMessagePopup : UIPopup, ILocalizable
 			_currentMessage._dismissTime -= Time.unscaledDeltaTime;
 			if( _currentMessage._dismissTime <= 0 )
 			{
-				// The message is cleared before the callback runs, so a callback that queues or
-				// dismisses sees no current message and the timeout fires only once.
-				Message currentMessage = _currentMessage;
-				_currentMessage = null;
-				currentMessage.OnDismiss( Message.DismissState.Timeout );
+				// Dismissed as the buttons dismiss: the message is cleared before the callback runs,
+				// so a callback that queues or dismisses sees no current message and the timeout
+				// fires only once.
+				DismissMessage( Message.DismissState.Timeout );
 			}
 		}
 	}

@@ -130,6 +130,21 @@ public class CinematicTests : GameTestBase
     }
 
     [Test]
+    public void ACinematicThatTheDoneCallbackStartsCallsBackWhenItEnds()
+    {
+        var scene = BootWithCast();
+        var cinematics = CinematicManager._instance;
+        var design = Game.GetVictimDesign(Game.UIGameModel.Series[0].Episodes[0].ID);
+        int done = 0;
+        System.Action playNext = () => cinematics.PlayCinematic(scene.gameObject, () => done++, design, Game.UIGameModel.CurrentWeapon, false);
+
+        cinematics.PlayCinematic(scene.gameObject, playNext, design, Game.UIGameModel.CurrentWeapon, false);
+        Assert.That(RunUntil(() => done > 0, 180), Is.True);
+        Assert.That(cinematics.IsCutsceneRunning(), Is.False);
+        Stage.AssertNoErrors();
+    }
+
+    [Test]
     public void WeaponAnimationHelperShowsTheBonusKillWhichPlaysIdleHitAndMissOrTheKillScene()
     {
         var killScene = BootWithCast();

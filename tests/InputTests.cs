@@ -61,6 +61,7 @@ public class BoardTests : GameTestBase
     {
         var ui = Stage.Start();
         Stage.Live<InputManager>();
+        Stage.Live<UnityEngine.EventSystems.EventSystem>();
         Stage.Live<CinematicManager>();
         Stage.Live<SolutionPlayerBehaviour>();
         Stage.Live<RewindBehaviour>();

@@ -161,6 +161,25 @@ public class UIEpisodeTests : UITestBase
         Assert.That(Game.LevelRunner.LevelID, Is.EqualTo(episode.Levels[0].ID));
         Assert.That(Errors, Is.Empty);
     }
+
+    [Test]
+    public void LeavingAnEpisodeBeforeItsCoverIsCenteredFinishesItsUnlockWhichDoesNotPlayLater()
+    {
+        LoadUI();
+        StartLevel();
+        var episode = Game.UIGameModel.Series[0].Episodes[1];
+        GameState.GameStateBehaviour.DevelopmentUseOnlyMuthafuckas.AddToCharacterBodyCount(Game.UIGameModel.CurrentCharacter, episode.KillsToUnlock);
+        Game.LevelRunner.WinLevel();
+        var screen = UI._episodeSelectScreen;
+        screen.Show();
+
+        screen._episodeSelectScrollViewScrollRectSnap.OnNextButtonClicked();
+        screen._episodeSelectScrollViewScrollRectSnap.OnPreviousButtonClicked();
+        Assert.That(episode.UnlockViewState, Is.EqualTo(UnlockViewState.Unlocked));
+        EngineLoop.RunFrames(2);
+        Assert.That(Cover(1)._animator.GetBool("Unlocking"), Is.False);
+        Assert.That(Errors, Is.Empty);
+    }
 }
 
 public class UILevelAndCharacterSelectTests : UITestBase

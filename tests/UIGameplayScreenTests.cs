@@ -133,6 +133,42 @@ public class UIBonusKillTests : UITestBase
         Assert.That(UI._rewardRevealPopup.IsEnabled() && !Game.UIGameModel.IsLootDropPending, Is.True);
         Assert.That(Errors, Is.Empty);
     }
+
+    [Test]
+    public void TheMeterSettlesAfterAddingNothingAndIsEmptyAfterItsLevelUp()
+    {
+        LoadUI();
+        var meter = UI._bonusScreen._bloodLustMeter;
+        Stage.Wake(meter);
+        meter.gameObject.SetActive(true);
+        meter.AddValue(0f, false);
+        EngineLoop.RunFrames(70);
+        Assert.That(meter.IsComplete() && !meter._bloodPour.gameObject.activeSelf, Is.True);
+
+        meter._value = 0.5f;
+        meter.AddValue(0.5f, true);
+        EngineLoop.RunFrames(70);
+        meter._animator.Play("Idle");
+        EngineLoop.RunFrames(2);
+        Assert.That(meter._level == 2 && meter._value == 0f && meter.IsComplete(), Is.True);
+    }
+
+    [Test]
+    public void TheKillZoneLandsAnywhereOnABarNotAtItsParentsOrigin()
+    {
+        LoadUI();
+        LayOutSlider();
+        var slider = _bonus._uiBonusSlider;
+        slider._sliderBarRectTransform.localPosition = new Vector3(-200, 0, 0);
+        float right = float.MinValue;
+        for (var i = 0; i < 50; i++)
+        {
+            slider.StartBounce(1f);
+            right = Mathf.Max(right, slider._killZone.localPosition.x);
+        }
+        slider.KillTween();
+        Assert.That(right, Is.GreaterThan(100f), "the skull sweeps -200 to 200");
+    }
 }
 
 public class UIGameplayScreenTests : UITestBase
@@ -270,6 +306,21 @@ public class UIGameplayScreenTests : UITestBase
         Assert.That(Game.LevelRunner.State, Is.EqualTo(LevelState.Left));
         Assert.That(pause.gameObject.activeSelf, Is.False);
         Assert.That(UI.ActiveScreen, Is.SameAs(UI._titleScreen));
+        Assert.That(Errors, Is.Empty);
+    }
+
+    [Test]
+    public void ALevelWithNoCinematicManagerStillPausesAndResumes()
+    {
+        LoadUI();
+        StartLevel();
+        CinematicManager._instance = null;
+        UI._pauseMenuPopup.Show();
+        EngineLoop.RunFrame();
+        Assert.That(Game.LevelRunner.State, Is.EqualTo(LevelState.Paused));
+        UI._pauseMenuPopup.Hide();
+        EngineLoop.RunFrames(2);
+        Assert.That(Game.LevelRunner.State, Is.EqualTo(LevelState.InPlay));
         Assert.That(Errors, Is.Empty);
     }
 

@@ -119,6 +119,24 @@ public class UIPopupTests : UIWorkflowTestBase
     }
 
     [Test]
+    public void ATimedOutMessageShowsItsTimeoutEmoteAndMakesWayForTheNextOrIsDismissed()
+    {
+        LoadUI();
+        var popup = UI._motherMessagePopup;
+        popup._secondsIdleBeforeSleep = 10f;
+        popup.QueueMessage("wait", UIMotherMessagePopup.Emote.Sleepy, 0.5f, UIMotherMessagePopup.Emote.Worried, false, null);
+        popup.QueueMessage("next", UIMotherMessagePopup.Emote.Happy, 0.5f, UIMotherMessagePopup.Emote.Scared, false, null);
+        EngineLoop.RunFrames(40);
+        popup.AnimationEvent_RevealNextMessage();
+        Assert.That(popup._motherMessageText.text, Is.EqualTo("next"));
+        EngineLoop.RunFrames(40);
+        Assert.That(popup._animator_MrsVoorhees.GetBool("Scared"), Is.True);
+        Assert.That(popup._animator_Popup.GetBool(popup._animParam_DismissMessage), Is.True);
+        popup.AnimationEvent_DismissMessageComplete();
+        Assert.That(popup.IsShowingMessage() || popup.IsMessageQueued(), Is.False);
+    }
+
+    [Test]
     public void AskingMotherInALevelOffersHintAndSkipAndSkippingMovesToTheNextLevel()
     {
         LoadUI();
