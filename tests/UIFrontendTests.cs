@@ -85,6 +85,18 @@ public class UIEpisodeTests : UITestBase
         return (UIEpisodeAlbumCoverItem)UIManager._instance._episodeSelectScreen._episodeSelectScrollViewScrollRectSnap.Items[index];
     }
 
+    // Episode 2 is unlocked by the body count of a won level, then episode select is shown.
+    GameState.UIModels.EpisodeUIModel UnlockSecondEpisodeByKills()
+    {
+        LoadUI();
+        StartLevel();
+        var episode = Game.UIGameModel.Series[0].Episodes[1];
+        GameState.GameStateBehaviour.DevelopmentUseOnlyMuthafuckas.AddToCharacterBodyCount(Game.UIGameModel.CurrentCharacter, episode.KillsToUnlock);
+        Game.LevelRunner.WinLevel();
+        UI._episodeSelectScreen.Show();
+        return episode;
+    }
+
     [Test]
     public void EpisodeSelectBrowsesTheEpisodesAndPlaysTheSelectedOneThroughCharacterSelect()
     {
@@ -134,13 +146,8 @@ public class UIEpisodeTests : UITestBase
     [Test]
     public void AnEpisodeUnlockedByKillsPlaysItsUnlockOnceItsCoverIsCenteredAndPlaysItsFirstLevelWithItsCharacter()
     {
-        LoadUI();
-        StartLevel();
-        var episode = Game.UIGameModel.Series[0].Episodes[1];
-        GameState.GameStateBehaviour.DevelopmentUseOnlyMuthafuckas.AddToCharacterBodyCount(Game.UIGameModel.CurrentCharacter, episode.KillsToUnlock);
-        Game.LevelRunner.WinLevel();
+        var episode = UnlockSecondEpisodeByKills();
         var screen = UI._episodeSelectScreen;
-        screen.Show();
 
         screen._episodeSelectScrollViewScrollRectSnap.OnNextButtonClicked();
         Assert.That(Cover(1)._animator.GetBool("Unlocking"), Is.False, "the unlock waits for the cover to be centered");
@@ -165,13 +172,8 @@ public class UIEpisodeTests : UITestBase
     [Test]
     public void LeavingAnEpisodeBeforeItsCoverIsCenteredFinishesItsUnlockWhichDoesNotPlayLater()
     {
-        LoadUI();
-        StartLevel();
-        var episode = Game.UIGameModel.Series[0].Episodes[1];
-        GameState.GameStateBehaviour.DevelopmentUseOnlyMuthafuckas.AddToCharacterBodyCount(Game.UIGameModel.CurrentCharacter, episode.KillsToUnlock);
-        Game.LevelRunner.WinLevel();
+        var episode = UnlockSecondEpisodeByKills();
         var screen = UI._episodeSelectScreen;
-        screen.Show();
 
         screen._episodeSelectScrollViewScrollRectSnap.OnNextButtonClicked();
         screen._episodeSelectScrollViewScrollRectSnap.OnPreviousButtonClicked();
