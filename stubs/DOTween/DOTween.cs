@@ -62,14 +62,12 @@ namespace DG.Tweening
         // Rotates by the shortest way to the end euler angles.
         public static Tweener DORotate(this Transform target, Vector3 endValue, float duration)
         {
-            return Tweener.Create(() => target.eulerAngles, x => target.eulerAngles = x, endValue, duration, (a, b, t) => new Vector3(
-                a.x + ShortestAngle(a.x, b.x) * t, a.y + ShortestAngle(a.y, b.y) * t, a.z + ShortestAngle(a.z, b.z) * t), target);
+            return Tweener.Create(() => target.eulerAngles, x => target.eulerAngles = x, endValue, duration, LerpAngles, target);
         }
 
         public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration)
         {
-            return Tweener.Create(() => target.localRotation.eulerAngles, x => target.localRotation = Quaternion.Euler(x), endValue, duration, (a, b, t) => new Vector3(
-                a.x + ShortestAngle(a.x, b.x) * t, a.y + ShortestAngle(a.y, b.y) * t, a.z + ShortestAngle(a.z, b.z) * t), target);
+            return Tweener.Create(() => target.localRotation.eulerAngles, x => target.localRotation = Quaternion.Euler(x), endValue, duration, LerpAngles, target);
         }
 
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
@@ -86,6 +84,12 @@ namespace DG.Tweening
         public static void DOKill(this Component target)
         {
             DOTweenRunner.Kill(target);
+        }
+
+        // Each euler angle turns by the shortest way.
+        private static Vector3 LerpAngles(Vector3 a, Vector3 b, float t)
+        {
+            return new Vector3(a.x + ShortestAngle(a.x, b.x) * t, a.y + ShortestAngle(a.y, b.y) * t, a.z + ShortestAngle(a.z, b.z) * t);
         }
 
         // The turn in degrees from a to b, in [-180, 180).
