@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Config; using Level = GameState.Models.LevelModel; using Victim = Victims.VictimDesign; 
+using Config;
 using Object = UnityEngine.Object; 
 
 
@@ -13,7 +13,7 @@ namespace GameState.Levels
     /// </summary>
     public class f13LevelAssets : LevelAssetsBase
     {         
-        public f13LevelAssets (Level levelModel) : base(levelModel)
+        public f13LevelAssets (Models.LevelModel levelModel) : base(levelModel)
         {
             XmlFile = levelModel.XmlFile;
             LevelDecorationPrefab = levelModel.LevelDecorationPrefab;
@@ -64,7 +64,7 @@ namespace GameState.Levels
             protected set;
         }
 
-        public Victim FinalVictimDesign
+        public Victims.VictimDesign FinalVictimDesign
         {
             get;
             protected set;
