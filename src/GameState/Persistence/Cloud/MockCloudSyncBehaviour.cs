@@ -156,7 +156,7 @@ namespace GameState.Persistence.Cloud
             // With no subscriber, nothing is raised and the load callback never runs.
             if (MultipleSaveGameConflict != null)
             {
-                var conflictEventArgs = new List<SaveGameMetadata>();
+                var conflictingSaves = new List<SaveGameMetadata>();
                 for (var i = 0; i < AvailableCloudSaves.Count; i++)
                 {
                     var saveGameMetadata = new SaveGameMetadata
@@ -165,10 +165,10 @@ namespace GameState.Persistence.Cloud
                         LastModifiedDate = DateTime.Now.AddHours(-(i + 1)),
                         Info = "My device " + (i + 1)
                     };
-                    conflictEventArgs.Add(saveGameMetadata);
+                    conflictingSaves.Add(saveGameMetadata);
                 }
 
-                MultipleSaveGameConflict(this, new ConflictEventArgs {Saves = conflictEventArgs});
+                MultipleSaveGameConflict(this, new ConflictEventArgs {Saves = conflictingSaves});
             }
         }
 
@@ -180,8 +180,8 @@ namespace GameState.Persistence.Cloud
         {
             try
             {
-                var gameDataDese = new GameDataDeserializer();
-                var saveGameData = gameDataDese.DeserializeSaveGameData(rawData);
+                var deserializer = new GameDataDeserializer();
+                var saveGameData = deserializer.DeserializeSaveGameData(rawData);
                 Output = new LoaderOutput(saveGameMetadata, saveGameData);
                 Result = FileOperationResult.Success;
                 TimeLoaded = DateTime.Now;
