@@ -161,8 +161,7 @@ public class MockGameConfigCreator
 			return new TextAsset(){ name = n };
 		};
 		System.Func<string, DecorationsBehaviour> createDecoPrefab = (n) => {
-			var obj = new GameObject("LevelGO_" + n);
-			return obj.AddComponent<DecorationsBehaviour>();
+			return new GameObject("LevelGO_" + n).AddComponent<DecorationsBehaviour>();
 		};
 
 		return Enumerable.Range(0, numSeries).Select((si) => {
@@ -466,9 +465,9 @@ public class MockGameConfigCreator
             var new_achievement = ScriptableObject.CreateInstance<Achievement>();
             // IDs take the form ach_prefix_index, e.g. ach_bodycount_3. Lists built with the same
             // prefix produce the same IDs.
-            string randId = string.Format("ach_{0}_{1}", prefix, i);
-            new_achievement.AppStoreID = randId;
-            new_achievement.GooglePlayID = randId;
+            string id = string.Format("ach_{0}_{1}", prefix, i);
+            new_achievement.AppStoreID = id;
+            new_achievement.GooglePlayID = id;
             new_achievement.Type = AchievementType.CompleteEpisode1;
             // Thresholds 1, 2, 3...: ach_bodycount_3 is won at a body count of 4.
             new_achievement.ValueInt = i + 1;
@@ -482,9 +481,9 @@ public class MockGameConfigCreator
 		var lbConfigs = ScriptableObject.CreateInstance<LeaderboardsConfig>();
 		lbConfigs.List = Enumerable.Range(0, numLeaderboards).Select((i) => {
 			var new_leaderboard = new Leaderboard();
-			string randId = "ach_" + i;
-			new_leaderboard.AppStoreID = randId;
-			new_leaderboard.GooglePlayID = randId;
+			string id = "ach_" + i;
+			new_leaderboard.AppStoreID = id;
+			new_leaderboard.GooglePlayID = id;
 			new_leaderboard.Type = LeaderboardType.BloodlustRank;
 
 			return new_leaderboard;  
