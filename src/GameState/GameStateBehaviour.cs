@@ -487,10 +487,10 @@ namespace GameState
 		/// </summary>
 		private bool IsSceneLoaded(string scene)
 		{
-			var scenePaths = new List<string>();
+			var loadedScenes = new List<string>();
 			for (int i = 0; i < SceneManager.sceneCount; ++i)
-			{ scenePaths.Add(SceneManager.GetSceneAt(i).name); }
-			return scenePaths.Contains(scene);
+			{ loadedScenes.Add(SceneManager.GetSceneAt(i).name); }
+			return loadedScenes.Contains(scene);
 		}
 
 		private void SaveLocally(GameModel gameModel)
