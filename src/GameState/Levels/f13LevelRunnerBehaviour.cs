@@ -279,15 +279,13 @@ namespace GameState.Levels
         /// </summary>
         private int GetSolveTime()
         {
-            int solveTime = _runningLevel.SolveTime.HasValue ? _runningLevel.SolveTime.Value : 0;
-            return solveTime;
+            return _runningLevel.SolveTime.HasValue ? _runningLevel.SolveTime.Value : 0;
         }
 
         private int GetRewindCount()
         {
             // Reports 0 rewinds when no analytics behaviour exists.
-            int rewindCount = AnalyticsBehaviour.Instance != null ? AnalyticsBehaviour.Instance.RewindCount : 0;
-            return rewindCount;
+            return AnalyticsBehaviour.Instance != null ? AnalyticsBehaviour.Instance.RewindCount : 0;
         }
         #endregion
     }
