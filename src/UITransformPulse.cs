@@ -38,18 +38,18 @@ public class UITransformPulse : MonoBehaviour
     {
         // Example: with _pulseTime 0.5, time 0.75 gives phase 0.75, t 1.5, folded to 0.5 on the
         // out half using _curveOut.
-        float num = UnityEngine.Time.realtimeSinceStartup % (_pulseTime * 2f);
-        float num2 = num / _pulseTime;
-        bool flag = num2 >= 1f;
-        if (flag)
+        float phase = UnityEngine.Time.realtimeSinceStartup % (_pulseTime * 2f);
+        float t = phase / _pulseTime;
+        bool outHalf = t >= 1f;
+        if (outHalf)
         {
-            num2 = 2f - num2;
+            t = 2f - t;
         }
-        DG.Tweening.Ease ease = flag ? _curveOut : _curveIn;
-        num2 = DOVirtual.EasedValue(0f, 1f, num2, ease);
-        float num3 = Mathf.Lerp(_scaleMin, _scaleMax, num2);
-        Vector3 b = Vector3.Lerp(_offsetMin, _offsetMax, num2);
-        base.transform.localScale = _origionalLocalScale * num3;
-        base.transform.localPosition = _origionalLocalPosition + b;
+        DG.Tweening.Ease ease = outHalf ? _curveOut : _curveIn;
+        t = DOVirtual.EasedValue(0f, 1f, t, ease);
+        float scale = Mathf.Lerp(_scaleMin, _scaleMax, t);
+        Vector3 offset = Vector3.Lerp(_offsetMin, _offsetMax, t);
+        base.transform.localScale = _origionalLocalScale * scale;
+        base.transform.localPosition = _origionalLocalPosition + offset;
     }
 }
