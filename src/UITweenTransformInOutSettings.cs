@@ -56,12 +56,12 @@ public class UITweenTransformInOutSettings
         Transform target = _tweenTarget;
         // Immediate uses a zero-length tween rather than direct assignment, so the callback still
         // fires through DOTween.
-        float num = immediate ? 0f : _secondsToEaseIn;
-        target.DOLocalMove(_inTransform.localPosition, num).SetEase(_easeIn);
-        target.DOLocalRotate(_inTransform.localRotation.eulerAngles, num).SetEase(_easeIn);
+        float duration = immediate ? 0f : _secondsToEaseIn;
+        target.DOLocalMove(_inTransform.localPosition, duration).SetEase(_easeIn);
+        target.DOLocalRotate(_inTransform.localRotation.eulerAngles, duration).SetEase(_easeIn);
         // The callback hangs on the scale tween only; the three tweens share one duration so they
         // finish together.
-        target.DOScale(_inTransform.localScale, num).SetEase(_easeIn).OnComplete(delegate
+        target.DOScale(_inTransform.localScale, duration).SetEase(_easeIn).OnComplete(delegate
         {
             if (onTweenComplete != null)
             {
@@ -94,10 +94,10 @@ public class UITweenTransformInOutSettings
     public void TweenOut(bool immediate, OnTweenComplete onTweenComplete)
     {
         Transform target = _tweenTarget;
-        float num = immediate ? 0f : _secondsToEaseOut;
-        target.DOLocalMove(_outTransform.localPosition, num).SetEase(_easeOut);
-        target.DOLocalRotate(_outTransform.localRotation.eulerAngles, num).SetEase(_easeOut);
-        target.DOScale(_outTransform.localScale, num).SetEase(_easeOut).OnComplete(delegate
+        float duration = immediate ? 0f : _secondsToEaseOut;
+        target.DOLocalMove(_outTransform.localPosition, duration).SetEase(_easeOut);
+        target.DOLocalRotate(_outTransform.localRotation.eulerAngles, duration).SetEase(_easeOut);
+        target.DOScale(_outTransform.localScale, duration).SetEase(_easeOut).OnComplete(delegate
         {
             if (onTweenComplete != null)
             {

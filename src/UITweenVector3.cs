@@ -38,11 +38,11 @@ public class UITweenVector3
         Transform tweenTarget = _tweenTarget;
         // A zero duration still completes through DOTween, so immediate calls also run the
         // callback.
-        float num = immediate ? 0f : _secondsToEaseIn;
+        float duration = immediate ? 0f : _secondsToEaseIn;
         if (_type == Type.Position)
         {
             _tweenTarget.localPosition = _tweenOut;
-            tweenTarget.DOLocalMove(_tweenIn, num).SetEase(_easeIn).OnComplete(delegate
+            tweenTarget.DOLocalMove(_tweenIn, duration).SetEase(_easeIn).OnComplete(delegate
             {
                 OnTweenInComplete(tweenTarget, onTweenComplete);
             });
@@ -51,7 +51,7 @@ public class UITweenVector3
         {
             // Rotation values are Euler angles in degrees, converted here for the starting pose.
             _tweenTarget.localRotation = Quaternion.Euler(_tweenOut);
-            tweenTarget.DOLocalRotate(_tweenIn, num).SetEase(_easeIn).OnComplete(delegate
+            tweenTarget.DOLocalRotate(_tweenIn, duration).SetEase(_easeIn).OnComplete(delegate
             {
                 OnTweenInComplete(tweenTarget, onTweenComplete);
             });
@@ -59,7 +59,7 @@ public class UITweenVector3
         else if (_type == Type.Scale)
         {
             _tweenTarget.localScale = _tweenOut;
-            tweenTarget.DOScale(_tweenIn, num).SetEase(_easeIn).OnComplete(delegate
+            tweenTarget.DOScale(_tweenIn, duration).SetEase(_easeIn).OnComplete(delegate
             {
                 OnTweenInComplete(tweenTarget, onTweenComplete);
             });
@@ -80,24 +80,24 @@ public class UITweenVector3
     public void TweenOut(bool immediate, OnTweenComplete onTweenComplete)
     {
         Transform tweenTarget = _tweenTarget;
-        float num = immediate ? 0f : _secondsToEaseOut;
+        float duration = immediate ? 0f : _secondsToEaseOut;
         if (_type == Type.Position)
         {
-            tweenTarget.DOLocalMove(_tweenOut, num).SetEase(_easeOut).OnComplete(delegate
+            tweenTarget.DOLocalMove(_tweenOut, duration).SetEase(_easeOut).OnComplete(delegate
             {
                 OnTweenOutComplete(tweenTarget, onTweenComplete);
             });
         }
         else if (_type == Type.Rotation)
         {
-            tweenTarget.DOLocalRotate(_tweenOut, num).SetEase(_easeOut).OnComplete(delegate
+            tweenTarget.DOLocalRotate(_tweenOut, duration).SetEase(_easeOut).OnComplete(delegate
             {
                 OnTweenOutComplete(tweenTarget, onTweenComplete);
             });
         }
         else if (_type == Type.Scale)
         {
-            tweenTarget.DOScale(_tweenOut, num).SetEase(_easeOut).OnComplete(delegate
+            tweenTarget.DOScale(_tweenOut, duration).SetEase(_easeOut).OnComplete(delegate
             {
                 OnTweenOutComplete(tweenTarget, onTweenComplete);
             });
