@@ -113,9 +113,9 @@ public class UITitleScreen : UIScreen, ILocalizable
 	/// </summary>
 	private string GetBuildNumber()
 	{
-		string text = Application.version;
-		string text2 = string.Concat("made with Unity ", Application.unityVersion);
-		return text + " " + text2;
+		string version = Application.version;
+		string madeWithUnity = string.Concat("made with Unity ", Application.unityVersion);
+		return version + " " + madeWithUnity;
 	}
 
 	/// <summary>
@@ -187,7 +187,7 @@ public class UITitleScreen : UIScreen, ILocalizable
 		_maskPressCount++;
 		// Uses equality, so the achievement is reported once at the thirteenth press and not again
 		// on later presses.
-		if (_maskPressCount == 13 && GameState.GameStateBehaviour.Instance != null && GameState.GameStateBehaviour.Instance != null)
+		if (_maskPressCount == 13 && GameState.GameStateBehaviour.Instance != null)
 		{
 			GameState.GameStateBehaviour.Instance.SocialLiaison.ReportUniqueAchievement(Config.AchievementType.ChChChHahHahHah, false);
 		}

@@ -135,9 +135,9 @@ public class UITitleScreenSteam : UIScreen, ILocalizable
 
 	private string GetBuildNumber()
 	{
-		string text = Application.version;
-		string text2 = string.Concat("made with Unity ", Application.unityVersion);
-		return text + " " + text2;
+		string version = Application.version;
+		string madeWithUnity = string.Concat("made with Unity ", Application.unityVersion);
+		return version + " " + madeWithUnity;
 	}
 
 	public void DoLocalization()
@@ -318,7 +318,7 @@ public class UITitleScreenSteam : UIScreen, ILocalizable
 			AudioManagerBehaviour.Instance.PlayUiSound(_kikikimamama);
 			_animator.SetTrigger(_animParam_EyesGlow);
 			_maskPressCount++;
-			if (_maskPressCount == 13 && GameState.GameStateBehaviour.Instance != null && GameState.GameStateBehaviour.Instance != null)
+			if (_maskPressCount == 13 && GameState.GameStateBehaviour.Instance != null)
 			{
 				GameState.GameStateBehaviour.Instance.SocialLiaison.ReportUniqueAchievement(Config.AchievementType.ChChChHahHahHah, false);
 			}
