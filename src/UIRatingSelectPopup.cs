@@ -74,8 +74,7 @@ public class UIRatingSelectPopup : UIPopup
 			return;
 		}
 
-		object selection = _controllerNavigation.Selection;
-		Button button = selection as Button;
+		Button button = _controllerNavigation.Selection as Button;
 
 		if (button == null)
 		{
