@@ -54,7 +54,7 @@ public class UIWeaponAnimationHelper : MonoBehaviour
 		// BonusKill builds the prefab locally and plays its idle. The other mode passes the prefab
 		// to the cinematic manager.
 		if(_mode == Mode.BonusKill){
-			_cinematicInstance = Instantiate(animation) as GameObject;
+			_cinematicInstance = Instantiate(animation);
 			_cinematicInstance.transform.SetParent (_animationRoot.transform);
 			_cinematicInstance.transform.localPosition = Vector3.zero;
 			_cinematicInstance.transform.localRotation = Quaternion.identity;
