@@ -19,7 +19,6 @@ public class UIParalax : MonoBehaviour
     {
         RectTransform rect = this.transform as RectTransform;
         rect.position = transform.parent.transform.position * _positionMultiplier;
-        Vector3 pos = rect.position;
 
         if (_debug)
         {
