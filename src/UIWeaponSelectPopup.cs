@@ -580,19 +580,16 @@ public class UIWeaponSelectPopup : UIPopup
 		// trade button
 		bool readyToTrade = _tradeItems[0]._draggedItem && _tradeItems[1]._draggedItem && _tradeItems[2]._draggedItem;
 
-		Image imageToChange	= _dragToTradeBoarder;
-
 		// The ternary assigns the third connector's colour only in the branch where no drag is
 		// hovering or the trade is full. While a drag hovers over an incomplete trade, that
 		// connector keeps its previous colour and only the border, glyph and texts take the active
 		// drag colour.
-		Color boarderColor	= (isDragHovering && !readyToTrade) ? _tradeDragActiveColor					: (_tradeItemConnectors[2].color = readyToTrade ? _connectorActiveColor : _tradeDragInactiveColor);
-		Color color			= boarderColor;
-		Color tradeGlyph	= _tradeGlyph.color						= color;
-		Color tradeText		= _dragToTradeText.color				= color;
-		Color tradeTextGamepad = _tradeTextGamepad.color				= color;
+		Color color			= (isDragHovering && !readyToTrade) ? _tradeDragActiveColor					: (_tradeItemConnectors[2].color = readyToTrade ? _connectorActiveColor : _tradeDragInactiveColor);
+		_tradeGlyph.color						= color;
+		_dragToTradeText.color				= color;
+		_tradeTextGamepad.color				= color;
 
-		Color tmpColor		= imageToChange.color					= color;
+		_dragToTradeBoarder.color				= color;
 
 		// Every slot's background and edges follow the hover state, so they highlight while any
 		// drag or gamepad selection is active.
@@ -602,12 +599,10 @@ public class UIWeaponSelectPopup : UIPopup
 
 			tradeItem._selectedEdge.color	= isDragHovering ? UIManager._instance._weaponSelectPopup._tradeDragActiveConnectorActiveColor : UIManager._instance._weaponSelectPopup._connectorActiveColor;
 
-			Image unselectedEdge			= tradeItem._unselectedEdge;
-
 			color							= isDragHovering ? UIManager._instance._weaponSelectPopup._tradeDragActiveColor : UIManager._instance._weaponSelectPopup._tradeDragInactiveColor;
 
 			tradeItem._background.color		= color;
-			unselectedEdge.color			= color;
+			tradeItem._unselectedEdge.color	= color;
 		}
 
 		_tradeText.gameObject.SetActive(readyToTrade);
