@@ -539,7 +539,7 @@ public class UIMotherMessagePopup : UIPopup, ILocalizable
 		// The current message is cleared before dequeuing and before the callback, so the next
 		// message can take its place and a callback that queues again is not dismissed by this
 		// call.
-		Message currentMesage = _currentMessage;
+		Message dismissedMessage = _currentMessage;
 		_currentMessage = null;
 
         // With more messages waiting, the next one replaces this one at once without playing the
@@ -558,7 +558,7 @@ public class UIMotherMessagePopup : UIPopup, ILocalizable
 
         // The callback runs last, after the popup state is settled, so it may safely queue further
         // messages.
-        currentMesage.OnDismiss(dismissState);
+        dismissedMessage.OnDismiss(dismissState);
     }
 
     public void ShowTradeTutorialMessage()
