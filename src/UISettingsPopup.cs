@@ -424,11 +424,11 @@ public class UISettingsPopup : UIPopup, ILocalizable
 		}
 		else if (setting.Type == GameState.GameSettings.SettingType.GoreToggle)
 		{
-			UISettingsGoreToggleListItem uISettingsGoreToggleListItem = uiSettingsListItem as UISettingsGoreToggleListItem;
+			UISettingsGoreToggleListItem uiSettingsListItemGoreToggle = uiSettingsListItem as UISettingsGoreToggleListItem;
 			GameState.GameSettings.Setting<bool> settingToggle = (GameState.GameSettings.Setting<bool>)setting;
-			uISettingsGoreToggleListItem._onChangeAction = null;
-			uISettingsGoreToggleListItem.OnValueChanged(settingToggle.Value);
-			uISettingsGoreToggleListItem._onChangeAction = settingToggle.OnChange; //do last
+			uiSettingsListItemGoreToggle._onChangeAction = null;
+			uiSettingsListItemGoreToggle.OnValueChanged(settingToggle.Value);
+			uiSettingsListItemGoreToggle._onChangeAction = settingToggle.OnChange; //do last
 		}
 		// Hidden settings are still bound, only deactivated.
 		uiSettingsListItem.gameObject.SetActive(!setting.HideInSettingsMenu);
