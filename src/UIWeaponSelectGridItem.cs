@@ -74,11 +74,11 @@ public class UIWeaponSelectGridItem : MonoBehaviour, ISelectHandler {
   /// Each call spawns another model and particle effect and appends to the particle list, so it is
   /// meant to run once per cell.
   /// </summary>
-  public virtual void Initialize(WeaponUIModel _weaponModel, UIWeaponSelectAlbumCoverItem albumCoverItem)
+  public virtual void Initialize(WeaponUIModel weaponModel, UIWeaponSelectAlbumCoverItem albumCoverItem)
   {
     gameObject.SetActive (true);
 
-    _weaponUIModel = _weaponModel;
+    _weaponUIModel = weaponModel;
 
     // determine if this is the unarmed weapon (no count)
     bool unarmed = _weaponUIModel == GameStateBehaviour.Instance.UIGameModel.UnarmedWeapon;
@@ -216,8 +216,7 @@ public class UIWeaponSelectGridItem : MonoBehaviour, ISelectHandler {
   int GetItemCount()
   {
     // Queued trade copies are excluded: 5 owned with 2 in trade shows 3.
-    int count = _weaponUIModel.Quantity - _tradeCount;
-    return count;
+    return _weaponUIModel.Quantity - _tradeCount;
   }
 
   public void Refresh()
