@@ -39,11 +39,11 @@ public class UIWeaponSelectTradeItem : MonoBehaviour
     {
         _draggedItem = item;
         item.transform.SetParent(_droppedItemRoot.transform);
-        RectTransform ri = (RectTransform)item.transform;
+        RectTransform itemRect = (RectTransform)item.transform;
         // Zero anchors pin the weapon to the root's lower-left corner, so zero local position
         // places it there regardless of its former parent's layout.
-        ri.anchorMax = Vector2.zero;
-        ri.anchorMin = Vector2.zero;
+        itemRect.anchorMax = Vector2.zero;
+        itemRect.anchorMin = Vector2.zero;
         item.transform.localPosition = Vector3.zero;
         _selectedEdge.gameObject.SetActive(true);
         _unselectedEdge.gameObject.SetActive(false);
