@@ -460,12 +460,12 @@ namespace GameState.UIModels
 
             // The second argument is the number of earlier wins of this level. A first win passes
             // 0.
-            var newCurrency = _gameModel.Loot.AddCurrency(changeAmount, timesWonCurrentLevel - 1, _gameModel.Loot.ReplayLevelModifier);
+            var currencyAdded = _gameModel.Loot.AddCurrency(changeAmount, timesWonCurrentLevel - 1, _gameModel.Loot.ReplayLevelModifier);
 
             var bloodlustModel = new BloodlustFillUIModel(
                 _gameModel.Loot.LootUnlockAmount,
                 previousCurrency,
-                newCurrency,
+                currencyAdded,
                 previousMultiplierLevel);
 
             return bloodlustModel;
@@ -482,12 +482,12 @@ namespace GameState.UIModels
 
             var previousCurrency = _gameModel.Loot.Currency;
 
-            var newCurrency = _gameModel.Loot.AddCurrency(changeAmount);
+            var currencyAdded = _gameModel.Loot.AddCurrency(changeAmount);
 
             var bloodlustModel = new BloodlustFillUIModel(
                 _gameModel.Loot.LootUnlockAmount,
                 previousCurrency,
-                newCurrency,
+                currencyAdded,
                 previousMultiplierLevel
                 );
 
@@ -501,19 +501,19 @@ namespace GameState.UIModels
 
             var previousCurrency = _gameModel.Loot.Currency;
 
-            // PlayedGrind updates the currency and the grind stats, and returns the new currency.
-            var newCurrency = _gameModel.Loot.PlayedGrind(numTimesWon);
+            // PlayedGrind updates the currency and the grind stats, and returns the currency added.
+            var currencyAdded = _gameModel.Loot.PlayedGrind(numTimesWon);
 
             var bloodlustModel = new BloodlustFillUIModel(
                 _gameModel.Loot.LootUnlockAmount,
                 previousCurrency,
-                newCurrency,
+                currencyAdded,
                 previousMultiplierLevel
                 );
 
             if (GameStateBehaviour.Instance != null)
             {
-                GameStateBehaviour.Instance.Analytics.PlayedMurderMarathon(numTimesWon, newCurrency);
+                GameStateBehaviour.Instance.Analytics.PlayedMurderMarathon(numTimesWon, currencyAdded);
             }
 
             // Runs after PlayedGrind, so the grind stats it changed count toward achievements.
