@@ -10,7 +10,7 @@ namespace GameState.UIModels
     {
         private float _fullAmount;
 
-        public BloodlustFillUIModel(int fullAmount, int before, int amountToAdd, int lootDropCount)
+        public BloodlustFillUIModel(int fullAmount, int before, int amountToAdd, int bloodlustRank)
         {
             _fullAmount = fullAmount;
             NormalizedBefore = NormalizeAmount(before);
@@ -18,8 +18,8 @@ namespace GameState.UIModels
             // the next rank. With fullAmount 100, before 80 and add 50, this gives 0.8 then 1.
             NormalizedAfter = NormalizeAmount(before + amountToAdd);
 
-            BloodlustRankBefore = lootDropCount;
-            BloodlustRankAfter = lootDropCount;
+            BloodlustRankBefore = bloodlustRank;
+            BloodlustRankAfter = bloodlustRank;
 
             // Only an exactly full bar (after clamping) counts as a rank-up, and the rank rises by
             // one at most per call.
