@@ -332,7 +332,7 @@ namespace GameState.UIModels
 
                 var outputWeapons = (IEnumerable<WeaponModel>)output;
                 // Weapons that have no UI model become null entries.
-                var weaponUideModels = outputWeapons.Select(w => FindWeapon(w.ID)).ToArray();
+                var weaponUIModels = outputWeapons.Select(w => FindWeapon(w.ID)).ToArray();
 
                 //Analytics
                 GameStateBehaviour.Instance.Analytics.BoughtWeaponPack(
@@ -347,7 +347,7 @@ namespace GameState.UIModels
                     _gameModel.TotalSecondsPlayed);
 
                 //Call UI success callback
-                successCallback(weaponUideModels);
+                successCallback(weaponUIModels);
             };
 
             // failureCallback is passed straight to the store. The analytics above only run on
