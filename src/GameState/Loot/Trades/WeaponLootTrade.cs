@@ -103,8 +103,8 @@ namespace GameState.Loot.Trades
 
             // Range with integers excludes the top value. An empty list gives index 0, and
             // indexing the empty list then throws.
-            var result = UnityEngine.Random.Range(0, potentialTrades.Count);
-            return potentialTrades[result];
+            var randomIndex = UnityEngine.Random.Range(0, potentialTrades.Count);
+            return potentialTrades[randomIndex];
         }
 
         protected WeaponTradeRecipe FindAnyMatchingRecipe(IEnumerable<WeaponModel> ingredientWeapons)
@@ -152,8 +152,8 @@ namespace GameState.Loot.Trades
 
             // If every Tier3 weapon left is already owned, all of them stay eligible rather than
             // leaving nothing to give.
-            var allNew = potentialTrades.Count() == tier3WeaponsUsed.Count();
-            if (allNew)
+            var allOwned = potentialTrades.Count() == tier3WeaponsUsed.Count();
+            if (allOwned)
             {
                 return potentialTrades;
             }
@@ -172,9 +172,9 @@ namespace GameState.Loot.Trades
                                                .Select(r => r.Prize)
                                                .ToArray();
 
-            var excludedPrizes = potentialTrades.Except(recipePrizes)
+            var weaponsWithoutPrizes = potentialTrades.Except(recipePrizes)
                                                 .ToList();
-            return excludedPrizes;
+            return weaponsWithoutPrizes;
         }
 
         protected List<WeaponModel> RemoveEpisodeDefaultWeaponsFromList(List<WeaponModel> potentialTrades)
