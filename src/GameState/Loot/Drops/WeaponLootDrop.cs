@@ -61,10 +61,10 @@ namespace GameState.Loot.Drops
             // Single throws when no range matches. That happens when the tier chances do not add
             // up to more than the roll, and also when the roll is exactly 100, because RangeMax is
             // exclusive.
-            var weaponToGive = ranges.Single(w => roll >= w.RangeMin && roll < w.RangeMax)
+            var tierToGive = ranges.Single(w => roll >= w.RangeMin && roll < w.RangeMax)
                                      .Tier;
 
-            return weaponToGive;
+            return tierToGive;
         }
 
         protected virtual List<WeaponModel> GetAllPotentialWeapons()
@@ -210,9 +210,9 @@ namespace GameState.Loot.Drops
                                                .Select(r => r.Prize)
                                                .ToArray();
 
-            var excludedPrizes = weapons.Except(recipePrizes)
+            var weaponsWithoutPrizes = weapons.Except(recipePrizes)
                                                .ToList();
-            return excludedPrizes;
+            return weaponsWithoutPrizes;
         }
 
         protected IEnumerable<WeaponModel> Shuffle(IEnumerable<WeaponModel> weapons)
