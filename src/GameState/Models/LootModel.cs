@@ -156,8 +156,8 @@ namespace GameState.Models
             // The int overload of Random.Range excludes its maximum, so the roll is a whole number
             // from 1 to 99. A chance of 30 succeeds on 30 of 99 rolls, and a chance of 0 never
             // does.
-            float percentChance = UnityEngine.Random.Range(1, 100);
-            return percentChance <= _lootConfig.PercentChanceOfferAd;
+            float percentRoll = UnityEngine.Random.Range(1, 100);
+            return percentRoll <= _lootConfig.PercentChanceOfferAd;
         }
 
         /// <summary>
