@@ -27,7 +27,7 @@ namespace GameState.Models
         public DailyLevelModel FindCurrentDailyLevel()
         {
             // SingleOrDefault throws if two levels share today's date.
-            var todayLevel = System.Linq.Enumerable.SingleOrDefault(Levels, l => l.Year == Date.Year && l.Month == Date.Month && l.Day == Date.Day);
+            var todayLevel = Levels.SingleOrDefault(l => l.Year == Date.Year && l.Month == Date.Month && l.Day == Date.Day);
 
             // Ok if we are before the level calendar starts, and run out of levels
             // we pick a random level. It's done at run time as user my have changed the date on device
