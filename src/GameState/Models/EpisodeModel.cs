@@ -275,7 +275,7 @@ namespace GameState.Models
 				// On the last level the selection wraps back to the first level instead.
 				if (levelModel.IndexInSet + 1 < Levels.Length)
 				{
-					int nextLevelIndex = (int)levelModel.IndexInSet.Value + 1;
+					int nextLevelIndex = levelModel.IndexInSet.Value + 1;
 					// The next level is unlocked before selecting it because SelectLevel throws on
 					// a locked level.
 					if (Levels[nextLevelIndex].Locked)

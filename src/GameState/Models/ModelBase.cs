@@ -125,7 +125,7 @@ namespace GameState.Models
             var childModels = config.Select(c =>
             {
                 T2 model = new T2();
-                model.Configure((ConfigBase)c, parent, index++);
+                model.Configure(c, parent, index++);
                 return model;
             }).ToArray();
 

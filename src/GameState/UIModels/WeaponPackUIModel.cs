@@ -52,7 +52,7 @@ namespace GameState.UIModels
         {
             get
             {
-                var usd = (float)_weaponPackModel.Price / 100f;
+                var usd = _weaponPackModel.Price / 100f;
                 var usdSign = "$"; 
                 return usdSign + usd.ToString();
             }
