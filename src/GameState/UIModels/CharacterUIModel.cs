@@ -131,7 +131,7 @@ namespace GameState.UIModels
                 throw new System.Exception("No failure callback for purchase episode");
             }
             
-            System.Action<object> downSell = (object output) =>
+            System.Action<object> storeSuccessCallback = (object output) =>
             {
                 // Save happens before analytics and the success callback, so the purchase is
                 // persisted even if a later step throws.
@@ -144,7 +144,7 @@ namespace GameState.UIModels
                 successCallback.Invoke(this);
             };
 
-            _characterModel.Game.Store.PurchaseCharacter(_characterModel, downSell, failureCallback);
+            _characterModel.Game.Store.PurchaseCharacter(_characterModel, storeSuccessCallback, failureCallback);
         }
 
         public void UnlockSequenceViewed()

@@ -155,7 +155,7 @@ namespace GameState.UIModels
                 throw new Exception("No failure callback for purchase episode");
             }
 
-            System.Action<object> downSell = (object output) =>
+            System.Action<object> storeSuccessCallback = (object output) =>
             {
                 // Saves before analytics and the success callback. The counts subtract one to
                 // report the totals from before this purchase.
@@ -166,7 +166,7 @@ namespace GameState.UIModels
                 successCallback.Invoke(this);
             };
 
-            _episodeModel.Series.Game.Store.PurchaseEpisode(_episodeModel, downSell, failureCallback);
+            _episodeModel.Series.Game.Store.PurchaseEpisode(_episodeModel, storeSuccessCallback, failureCallback);
         }
 
         public void SelectLevel(LevelUIModel level)
