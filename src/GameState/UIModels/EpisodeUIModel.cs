@@ -178,15 +178,15 @@ namespace GameState.UIModels
 
             // The level is matched by ID against this episode's own levels, so a level from
             // another episode is rejected.
-            var l = _episodeModel.Levels.SingleOrDefault(lvl => lvl.ID == level.ID);
-            if (l == null)
+            var levelModel = _episodeModel.Levels.SingleOrDefault(lvl => lvl.ID == level.ID);
+            if (levelModel == null)
             {
                 throw new ArgumentException("Could not find a level in this episode with the ID: " + level.ID);
             }
 
             // The model is updated before the cache, so the SelectedLevel getter sees matching IDs
             // afterwards.
-            _episodeModel.SelectLevel(l);
+            _episodeModel.SelectLevel(levelModel);
             _selectedLevel = level;
         }
 
