@@ -155,7 +155,7 @@ namespace GameState.UIModels
                 throw new Exception("No failure callback for purchase episode");
             }
 
-            System.Action<object> downSell = (object output) =>
+            System.Action<object> storeSuccessCallback = (object output) =>
             {
                 // Saves before analytics and the success callback. The counts subtract one to
                 // report the totals from before this purchase.
@@ -166,7 +166,7 @@ namespace GameState.UIModels
                 successCallback.Invoke(this);
             };
 
-            _episodeModel.Series.Game.Store.PurchaseEpisode(_episodeModel, downSell, failureCallback);
+            _episodeModel.Series.Game.Store.PurchaseEpisode(_episodeModel, storeSuccessCallback, failureCallback);
         }
 
         public void SelectLevel(LevelUIModel level)
@@ -178,15 +178,15 @@ namespace GameState.UIModels
 
             // The level is matched by ID against this episode's own levels, so a level from
             // another episode is rejected.
-            var l = _episodeModel.Levels.SingleOrDefault(lvl => lvl.ID == level.ID);
-            if (l == null)
+            var levelModel = _episodeModel.Levels.SingleOrDefault(lvl => lvl.ID == level.ID);
+            if (levelModel == null)
             {
                 throw new ArgumentException("Could not find a level in this episode with the ID: " + level.ID);
             }
 
             // The model is updated before the cache, so the SelectedLevel getter sees matching IDs
             // afterwards.
-            _episodeModel.SelectLevel(l);
+            _episodeModel.SelectLevel(levelModel);
             _selectedLevel = level;
         }
 

@@ -332,7 +332,7 @@ namespace GameState.UIModels
 
                 var outputWeapons = (IEnumerable<WeaponModel>)output;
                 // Weapons that have no UI model become null entries.
-                var weaponUideModels = outputWeapons.Select(w => FindWeapon(w.ID)).ToArray();
+                var weaponUIModels = outputWeapons.Select(w => FindWeapon(w.ID)).ToArray();
 
                 //Analytics
                 GameStateBehaviour.Instance.Analytics.BoughtWeaponPack(
@@ -347,7 +347,7 @@ namespace GameState.UIModels
                     _gameModel.TotalSecondsPlayed);
 
                 //Call UI success callback
-                successCallback(weaponUideModels);
+                successCallback(weaponUIModels);
             };
 
             // failureCallback is passed straight to the store. The analytics above only run on
@@ -460,12 +460,12 @@ namespace GameState.UIModels
 
             // The second argument is the number of earlier wins of this level. A first win passes
             // 0.
-            var newCurrency = _gameModel.Loot.AddCurrency(changeAmount, timesWonCurrentLevel - 1, _gameModel.Loot.ReplayLevelModifier);
+            var currencyAdded = _gameModel.Loot.AddCurrency(changeAmount, timesWonCurrentLevel - 1, _gameModel.Loot.ReplayLevelModifier);
 
             var bloodlustModel = new BloodlustFillUIModel(
                 _gameModel.Loot.LootUnlockAmount,
                 previousCurrency,
-                newCurrency,
+                currencyAdded,
                 previousMultiplierLevel);
 
             return bloodlustModel;
@@ -482,12 +482,12 @@ namespace GameState.UIModels
 
             var previousCurrency = _gameModel.Loot.Currency;
 
-            var newCurrency = _gameModel.Loot.AddCurrency(changeAmount);
+            var currencyAdded = _gameModel.Loot.AddCurrency(changeAmount);
 
             var bloodlustModel = new BloodlustFillUIModel(
                 _gameModel.Loot.LootUnlockAmount,
                 previousCurrency,
-                newCurrency,
+                currencyAdded,
                 previousMultiplierLevel
                 );
 
@@ -501,19 +501,19 @@ namespace GameState.UIModels
 
             var previousCurrency = _gameModel.Loot.Currency;
 
-            // PlayedGrind updates the currency and the grind stats, and returns the new currency.
-            var newCurrency = _gameModel.Loot.PlayedGrind(numTimesWon);
+            // PlayedGrind updates the currency and the grind stats, and returns the currency added.
+            var currencyAdded = _gameModel.Loot.PlayedGrind(numTimesWon);
 
             var bloodlustModel = new BloodlustFillUIModel(
                 _gameModel.Loot.LootUnlockAmount,
                 previousCurrency,
-                newCurrency,
+                currencyAdded,
                 previousMultiplierLevel
                 );
 
             if (GameStateBehaviour.Instance != null)
             {
-                GameStateBehaviour.Instance.Analytics.PlayedMurderMarathon(numTimesWon, newCurrency);
+                GameStateBehaviour.Instance.Analytics.PlayedMurderMarathon(numTimesWon, currencyAdded);
             }
 
             // Runs after PlayedGrind, so the grind stats it changed count toward achievements.
