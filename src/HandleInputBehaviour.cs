@@ -664,15 +664,15 @@ public class HandleInputBehaviour : SwipeBehaviour, IPlayerInput
             List<TrapBehaviour> traps = null;
             foreach (var actor in MapBehaviour.Instance.Actors) {
                 if (actor.IsOnTrap(out traps)) {
-                    var yabba = false;
+                    var foundCutsceneTrap = false;
                     foreach (var trap in traps) {
                         if (trap.HasCutscene && MapBehaviour.Instance.CutScenePlaying) {
                             isCutSceneStuff = true;
-                            yabba = true;
+                            foundCutsceneTrap = true;
                             break;
                         }
                     }
-                    if (yabba) {
+                    if (foundCutsceneTrap) {
                         break;
                     }
                 }
