@@ -136,8 +136,7 @@ public class HandleInputBehaviour : SwipeBehaviour, IPlayerInput
         }
 
         List<TrapBehaviour> traps = null;
-        var result = actor.IsOnTrap(out traps);
-        if (result) {
+        if (actor.IsOnTrap(out traps)) {
             foreach (var trap in traps) {
                 //if we left our turn on a fence, we are stuck 
                 if (trap.IsFence) {
