@@ -96,7 +96,7 @@ public class CinematicManager : MonoBehaviour
             AudioManagerBehaviour.Instance.FadeOutMusic(_fadeOutMusicTime);
         }
 
-        GameObject cinematicInstance = (GameObject)Instantiate(prefab);
+        GameObject cinematicInstance = Instantiate(prefab);
         cinematicInstance.name = prefab.name;
         cinematicInstance.transform.SetParent(this.gameObject.transform);
 
