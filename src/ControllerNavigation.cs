@@ -42,8 +42,7 @@ public class ControllerNavigation
                 ? 1
                 : 0;
 
-        var direction = new Vector2(x, y);
-        return direction;
+        return new Vector2(x, y);
     }
 
     private void UpdateSelection()
