@@ -91,8 +91,7 @@ public class TiledFileTests
         var xmlSerializer = new XmlSerializer(typeof(Map));
         using (var reader = new StringReader(levelTextAsset.text))
         {
-            var map = xmlSerializer.Deserialize(reader) as Map;
-            return map;
+            return xmlSerializer.Deserialize(reader) as Map;
         }
     }
 }
