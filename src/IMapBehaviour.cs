@@ -21,7 +21,7 @@ public interface IMapBehaviour
     void OnPlaceTile(TileBehaviour tile);
     DirectionalWallBehaviour NewDirectionalWall(int gridX, int gridY, Direction wallType, Direction? allows, bool isBlockingSight);
     void NewRail(int xx, int yy, ColorType railType);
-    void NewBlock(int xx, int yy, BlockType railType);
+    void NewBlock(int xx, int yy, BlockType blockType);
     /// <summary>
     /// Width comes before height here.
     /// </summary>

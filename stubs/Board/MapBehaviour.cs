@@ -138,7 +138,7 @@ public class MapBehaviour : MonoBehaviour, IMapBehaviour
     {
     }
 
-    public void NewBlock(int xx, int yy, BlockType railType)
+    public void NewBlock(int xx, int yy, BlockType blockType)
     {
     }
 
