@@ -136,8 +136,7 @@ public class HandleInputBehaviour : SwipeBehaviour, IPlayerInput
         }
 
         List<TrapBehaviour> traps = null;
-        var result = actor.IsOnTrap(out traps);
-        if (result) {
+        if (actor.IsOnTrap(out traps)) {
             foreach (var trap in traps) {
                 //if we left our turn on a fence, we are stuck 
                 if (trap.IsFence) {
@@ -664,15 +663,15 @@ public class HandleInputBehaviour : SwipeBehaviour, IPlayerInput
             List<TrapBehaviour> traps = null;
             foreach (var actor in MapBehaviour.Instance.Actors) {
                 if (actor.IsOnTrap(out traps)) {
-                    var yabba = false;
+                    var foundCutsceneTrap = false;
                     foreach (var trap in traps) {
                         if (trap.HasCutscene && MapBehaviour.Instance.CutScenePlaying) {
                             isCutSceneStuff = true;
-                            yabba = true;
+                            foundCutsceneTrap = true;
                             break;
                         }
                     }
-                    if (yabba) {
+                    if (foundCutsceneTrap) {
                         break;
                     }
                 }
