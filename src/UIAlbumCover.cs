@@ -57,7 +57,7 @@ public class UIAlbumCover : UIAlbumCoverBase
             return;
 
         _tweenSettings.TweenOut( previous.transform, _tweenLeftTransform,
-                                 new UITweenTransformInOutSettings.OnTweenComplete( this.OnTweenOutComplete));
+                                 this.OnTweenOutComplete);
 
         // Raised before the tween in starts, so listeners can react before the new cover moves.
         if(this._onEventTweenInStart != null)
@@ -65,7 +65,7 @@ public class UIAlbumCover : UIAlbumCoverBase
             this._onEventTweenInStart.Invoke();
         }
         _tweenSettings.TweenIn( next.transform, _tweenCenterTransform, _tweenRightTransform,
-                                new UITweenTransformInOutSettings.OnTweenComplete( this.OnTweenInComplete));
+                                this.OnTweenInComplete);
     }
 
     private void OnShowRightItem( UIAlbumCoverItem previous, UIAlbumCoverItem next)
@@ -74,12 +74,12 @@ public class UIAlbumCover : UIAlbumCoverBase
             return;
         if (previous == next)
             return;
-        _tweenSettings.TweenOut( previous.transform, _tweenRightTransform, new UITweenTransformInOutSettings.OnTweenComplete( this.OnTweenOutComplete));
+        _tweenSettings.TweenOut( previous.transform, _tweenRightTransform, this.OnTweenOutComplete);
         if(this._onEventTweenInStart != null)
         {
             this._onEventTweenInStart.Invoke();
         }
-        _tweenSettings.TweenIn( next.transform, _tweenCenterTransform, _tweenLeftTransform, new UITweenTransformInOutSettings.OnTweenComplete( this.OnTweenInComplete));
+        _tweenSettings.TweenIn( next.transform, _tweenCenterTransform, _tweenLeftTransform, this.OnTweenInComplete);
     }
 
     private void OnTweenInComplete(Transform tweenTarget)

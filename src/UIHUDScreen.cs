@@ -121,18 +121,18 @@ public class UIHUDScreen : UIScreen
 		
 		// Input handlers are added on enable and removed on disable, so a hidden HUD does not
 		// react to gameplay buttons.
-		InputManager._instance.AddPressEvent( InputManager.Action.Gameplay_Rewind, new System.Action<InputActionEventData>(OnRewindButtonClick) );
-		InputManager._instance.AddPressEvent(InputManager.Action.Gameplay_Restart, new System.Action<InputActionEventData>(OnRestartButtonClick));
-		InputManager._instance.AddPressEvent(InputManager.Action.Gameplay_WeaponSelect, new System.Action<InputActionEventData>(OnWeaponSelectButtonClick));
+		InputManager._instance.AddPressEvent( InputManager.Action.Gameplay_Rewind, OnRewindButtonClick );
+		InputManager._instance.AddPressEvent(InputManager.Action.Gameplay_Restart, OnRestartButtonClick);
+		InputManager._instance.AddPressEvent(InputManager.Action.Gameplay_WeaponSelect, OnWeaponSelectButtonClick);
 	}
 
 	protected override void OnDisable()
 	{
 		base.OnDisable();
 
-		InputManager._instance.RemovePressEvent( new System.Action<InputActionEventData>(OnRewindButtonClick) );
-		InputManager._instance.RemovePressEvent(new System.Action<InputActionEventData>(OnRestartButtonClick));
-		InputManager._instance.RemovePressEvent(new System.Action<InputActionEventData>(OnWeaponSelectButtonClick));
+		InputManager._instance.RemovePressEvent( OnRewindButtonClick );
+		InputManager._instance.RemovePressEvent(OnRestartButtonClick);
+		InputManager._instance.RemovePressEvent(OnWeaponSelectButtonClick);
 	}
 
 	/// <summary>

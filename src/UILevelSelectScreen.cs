@@ -58,8 +58,8 @@ public class UILevelSelectScreen : UIScreen
 		UIManager._instance._onFrontendBackButtonClickEvent += OnFrontendBackButtonClick;
 		UIManager._instance._onFrontendPlayButtonClickEvent += OnFrontendPlayButtonClick;
 		
-		InputManager._instance.AddPressEvent(InputManager.Action.Confirm, new Action<InputActionEventData>(OnConfirmButtonClick));
-		InputManager._instance.AddPressEvent(InputManager.Action.Cancel, new Action<InputActionEventData>(OnCancelButtonClick));
+		InputManager._instance.AddPressEvent(InputManager.Action.Confirm, OnConfirmButtonClick);
+		InputManager._instance.AddPressEvent(InputManager.Action.Cancel, OnCancelButtonClick);
 
 		// With no episode selected the screen stays empty and the tween never runs.
 		if(UIManager._instance.SelectedEpisode == null)
@@ -90,8 +90,8 @@ public class UILevelSelectScreen : UIScreen
 		UIManager._instance._onFrontendBackButtonClickEvent -= OnFrontendBackButtonClick;
 		UIManager._instance._onFrontendPlayButtonClickEvent -= OnFrontendPlayButtonClick;
 		
-		InputManager._instance.RemovePressEvent(new Action<InputActionEventData>(OnConfirmButtonClick));
-		InputManager._instance.RemovePressEvent(new Action<InputActionEventData>(OnCancelButtonClick));
+		InputManager._instance.RemovePressEvent(OnConfirmButtonClick);
+		InputManager._instance.RemovePressEvent(OnCancelButtonClick);
 
         if(_showEpisodeSelectBackground)
 		{
