@@ -237,7 +237,7 @@ public class UIBonusKillScreen : UIScreen
 			return;
 		}
 
-		GameObject cinematicGo = (GameObject)GameObject.Instantiate(_cinematicPrefab);
+		GameObject cinematicGo = GameObject.Instantiate(_cinematicPrefab);
 		cinematicGo.transform.SetParent(_cinematicRoot.transform);
 		cinematicGo.transform.localPosition = Vector3.zero;
 		cinematicGo.transform.localRotation = Quaternion.identity;

@@ -142,7 +142,7 @@ public class UIDailyDeathScreen : UIScreen
 
 	void SpawnBloodLustMeter()
 	{
-		GameObject meterInstance = (GameObject)Instantiate(_bloodLustMeterPrefab);
+		GameObject meterInstance = Instantiate(_bloodLustMeterPrefab);
 		meterInstance.transform.SetParent(_bloodLustMeterRoot.transform);
 		meterInstance.transform.localPosition = Vector3.zero;
 		meterInstance.transform.localRotation = Quaternion.identity;
@@ -155,7 +155,7 @@ public class UIDailyDeathScreen : UIScreen
 	{
 		for (int i = 0; i < _streakMarkRoots.Count; i++)
 		{
-			GameObject instance = (GameObject)Instantiate(_streakMarkRoots[i]._prefab);
+			GameObject instance = Instantiate(_streakMarkRoots[i]._prefab);
 			instance.transform.SetParent(_streakMarkRoots[i]._root.transform);
 			instance.transform.localPosition = Vector3.zero;
 			instance.transform.localRotation = Quaternion.identity;

@@ -200,7 +200,7 @@ public class UIEpisodeAlbumCoverItem : UIAlbumCoverItem, ILocalizable
 			return;
 		}
 
-		_lockedEpisodePanelInstance = (GameObject)Instantiate(UIManager._instance._episodeSelectScreen._lockedEpisodePrefab);
+		_lockedEpisodePanelInstance = Instantiate(UIManager._instance._episodeSelectScreen._lockedEpisodePrefab);
 		_lockedEpisodePanelInstance.name = UIManager._instance._episodeSelectScreen._lockedEpisodePrefab.name;
 		_lockedEpisodePanelInstance.transform.SetParent(transform);
 		_lockedEpisodePanelInstance.transform.localPosition = Vector3.zero;

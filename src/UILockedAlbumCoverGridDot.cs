@@ -45,7 +45,7 @@ public class UILockedAlbumCoverGridDot : UIAlbumCoverGridDotBase
 		var names = Enum.GetNames(typeof(UIEpisodeAlbumCoverItem.State));
 		foreach(string name in names)
 		{
-    		_animator.SetBool(name.ToString(), false);
+    		_animator.SetBool(name, false);
 		}
 
 		_animator.SetBool(state.ToString(), true);
