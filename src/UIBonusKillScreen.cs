@@ -1072,10 +1072,8 @@ public class UIBonusKillScreen : UIScreen
 
 				// All three flags must be set to true; a missing flag has no value and fails.
 				var atLeast3NamedVictimsDone = victimsToTrack.All((lid) => {
-					var exp = true;
 					var flag = GameStateBehaviour.Instance.UIGameModel.GetFlag(getFlagKey(lid));
-					var satisfied = flag == exp && flag.HasValue;
-					return satisfied;
+					return flag == true && flag.HasValue;
 				});
 
 				if (atLeast3NamedVictimsDone && GameStateBehaviour.Instance != null)
