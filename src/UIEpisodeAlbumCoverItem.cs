@@ -63,14 +63,14 @@ public class UIEpisodeAlbumCoverItem : UIAlbumCoverItem, ILocalizable
 			mat.SetColor("_SepiaConvert", UIManager._instance._episodeSelectScreen._sepiatone_image._sepiaConvert);
 		}
 
-		TMP_SubMeshUI[] bgSubMeshUIs = _title.GetComponentsInChildren<TMP_SubMeshUI>(true);
-		foreach (var data in bgSubMeshUIs)
+		TMP_SubMeshUI[] subMeshUIs = _title.GetComponentsInChildren<TMP_SubMeshUI>(true);
+		foreach (var subMesh in subMeshUIs)
 		{
-			if (data == null)
+			if (subMesh == null)
 			{
 				continue;
 			}
-			UpdateSepiatone(data.material);
+			UpdateSepiatone(subMesh.material);
 		}
 	}
 
@@ -151,10 +151,10 @@ public class UIEpisodeAlbumCoverItem : UIAlbumCoverItem, ILocalizable
 	{
 		_subtitleOrigionalLocalPosition = _subtitle.transform.localPosition;
 		_subtitleOffsetDictionary.Clear();
-		foreach (var data in _subtitleOffsets)
+		foreach (var subtitleOffset in _subtitleOffsets)
 		{
 			// Dictionary.Add throws if two offsets share the same language.
-			_subtitleOffsetDictionary.Add(data._language, data);
+			_subtitleOffsetDictionary.Add(subtitleOffset._language, subtitleOffset);
 		}
 	}
 
@@ -242,11 +242,11 @@ public class UIEpisodeAlbumCoverItem : UIAlbumCoverItem, ILocalizable
     public void DoLocalization()
 	{
 		// Enum.Parse throws if the language setting names no Config.Languages value.
-		var it = (Config.Languages)System.Enum.Parse(typeof(Config.Languages), GameStateBehaviour.Instance.Settings.Language.Value, ignoreCase:true);
-		SubtitleOffset data = null;
-		if (_subtitleOffsetDictionary.TryGetValue(it, out data))
+		var language = (Config.Languages)System.Enum.Parse(typeof(Config.Languages), GameStateBehaviour.Instance.Settings.Language.Value, ignoreCase:true);
+		SubtitleOffset subtitleOffset = null;
+		if (_subtitleOffsetDictionary.TryGetValue(language, out subtitleOffset))
 		{
-			_subtitle.transform.localPosition = _subtitleOrigionalLocalPosition + data._offset;
+			_subtitle.transform.localPosition = _subtitleOrigionalLocalPosition + subtitleOffset._offset;
 		}
 		else
 		{
