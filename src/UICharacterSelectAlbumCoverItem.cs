@@ -82,12 +82,12 @@ public class UICharacterSelectAlbumCoverItem : UIAlbumCoverItem, ILocalizable
 
          // The unmask button must exist before EnableMask at the end of this setter, which toggles
          // its two child buttons.
-         GameObject prefab = Instantiate(_unmaskButtonPrefab);
-         prefab.transform.SetParent(_unmaskButtonRoot.transform);
-         prefab.transform.localPosition = Vector3.zero;
-         prefab.transform.localRotation = Quaternion.identity;
-         prefab.transform.localScale    = Vector3.one;
-         _unmaskButton = prefab.GetComponent<UICharacterSelectUnmaskButton>();
+         GameObject unmaskButtonInstance = Instantiate(_unmaskButtonPrefab);
+         unmaskButtonInstance.transform.SetParent(_unmaskButtonRoot.transform);
+         unmaskButtonInstance.transform.localPosition = Vector3.zero;
+         unmaskButtonInstance.transform.localRotation = Quaternion.identity;
+         unmaskButtonInstance.transform.localScale    = Vector3.one;
+         _unmaskButton = unmaskButtonInstance.GetComponent<UICharacterSelectUnmaskButton>();
 
          if (_characterModel.Prefab == null)
          {

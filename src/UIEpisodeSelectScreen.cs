@@ -73,10 +73,10 @@ public class UIEpisodeSelectScreen : UIScreen
         // Select the current episode in the episode select screen...
         for (int i = 0; i < _episodeSelectScrollViewScrollRectSnap.Items.Length; i++)
         {
-            UIEpisodeAlbumCoverItem episode = _episodeSelectScrollViewScrollRectSnap.Items[i] as UIEpisodeAlbumCoverItem;
+            UIEpisodeAlbumCoverItem episodeItem = _episodeSelectScrollViewScrollRectSnap.Items[i] as UIEpisodeAlbumCoverItem;
             // Assumes every item is a UIEpisodeAlbumCoverItem; any other item type makes the cast
             // null and this line throws.
-            if (episode.EpisodeModel == GameStateBehaviour.Instance.UIGameModel.LastPlayedEpisode)
+            if (episodeItem.EpisodeModel == GameStateBehaviour.Instance.UIGameModel.LastPlayedEpisode)
             {
                 _episodeSelectScrollViewScrollRectSnap._defaultIndex = i;
                 _episodeSelectScrollViewScrollRectSnap.SelectItem(i, true);
@@ -265,8 +265,8 @@ public class UIEpisodeSelectScreen : UIScreen
         {
             EpisodeUIModel episode = episodes[i];
 
-            GameObject prefabItem = GameObject.Instantiate(episode.EpisodeSelectScreenPrefab);
-            UIEpisodeAlbumCoverItem episodeItem = prefabItem.GetComponent<UIEpisodeAlbumCoverItem>();
+            GameObject itemInstance = GameObject.Instantiate(episode.EpisodeSelectScreenPrefab);
+            UIEpisodeAlbumCoverItem episodeItem = itemInstance.GetComponent<UIEpisodeAlbumCoverItem>();
             // Locked episodes must stay selectable so they can be browsed and bought.
             episodeItem._canSelectWhenLocked = true;
             _episodeSelectScrollViewScrollRectSnap.AddItem(episodeItem);
