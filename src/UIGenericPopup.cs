@@ -111,12 +111,12 @@ public class UIGenericPopup : UIPopup
     /// Unlike the other Show methods this leaves existing callbacks in place; it applies the custom
     /// sound after SetButtonText, which would otherwise overwrite it.
     /// </summary>
-    public void ShowGoreSelectPGConfirmation(AudioClip cancelSound)
+    public void ShowGoreSelectPGConfirmation(AudioClip confirmSound)
     {
         gameObject.SetActive(true);
         _message.text = LocalizationManager.Instance.Translate(_goreSelectPGConfirmationMessage);
         SetButtonText(_confirmLocId, _cancelLocId);
-        _confirmClickSound = cancelSound;
+        _confirmClickSound = confirmSound;
     }
 
     public void ShowGeneric(string messageLocId, string okLocId, string cancelLocId, OnButtonClickEvent okCallback, OnButtonClickEvent cancelCallback)
