@@ -228,10 +228,10 @@ public class UIBloodLustMeter : MonoBehaviour
         _verticalPosition.transform.localPosition = pos;
 
         // update the wobbly horizontal motion
-        var pos2 = _horizontalPosition.transform.localPosition;
+        var horizontalPos = _horizontalPosition.transform.localPosition;
         _horizontalMovementAccumulator += Time.unscaledDeltaTime * BloodMovement._horizontalSpeed;
-        pos2.x = _maxHorizontalOffset * Mathf.Sin(_horizontalMovementAccumulator);
-        _horizontalPosition.transform.localPosition = pos2;
+        horizontalPos.x = _maxHorizontalOffset * Mathf.Sin(_horizontalMovementAccumulator);
+        _horizontalPosition.transform.localPosition = horizontalPos;
 
         // wobbly tilt
         _rotationalMovementAccumulator += Time.unscaledDeltaTime * BloodMovement._angleChangePerSecond;

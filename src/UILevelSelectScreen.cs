@@ -235,13 +235,13 @@ public class UILevelSelectScreen : UIScreen
 		
 		// The group lets only one toggle be on, so the first active one is the selected row.
 		UnityEngine.UI.Toggle toggle = _toggleGroup.ActiveToggles().FirstOrDefault();
-		UILevelSelectListItem lsitem = toggle.gameObject.GetComponent<UILevelSelectListItem>();
+		UILevelSelectListItem listItem = toggle.gameObject.GetComponent<UILevelSelectListItem>();
 
 
-		_selectedLevelItem = lsitem;
+		_selectedLevelItem = listItem;
 
-		_controllerNavigation._defaultSelection = lsitem._toggle;
-		_controllerNavigation.Selection = lsitem._toggle;
+		_controllerNavigation._defaultSelection = listItem._toggle;
+		_controllerNavigation.Selection = listItem._toggle;
 	}
 	
 	#endregion
