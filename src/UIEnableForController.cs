@@ -28,13 +28,13 @@ public class UIEnableForController : MonoBehaviour
 	{
 		var isControllerActive = InputManager._instance.IsControllerActive();
 
-		foreach (var data in _enableList)
+		foreach (var target in _enableList)
 		{
-			data.SetActive(isControllerActive);
+			target.SetActive(isControllerActive);
 		}
-		foreach (var data in _invertEnableList)
+		foreach (var target in _invertEnableList)
 		{
-			data.SetActive(!isControllerActive);
+			target.SetActive(!isControllerActive);
 		}
 	}
 }
