@@ -58,8 +58,8 @@ public class UILevelSelectScreen : UIScreen
 		UIManager._instance._onFrontendBackButtonClickEvent += OnFrontendBackButtonClick;
 		UIManager._instance._onFrontendPlayButtonClickEvent += OnFrontendPlayButtonClick;
 		
-		InputManager._instance.AddPressEvent(InputManager.Action.Confirm, new Action<InputActionEventData>(OnConfirmButtonClick));
-		InputManager._instance.AddPressEvent(InputManager.Action.Cancel, new Action<InputActionEventData>(OnCancelButtonClick));
+		InputManager._instance.AddPressEvent(InputManager.Action.Confirm, OnConfirmButtonClick);
+		InputManager._instance.AddPressEvent(InputManager.Action.Cancel, OnCancelButtonClick);
 
 		// With no episode selected the screen stays empty and the tween never runs.
 		if(UIManager._instance.SelectedEpisode == null)
@@ -90,8 +90,8 @@ public class UILevelSelectScreen : UIScreen
 		UIManager._instance._onFrontendBackButtonClickEvent -= OnFrontendBackButtonClick;
 		UIManager._instance._onFrontendPlayButtonClickEvent -= OnFrontendPlayButtonClick;
 		
-		InputManager._instance.RemovePressEvent(new Action<InputActionEventData>(OnConfirmButtonClick));
-		InputManager._instance.RemovePressEvent(new Action<InputActionEventData>(OnCancelButtonClick));
+		InputManager._instance.RemovePressEvent(OnConfirmButtonClick);
+		InputManager._instance.RemovePressEvent(OnCancelButtonClick);
 
         if(_showEpisodeSelectBackground)
 		{
@@ -235,13 +235,13 @@ public class UILevelSelectScreen : UIScreen
 		
 		// The group lets only one toggle be on, so the first active one is the selected row.
 		UnityEngine.UI.Toggle toggle = _toggleGroup.ActiveToggles().FirstOrDefault();
-		UILevelSelectListItem lsitem = toggle.gameObject.GetComponent<UILevelSelectListItem>();
+		UILevelSelectListItem listItem = toggle.gameObject.GetComponent<UILevelSelectListItem>();
 
 
-		_selectedLevelItem = lsitem;
+		_selectedLevelItem = listItem;
 
-		_controllerNavigation._defaultSelection = lsitem._toggle;
-		_controllerNavigation.Selection = lsitem._toggle;
+		_controllerNavigation._defaultSelection = listItem._toggle;
+		_controllerNavigation.Selection = listItem._toggle;
 	}
 	
 	#endregion
