@@ -88,7 +88,6 @@ namespace UnityEngine
             go.activeSelfFlag = source.activeSelfFlag;
             go.layer = source.layer;
             go.tag = source.tag;
-            go.isStatic = source.isStatic;
             go.transform.CopyPoseFrom(source.transform);
             if (rect != null) ((RectTransform)go.transform).CopyRectFrom(rect);
             map[source] = go;

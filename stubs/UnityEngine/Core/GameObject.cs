@@ -31,7 +31,6 @@ namespace UnityEngine
         public Transform transform { get { return components.Count > 0 ? (Transform)components[0] : null; } }
         public GameObject gameObject { get { return this; } }
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public string tag { get { return objectTag; } set { objectTag = value; } }
         public bool activeSelf { get { return activeSelfFlag; } }
 

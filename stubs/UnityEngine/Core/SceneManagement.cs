@@ -14,18 +14,12 @@ namespace UnityEngine
 
         public bool isDone { get; private set; }
         public float progress { get; private set; }
-        public bool allowSceneActivation { get; set; } = true;
 
         // true once done
         internal bool TryComplete()
         {
             if (isDone) return true;
             if (Time.frameCount <= createdFrame) return false;
-            if (!allowSceneActivation)
-            {
-                progress = 0.9f;
-                return false;
-            }
             if (work != null) work();
             progress = 1f;
             isDone = true;
