@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input: no device, so nothing is pressed or touched unless a test sets it through the stand-in members below.
+// Stand-in for UnityEngine.Input: no device, so nothing touches the screen, and nothing is pressed unless a test presses it through the stand-in members below.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -14,9 +14,9 @@ namespace UnityEngine
         private static readonly Dictionary<KeyCode, (int from, int to)> _keys = new Dictionary<KeyCode, (int from, int to)>();
         private static readonly Dictionary<int, (int from, int to)> _mouseButtons = new Dictionary<int, (int from, int to)>();
 
-        // Stand-in setters: Unity reads these from the device.
+        // mousePosition has a stand-in setter (Unity reads it from the device).
         public static Vector3 mousePosition { get; set; }
-        public static int touchCount { get; set; }
+        public static int touchCount { get; }
 
         // Stand-in only: the key goes down in the next frame and stays held until ReleaseKey.
         public static void PressKey(KeyCode key)

@@ -15,15 +15,15 @@ namespace UnityEngine
         }
     }
 
-    // Width, height, dpi, resolutions and currentResolution have stand-in setters (Unity reads them from the display).
+    // Resolutions has a stand-in setter (Unity reads it from the display).
     public static class Screen
     {
-        public static int width { get; set; } = 1920;
-        public static int height { get; set; } = 1080;
-        public static float dpi { get; set; }
+        public static int width { get; private set; } = 1920;
+        public static int height { get; private set; } = 1080;
+        public static float dpi { get; }
         public static bool fullScreen { get; set; } = true;
 
-        public static Resolution currentResolution { get; set; } = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+        public static Resolution currentResolution { get; } = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
 
         public static Resolution[] resolutions { get; set; } = { new Resolution { width = 1920, height = 1080, refreshRate = 60 } };
 
